@@ -1,0 +1,152 @@
+using UnityEngine;
+
+public class MapPlayerIcon : MapIcon
+{
+	[Header("Animation")]
+	[SerializeField]
+	private MapScaleModifier scaleUpModifier;
+
+	[SerializeField]
+	private MapTranslateModifier translateModifier;
+
+	[Header("Picture")]
+	[SerializeField]
+	private float unitSize = 1f;
+
+	[Header("User Offset")]
+	[SerializeField]
+	private Vector2 initialOffset = default(Vector2);
+
+	[SerializeField]
+	private Vector2 offsetPerPlayer = default(Vector2);
+
+	public long Id
+	{
+		get;
+		private set;
+	}
+
+	public bool IsPlayer
+	{
+		get;
+		private set;
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		scaleUpModifier.DoUpdate(Time.deltaTime);
+		if (translateModifier != null)
+		{
+			translateModifier.DoUpdate(Time.deltaTime);
+		}
+	}
+
+	public void Set(long id, int worldId, int levelId, bool isPlayer)
+	{
+		Set(worldId, levelId);
+		Id = id;
+		IsPlayer = isPlayer;
+	}
+
+	public override void Show(bool isImmediate)
+	{
+		base.Show(isImmediate);
+		scaleUpModifier.Go();
+	}
+
+	public override void Hide(MapLevel ml, bool isImmediate)
+	{
+		base.Hide(ml, isImmediate);
+		if (isImmediate)
+		{
+			scaleUpModifier.Reset();
+		}
+		else
+		{
+			scaleUpModifier.Stop();
+		}
+		ml.RemoveFromLevel(this);
+	}
+
+	public override bool IsAnimating()
+	{
+		if (base.IsAnimating())
+		{
+			return true;
+		}
+		return scaleUpModifier.IsAnimating || (translateModifier.IsAnimating && !translateModifier.IsLoopable);
+	}
+
+	public void SetPicture(Texture2D texture)
+	{
+		if (texture != null)
+		{
+			Vector2 scale = new Vector2(1f, 1f);
+			Vector4 offset = new Vector2(0f, 0f);
+			Sprite sprite = SpriteUtility.CreateSquare(texture, unitSize, out offset, out scale);
+			SetPicture(sprite, 1f);
+			spriteRenderer.material.SetTextureOffset("_MaskTex", offset);
+			spriteRenderer.material.SetTextureScale("_MaskTex", scale);
+		}
+		else
+		{
+			SetDefaultPicture();
+		}
+	}
+
+	public override void SetDefaultPicture()
+	{
+		base.SetDefaultPicture();
+		spriteRenderer.material.SetTextureOffset("_MaskTex", Vector2.zero);
+		spriteRenderer.material.SetTextureScale("_MaskTex", Vector2.one);
+	}
+
+	private void SetRenderers(int index)
+	{
+		int num = 2100 - index;
+		num += (IsPlayer ? 1 : 0);
+		frameSpriteRenderer.sortingOrder = num - 1;
+		spriteRenderer.sortingOrder = num;
+	}
+
+	public override void SetPosition(MapLevel level)
+	{
+		base.SetPosition(level);
+		int num = level.SetUserAtLevel(this);
+		if (IsPlayer)
+		{
+			base.transform.position = level.transform.position;
+			SetRenderers(-1);
+		}
+		else
+		{
+			Vector2 vector = level.transform.position;
+			if (level.HasPlayer)
+			{
+				vector += initialOffset + offsetPerPlayer * num;
+			}
+			else
+			{
+				vector += offsetPerPlayer * num;
+			}
+			base.transform.position = vector;
+			SetRenderers(num);
+		}
+	}
+
+	public void MoveIcon(int index, bool reverse = false)
+	{
+		Vector2 vector = base.transform.position;
+		Vector2 value = (!reverse) ? (vector + initialOffset) : (vector - initialOffset);
+		translateModifier.Reset();
+		translateModifier.SetFrom(vector);
+		translateModifier.SetTo(value);
+		translateModifier.Go();
+	}
+}

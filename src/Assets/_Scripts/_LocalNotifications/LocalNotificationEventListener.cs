@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LocalNotificationEventListener : MonoBehaviour
+{
+    private void Start()
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UISubContent : MonoBehaviour 
+{
+
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+	
+	}
+}

@@ -1,0 +1,7 @@
+using FFJson;
+using UnityEngine;
+
+[System.Serializable]
+public class WebData
+{
+}

@@ -1,0 +1,8 @@
+namespace Data
+{
+    [System.Serializable]
+    public class WaveObjectLayer : Layer<WaveObject>
+    {
+
+    }
+}
