@@ -1,0 +1,5 @@
+[System.Serializable]
+public class WebDataAchievementSet : WebData
+{
+    public uint Value;
+}

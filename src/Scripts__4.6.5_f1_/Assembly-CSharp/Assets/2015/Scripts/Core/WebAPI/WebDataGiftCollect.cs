@@ -1,0 +1,5 @@
+[System.Serializable]
+public class WebDataGiftCollect : WebData
+{
+    public long Id;
+}
