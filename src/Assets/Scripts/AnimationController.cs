@@ -114,7 +114,7 @@ public abstract class AnimationController : MonoBehaviour
 			Pause();
 		}
 
-	    if ( MonoSingleton<LevelController>.Instance != null && MonoSingleton<LevelController>.Instance.PlayState != LevelController.EPlayState.Level ) {
+	    if ( MonoSingleton<LevelController>.Instance != null && MonoSingleton<LevelController>.Instance.PlayState != EPlayState.Playing ) {
 	        Pause();
 		}
 	}

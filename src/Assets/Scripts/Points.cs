@@ -154,45 +154,45 @@ public class Points : MonoBehaviour {
     //------------------------------------------------------------------------
     private void OnPowerLightningValueChanged( Vector2 position, int value ) {
         var score = ScalePowerPoint( scaleValueLightning );
-        AddPoints( UIFormNumbers.EType.PointLightning, position, score );
+        AddPoints( UIFormNumbers.EType.LightningRune, position, score );
     }
     private void OnPowerFireValueChanged( Vector2 position, int value ) {
     }
     private void OnPowerDeathValueChanged( Vector2 position, int value ) {
         var score = ScalePowerPoint( scaleValueDeath );
-        AddPoints( UIFormNumbers.EType.PointDeath, position, score );
+        AddPoints( UIFormNumbers.EType.DeathRune, position, score );
     }
     private void OnPowerNatureValueChanged( Vector2 position, int value ) {
     }
     private void OnPowerIceValueChanged( Vector2 position, int value ) {
         var score = ScalePowerPoint( scaleValueIce );
-        AddPoints( UIFormNumbers.EType.PointIce, position, score );
+        AddPoints( UIFormNumbers.EType.IceRune, position, score );
     }
     private void OnExplosionValueChanged( Vector2 position, int value ) {
-        AddPoints( UIFormNumbers.EType.PointRegular, position, DataStorage.Configuration.PointExplosionKill );
+        AddPoints( UIFormNumbers.EType.Point, position, DataStorage.Configuration.PointExplosionKill );
     }
     private void OnBerzerkerValueChanged( Vector2 position, int value ) {
-        AddPoints( UIFormNumbers.EType.PointRegular, position, DataStorage.Configuration.PointBerzerkerKill );
+        AddPoints( UIFormNumbers.EType.Point, position, DataStorage.Configuration.PointBerzerkerKill );
     }
     private void OnTrapKill( Vector2 position, int value ) {
-        AddPoints( UIFormNumbers.EType.PointRegular, position, DataStorage.Configuration.PointTrapKill );
+        AddPoints( UIFormNumbers.EType.Point, position, DataStorage.Configuration.PointTrapKill );
     }
     private void OnCloseEncounterValueChanged( Vector2 position, int value ) {
-        AddPoints( UIFormNumbers.EType.PointCloseCall, position, DataStorage.Configuration.PointCloseEncounter );
+        AddPoints( UIFormNumbers.EType.CloseEncounter, position, DataStorage.Configuration.PointCloseEncounter );
 
         if ( MonoSingleton<UIAudioController>.Instance != null ) {
             MonoSingleton<UIAudioController>.Instance.PlaySfx( EAudioClip.CloseEncounter );
         }
     }
     private void OnLongshotValueChanged( Vector2 position, int value ) {
-        AddPoints( UIFormNumbers.EType.PointLongShot, position, DataStorage.Configuration.PointLongshot );
+        AddPoints( UIFormNumbers.EType.Longshot, position, DataStorage.Configuration.PointLongshot );
 
         if ( MonoSingleton<UIAudioController>.Instance != null ) {
             MonoSingleton<UIAudioController>.Instance.PlaySfx( EAudioClip.Longshot );
         }
     }
     private void OnUnitBashed( Vector2 position, int unitId ) {
-        AddPoints( UIFormNumbers.EType.PointBash, position, DataStorage.Configuration.PointBash );
+        AddPoints( UIFormNumbers.EType.BashPoint, position, DataStorage.Configuration.PointBash );
 
         if ( MonoSingleton<UIAudioController>.Instance != null ) {
             MonoSingleton<UIAudioController>.Instance.PlaySfx( EAudioClip.Bash );
@@ -200,7 +200,7 @@ public class Points : MonoBehaviour {
     }
     private void OnKillAdded( ThrowSession.Kill kill, int killCount ) {
         var score = DataStorage.Configuration.PointIncreasePerExtraKill * killCount;
-        AddPoints( UIFormNumbers.EType.PointRegular, kill.Position, score );
+        AddPoints( UIFormNumbers.EType.Point, kill.Position, score );
 
         AddMultiplierPoints( killCount, false );
         AddKillstreakPoints( killCount, kill.Position, false );

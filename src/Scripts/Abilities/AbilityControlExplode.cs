@@ -59,7 +59,7 @@ public class AbilityControlExplode : AbilityControl
         Vector2 worldPosition = (Vector2)transform.position + ability.Offset;
         Collider2D[] cols = new Collider2D[0];
 
-        if(ability.Type == Data.AbilityExplode.EType.Circle)
+        if(ability.Type == Data.AbilityExplode.EffectType.Circle)
         {
             cols = Physics2D.OverlapCircleAll(worldPosition, ability.Size.x, 1 << LayerMask.NameToLayer("Unit"));
         }
@@ -163,7 +163,7 @@ public class AbilityControlExplode : AbilityControl
       
         Vector2 worldPosition = (Vector2)controls.transform.position + ability.Offset;
 
-        if (ability.Type == Data.AbilityExplode.EType.Circle)
+        if (ability.Type == Data.AbilityExplode.EffectType.Circle)
         {
             Gizmos.DrawWireSphere(worldPosition, ability.Size.x); 
         }

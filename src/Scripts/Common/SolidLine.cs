@@ -101,9 +101,9 @@ public class SolidLine : MonoBehaviour
 			uvs[index+5] = uv5;
 			
 			
-			u += (prev0-pos0).magnitude;
+			u += (prev0-(Vector2)pos0).magnitude;
 			u0 += magnitude;
-			u1 += (prev2-pos1).magnitude;
+			u1 += (prev2-(Vector2)pos1).magnitude;
 			prev0 = pos0;
 			prev1 = cur;
 			prev2 = pos1;

@@ -270,7 +270,7 @@ public class UIFormMap : UIForm {
     }
 
     void OnGiftCollected(GiftReward.ERespons respons, long id) {
-        if (respons == GiftReward.ERespons.Successful) {
+        if (respons == GiftReward.ERespons.Success) {
             if (MonoSingleton<GiftReward>.Instance.Gifts.Length < 1) {
                 socialGiftsButton.HideNotification();
             }

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Scripting;
 using UnityEngine.UI;
 using Data;
-using com.ootii.Messages;
 
 public class UIFormCharacter : UIForm
 {

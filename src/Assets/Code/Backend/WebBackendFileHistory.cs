@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using FFJson;
-using UltimateRaceway;
 using UnityEngine;
 
 public class WebBackendFileHistory : MonoSingleton<WebBackendFileHistory>

@@ -1,4 +1,3 @@
-using LegoTrains;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,7 +179,7 @@ public class MapPlayerIcons : MonoBehaviour
             return;
         }
 
-        List<Friends.Friend> tempFriend = Friends.Instance.List.Entries;
+        Friends.Friend[] tempFriend = Friends.Instance.List.Entries;
         foreach (Friends.Friend friend in tempFriend)
         {
             if (!ExistsFriendIcon(friend.Id))

@@ -218,7 +218,7 @@ public class Tutorial : MonoBehaviour
             cursor.Hide(false);
 
         // wait for throw to complete
-        if (wave.UnitCount == 0 && weapon.State == EIThrowableWeapon.EState.Ready && time > Mathf.Max(handPostRemoveTime, postDelayTime))
+        if (wave.UnitCount == 0 && weapon.State == EIThrowableWeapon.EState.Held && time > Mathf.Max(handPostRemoveTime, postDelayTime))
         {
             SetState(EState.PreWaiting);
             time = 0;

@@ -106,7 +106,7 @@ public class PlayerControls : Controls, IInput {
 			}
 		}
 
-		if (!isInputEnabled || _weapon == null || _weapon.State != EIWeapon.EState.Idle || GameTime.PlayState != EPlayState.Playing) {
+		if (!isInputEnabled || _weapon == null || _weapon.State != EIWeapon.EState.Held || GameTime.PlayState != EPlayState.Playing) {
 			return;
 		}
 
@@ -125,7 +125,7 @@ public class PlayerControls : Controls, IInput {
 
 		if (SetWeaponInput(touch.Phase, point, touch.FingerId)) {
 
-			if (Weapon.State == EIWeapon.EState.Idle) {
+			if (Weapon.State == EIWeapon.EState.Held) {
 				touch.Use(this);
 			} else {
 				touch.Reset();
@@ -254,7 +254,7 @@ public class PlayerControls : Controls, IInput {
 
 		weaponAttacher.Detach();
 
-		if (attachWeapon && Weapon.State == EIWeapon.EState.Idle) {
+		if (attachWeapon && Weapon.State == EIWeapon.EState.Held) {
 			weaponAttacher.Attach();
 		}
 	}
@@ -263,7 +263,7 @@ public class PlayerControls : Controls, IInput {
 
 		if (clipname.Equals("WinnerLoop") || clipname.Equals("LooserLoop")) {
 
-			if (Weapon.State == EIWeapon.EState.Idle) {
+			if (Weapon.State == EIWeapon.EState.Held) {
 
 				weaponAttacher.Detach();
 				weaponAttacher.Attach();
@@ -290,7 +290,7 @@ public class PlayerControls : Controls, IInput {
 
 		if (isPlayingEndGameAnimation) {
 
-			if (state == EIWeapon.EState.Idle) {
+			if (state == EIWeapon.EState.Held) {
 				weaponAttacher.Attach();
 			}
 
@@ -302,7 +302,7 @@ public class PlayerControls : Controls, IInput {
 			PlayAnimation("Throw", false);
 			AudioController.Play(EAudioClip.Throw);
 
-		} else if (state == EIWeapon.EState.Idle) {
+		} else if (state == EIWeapon.EState.Held) {
 
 			PlayAnimation("Catch", true);
 			AudioController.Play(EAudioClip.Catch);

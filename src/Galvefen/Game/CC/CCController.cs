@@ -96,7 +96,7 @@ public class Cutscene : MonoBehaviour
 				playerControls.Weapon.ReturnToSender();
 			}
 		}
-		wave.MarkAsUserControlled(enable: true);
+		wave.MarkAsUserControlled(userControlled: true);
 		Data.Asset asset = DataStorage.Assets.Get(audioControllerAsset);
 		audioObject = (GameObject)AssetLoader.Get(asset);
 		instantiatedAudioObject = UnityEngine.Object.Instantiate(audioObject);
@@ -119,7 +119,7 @@ public class Cutscene : MonoBehaviour
 		}
 		if (wave != null)
 		{
-			wave.MarkAsUserControlled(enable: false);
+			wave.MarkAsUserControlled(userControlled: false);
 		}
 		if ((UnityEngine.Object)MonoSingleton<UIManager>.Instance != (UnityEngine.Object)null)
 		{
@@ -282,7 +282,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 				form.SetBarVisibility(cutscene.ShowBars, cutscene.ShowBars);
 				form.HideContinueButton(cutscene.ShowContinueButton);
 				UIFormGame form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
-				form2.SetVisibility(cutscene.ShowGameUI, behind: false);
+				form2.SetVisibility(cutscene.ShowGameUI, immediately: false);
 				MonoSingleton<Game>.Instance.Statistics.isEnabled = false;
 				StartCoroutine(DoRun(cutscene, wave));
 			}
@@ -322,13 +322,13 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 			UIFormGame form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
 			if (!form2.IsVisible)
 			{
-				form2.SetVisibility(show: true, behind: false);
+				form2.SetVisibility(visible: true, immediately: false);
 			}
 			_trigger.SetEnabled(enable: true);
 		}
 		else
 		{
-			MonoSingleton<LevelController>.Instance.WaveLoader.RestartFrom(0, unpause: true);
+			MonoSingleton<LevelController>.Instance.WaveLoader.RestartFrom(0);
 		}
 		MonoSingleton<Game>.Instance.Statistics.isEnabled = true;
 		Current = null;

@@ -53,7 +53,7 @@ public class PAODeathAxe : PowerAssetObject
 			yield break;
         }
 
-		EIWeapon weapon = controller.Controls.Weapon;
+		EIWeapon weapon = ((PlayerControls)controller.Controls).Weapon;
 
 		spriteRenderer = weapon.Renderer as SpriteRenderer;
 		originalWeaponSprite = spriteRenderer.sprite;
@@ -93,7 +93,7 @@ public class PAODeathAxe : PowerAssetObject
 		attacher.Attach();
 		attacher.SetScale(originalWeaponScale);
 
-		if (weapon.State != EIWeapon.EState.Equipped)
+		if (weapon.State != EIWeapon.EState.Held)
 		{
 			attacher.Detach();
         }
@@ -140,7 +140,7 @@ public class PAODeathAxe : PowerAssetObject
 
 		if (player == null)
 			return;
-        EIWeapon weapon = player.Controls.Weapon;
+        EIWeapon weapon = ((PlayerControls)player.Controls).Weapon;
 		originalWeaponEffectScale = weapon.EffectScale * value;
 		originalWeaponScale = value;
     }
@@ -167,7 +167,7 @@ public class PAODeathAxe : PowerAssetObject
 		attacher.Attach();
 		attacher.SetScale(originalWeaponScale);
 
-		if (weapon.State != EIWeapon.EState.Equipped)
+		if (weapon.State != EIWeapon.EState.Held)
 		{
 			attacher.Detach();
         }

@@ -144,7 +144,7 @@ public class PAOIceStorm : PowerAssetObject
 		if (!stormParticles.isPlaying && !stormParticles.isPaused)
 			return;
 
-		if (state == EPlayState.Play)
+		if (state == EPlayState.Playing)
 		{
 			stormParticles.Play();
 		}

@@ -36,7 +36,7 @@ public class PAOWeapon : PowerAssetObject
 
 		if (player != null)
 		{
-			weapon = player.Controls.Weapon;
+			weapon = ((PlayerControls)player.Controls).Weapon;
 		}
 
 		yield return null;

@@ -181,8 +181,8 @@ public class UIFormBase : UIForm
 			else
 			{
 				// Text
-				TimeSpan time = Energy.Instance.TimeLeft;
-				energyTimeText.SetText(DateTimeHelper.Format(time, ':', false));
+				int time = Energy.Instance.TimeLeft;
+				energyTimeText.SetText(DateTimeHelper.Format(time, ':', false, true, true));
 			}
 		}
 	}

@@ -152,7 +152,7 @@ public class UIButtonTab : Button
             return;
 
         if (MonoSingleton<UIAudioController>.Instance != null &&
-            buttonPressSound != EAudioClip.INVALID)
+            buttonPressSound != EAudioClip.None)
             MonoSingleton<UIAudioController>.Instance.PlaySfx(buttonPressSound);
 
         if (onClicked != null) onClicked(parameters);

@@ -161,7 +161,7 @@ public class Game : MonoSingleton<Game>
         if(DataStorage.Worlds.TryGetNext(levelInfo, out nextWorld, out nextLevel))
         {
             GameScene scene = (GameScene)SceneChanger.Instance.GetScene(EScene.Game);
-            scene.Set(nextLevel);
+            scene.Set(nextLevel, false);
             
             SceneChanger.Instance.ChangeTo(EScene.Game);
         }
@@ -209,7 +209,7 @@ public class Game : MonoSingleton<Game>
             // Cancel throw
             UnitController player = GetPlayer(0);
             PlayerControls playerControls = player.Controls as PlayerControls;
-            if(playerControls != null && playerControls.Weapon.State != EIWeapon.EState.Idle)
+            if(playerControls != null && playerControls.Weapon.State != EIWeapon.EState.Held)
             {
                 Statistics.EndThrow();
                 playerControls.Weapon.Reset();

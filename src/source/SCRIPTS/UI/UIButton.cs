@@ -82,10 +82,10 @@ public class UIButton : MonoBehaviour {
 			return;
 		}
 		if (MonoSingleton<UIAudioController>.Instance != null) {
-			if (isInteractable && buttonPressSound != EAudioClip.Null) {
+			if (isInteractable && buttonPressSound != EAudioClip.None) {
 				MonoSingleton<UIAudioController>.Instance.PlaySfx(buttonPressSound);
 			}
-			else if (!isInteractable && buttonInactivePressSound != EAudioClip.Null) {
+			else if (!isInteractable && buttonInactivePressSound != EAudioClip.None) {
 				MonoSingleton<UIAudioController>.Instance.PlaySfx(buttonInactivePressSound);
 			}
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.SceneManagement;
 using Data;
 
 /// <summary>
@@ -285,6 +284,10 @@ public class TutorialController : MonoSingleton<TutorialController> {
         // get tutorial with correct id
         Tutorial t = Get(li.TutorialId);
         return t != null;
+    }
+    public bool HasTutorial(LevelInfo li, ETutorialType type) {
+        // a content tutorial starts with the level's first wave
+        return HasTutorial(li, 0);
     }
     #endregion
 

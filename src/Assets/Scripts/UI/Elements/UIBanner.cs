@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 public class UIBanner : MonoBehaviour
 {
+    public enum EBackground : byte { Success, Failure }
     [Header("Text")]
     [SerializeField]
     private Text label;

@@ -73,7 +73,7 @@ public class UIOrb : MonoBehaviour
 
     private void OnButtonClicked(object[] obj = null)
     {
-        if (GameTime.PlayState != GameTime.ePlayState.Play)
+        if (GameTime.PlayState != EPlayState.Playing)
             return;
 
         if (_consumable.UseItem())

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SSCS.Pooling;
 using UnityEngine;
 
 public class CCPlayer : CutsceneControls
@@ -247,7 +246,7 @@ public class CCPlayer : CutsceneControls
 		controller.DoUpdate(0f, GameTime.TimeScale);
 		controller.Enable();
 		controls = (unitController.Controls as PlayerControls);
-		controls.EnableInput(enable: false);
+		controls.EnableInput(enabled: false);
 		sorting = unitController.Animator.GetComponent<ZSorting>();
 		clips[currentIndex].Setup(controls, controller);
 	}
@@ -334,7 +333,7 @@ public class CCPlayer : CutsceneControls
 		base.Stop();
 		if ((UnityEngine.Object)controls != (UnityEngine.Object)null)
 		{
-			controls.EnableInput(enable: true);
+			controls.EnableInput(enabled: true);
 			controls.Reset();
 			controls.Restart();
 		}

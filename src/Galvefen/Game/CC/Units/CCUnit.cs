@@ -1,5 +1,4 @@
 using System;
-using SSCS.Pooling;
 using UnityEngine;
 
 public class CCUnit : CutsceneControls

@@ -1,4 +1,3 @@
-using SSCS.Pooling;
 using UnityEngine;
 
 public class CutsceneMoving : CutsceneControls

@@ -101,7 +101,7 @@ public class UIFormPleaseWait : UIForm {
   /// <summary>
   /// Shows the UI with a localization key startup.
   /// </summary>
-  public void ShowKey (string textKey, bool showBackbutton, bool showProgress) {
+  public void ShowKey (string textKey, bool showBackbutton = true, bool showProgress = false) {
     SetType(showProgress ? EType.Progress : EType.TextOnly);
     SetTextKey(textKey);
     SetBackButton(showBackbutton);

@@ -694,7 +694,7 @@ public static class Prefs
 	public static float GetVolume(EAudioType type)
 	{
 		float defaultVolume = 1.0f;
-		if (type == EAudioType.Sfx || type == EAudioType.Ambience)
+		if (type == EAudioType.SFX || type == EAudioType.Ambience)
 		{
 			defaultVolume = DataStorage.Configuration.DefaultSfxVolume;
 		}

@@ -65,7 +65,7 @@ public class TutorialDraw : Tutorial {
     }
     public override void Stop() {
         // set player to idle
-        if (player != null && state != EState.NotRunning && weapon.State == AttackState.Off) {
+        if (player != null && state != EState.Stopped && weapon.State == EIWeapon.EState.Held) {
             player.Reset();
             player.PlayAnimation("Idle", true);
         }

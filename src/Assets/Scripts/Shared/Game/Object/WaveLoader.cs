@@ -531,7 +531,7 @@ public class WaveLoader : ObjectLoader
 
 	public void DoUpdate(float dt)
 	{
-		if (PlayState != EPlayState.Play) return;
+		if (PlayState != EPlayState.Playing) return;
 
 		if (_state == State.Preloading)
 		{

@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using TMPro;
 using Heyzap;
 using UnityEngine.UI;
 

@@ -70,7 +70,7 @@ public class GMCTargets : GameModeController
 
     private void OnWeaponStateChanged(EIWeapon.EState state)
     {
-        if(state == EIWeapon.EState.Idle)
+        if(state == EIWeapon.EState.Held)
         {
             _throwsRemaining--;
             if(_throwsRemaining <= 0 && Game.Instance.Current == Game.EState.Running)
@@ -87,7 +87,7 @@ public class GMCTargets : GameModeController
     private void OnWaveStarted(int waveIndex)
     {
         // Get all controllers that are not in own list
-        List<UnitController> controllers = Pool.GetAllUsed<UnitController>();
+        UnitController[] controllers = Pool.GetAllUsed<UnitController>();
         foreach(UnitController controller in controllers)
         {
             if(currentControllers.Contains(controller))

@@ -78,14 +78,14 @@ namespace Data
 
 		private void OnGameStateChanged(Game.EState previous, Game.EState state)
 		{
-			if (state == Game.EState.GAMEPLAY)
+			if (state == Game.EState.Running)
 			{
-				if (previous == Game.EState.GAMEPLAY && _type != EType.Won)
+				if (previous == Game.EState.Running && _type != EType.Won)
 					SetValue(CurrentValue + 1);
 			}
 			else
 			{
-				if (previous == Game.EState.GAMEPLAY && ((byte) state == (byte) _type || _type == EType.All))
+				if (previous == Game.EState.Running && ((byte) state == (byte) _type || _type == EType.All))
 					SetValue(CurrentValue + 1);
 			}
 		}

@@ -11,7 +11,7 @@ namespace Data
 
 		[SerializeField][Header("Throw")] private EThrowType _throwType = EThrowType.Any;
 
-		[SerializeField][Header("Element")] private EElementType _elementType = EElementType.NONE;
+		[SerializeField][Header("Element")] private EElementType _elementType = EElementType.None;
 
 		public EUnitType UnitType { get { return _unitType; } }
 		public int UnitId { get { return _unitId; } }
@@ -52,7 +52,7 @@ namespace Data
 
 		private void OnThrowEnded(ThrowSession session)
 		{
-			if (_throwType == EThrowType.Any && _elementType == EElementType.NONE)
+			if (_throwType == EThrowType.Any && _elementType == EElementType.None)
 				return;
 
 			int killCount = 0;
@@ -61,7 +61,7 @@ namespace Data
 			if (_throwType == EThrowType.Longshot)
 			{
 				// Any Element
-				if (_elementType == EElementType.NONE)
+				if (_elementType == EElementType.None)
 				{
 					if (_unitType == EUnitType.Any)
 					{
@@ -88,7 +88,7 @@ namespace Data
 				}
 			}
 			// Element restricted
-			else if (_elementType != EElementType.NONE)
+			else if (_elementType != EElementType.None)
 			{
 				if (_unitType == EUnitType.Any)
 				{
@@ -107,7 +107,7 @@ namespace Data
 
 		private void OnUnitKilled(UnitController controller)
 		{
-			if (_throwType == EThrowType.Longshot || _elementType != EElementType.NONE)
+			if (_throwType == EThrowType.Longshot || _elementType != EElementType.None)
 				return;
 
 			AddUnitKill(controller.Id);

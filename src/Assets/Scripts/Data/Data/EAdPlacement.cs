@@ -1,0 +1,9 @@
+namespace Data
+{
+    public enum EAdPlacement : byte
+    {
+        defaultPlacement,
+        startup,
+        postLevelWin
+    }
+}

@@ -1,0 +1,5 @@
+public enum EAdType : byte
+{
+    Interstitial,
+    RewardVideo
+}

@@ -1,0 +1,5 @@
+public enum EAssetLocation : byte
+{
+    resources,
+    streamingAssets
+}

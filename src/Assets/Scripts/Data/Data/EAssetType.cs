@@ -1,0 +1,8 @@
+public enum EAssetType : byte
+{
+    Prefab,
+    Texture,
+    Sprite,
+    Audio,
+    Text
+}

@@ -1,0 +1,6 @@
+public enum ERewardType : byte
+{
+    SoftCurrency,
+    Consumable,
+    Energy
+}

@@ -1,0 +1,5 @@
+public enum EWaveConditionType : byte
+{
+    AllKilled,
+    TimePassed
+}

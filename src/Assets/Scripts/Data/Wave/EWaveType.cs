@@ -1,0 +1,7 @@
+public enum EWaveType : byte
+{
+    Start,
+    EndDelay,
+    Condition,
+    ConditionalRepeatable
+}

@@ -1,0 +1,6 @@
+public enum ELocked : byte
+{
+    None,
+    Lock,
+    Unlock
+}

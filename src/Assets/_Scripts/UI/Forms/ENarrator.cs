@@ -1,0 +1,9 @@
+public enum ENarrator : byte
+{
+    Default,
+    Neutral,
+    Tutorial,
+    Quest,
+    DailyTreasure,
+    Marie
+}

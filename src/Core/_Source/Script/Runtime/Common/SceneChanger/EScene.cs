@@ -1,0 +1,8 @@
+public enum EScene : byte
+{
+    Start,
+    Main,
+    Game,
+    Editor,
+    DevLevelSelection
+}

@@ -1,0 +1,5 @@
+public enum ECurrencyType : byte
+{
+    Soft,
+    Hard
+}

@@ -1,0 +1,5 @@
+public enum EPropType : byte
+{
+    None,
+    Ground
+}

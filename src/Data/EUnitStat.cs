@@ -1,0 +1,7 @@
+public enum EUnitStat : byte
+{
+    Life,
+    AttackSpeed,
+    AxeSize,
+    Movement
+}

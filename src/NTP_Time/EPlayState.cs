@@ -1,0 +1,6 @@
+public enum EPlayState : byte
+{
+    Stop,
+    Playing,
+    Paused
+}

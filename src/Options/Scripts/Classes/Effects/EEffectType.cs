@@ -1,0 +1,10 @@
+public enum EEffectType : byte
+{
+    None,
+    Fire,
+    FireRing,
+    Ice,
+    Lightning,
+    DeathAxe,
+    UnitPoof
+}

@@ -1,0 +1,6 @@
+public enum ETab : byte
+{
+    Weapon,
+    Outfit,
+    Consumable
+}

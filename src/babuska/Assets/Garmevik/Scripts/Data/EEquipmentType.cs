@@ -1,0 +1,6 @@
+public enum EEquipmentType : byte
+{
+    Weapon,
+    Outfit,
+    ThrowableWeapon
+}

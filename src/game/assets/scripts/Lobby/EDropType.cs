@@ -1,0 +1,9 @@
+public enum EDropType : byte
+{
+    SoftCurrency,
+    HardCurrency,
+    LightningRune,
+    IceRune,
+    DeathRune,
+    Energy
+}

@@ -1,0 +1,6 @@
+public enum EAudioType : byte
+{
+    Music,
+    SFX,
+    Ambience
+}
