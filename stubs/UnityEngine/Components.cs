@@ -171,6 +171,7 @@ namespace UnityEngine
 			return true;
 		}
 		public void RequestCharactersInTexture(string characters) { }
+		public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font { name = fontname, fontSize = size }; }
 		public static string[] GetOSInstalledFontNames()
 		{
 			var names = new SortedSet<string>();

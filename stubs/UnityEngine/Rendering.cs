@@ -341,6 +341,7 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static bool supportsImageEffects { get { return false; } }
+		public static string deviceUniqueIdentifier { get { return System.Environment.MachineName; } }
 		// An Android GPU of the era: uncompressed formats, ETC/ETC2/EAC; not the desktop or iOS compressions.
 		public static bool SupportsTextureFormat(TextureFormat format)
 		{
