@@ -3,6 +3,6 @@ public static class WebRequest
 {
     public static class ERequestType
     {
-        public const int None = WebRequestType.None;
+        public const int None = 0;
     }
 }
