@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Etcetera (Android) local notifications: scheduled notifications are kept in
+// Stand-in for Prime31's Etcetera (Android) local notifications, review dialog and mail composer: scheduled notifications are kept in
 // EtceteraAndroid.Notifications until cancelled, and every call is recorded with its time in EtceteraAndroid.Calls.
 using System;
 using System.Collections.Generic;
@@ -59,6 +59,9 @@ namespace Prime31
 		}
 
 		public static void checkForNotifications() { Record("checkForNotifications"); }
+
+		public static void askForReviewNow(string title, string message, bool isAmazonAppStore = false) { Record("askForReviewNow " + title + " / " + message); }
+		public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML, string attachmentFilePath = null) { Record("showEmailComposer " + toAddress + " / " + subject); }
 
 		static void Record(string call)
 		{

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIImageFillModifier : UIModifier
+{
+    [Header("Fill amount")]
+    [SerializeField]
+    private float _from = 0f;
+    [SerializeField]
+    private float _to = 1f;
+
+    [Header("Animation")]
+    [SerializeField]
+    private AnimationCurve _curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+
+    private Image _image;
+
+    public override void Reset(bool isReverse = false)
+    {
+        base.Reset(isReverse);
+        DoAnimation(CurrentTime);
+    }
+
+    protected override void DoAnimation(float normalizedTime)
+    {
+        base.DoAnimation(normalizedTime);
+        if (_image == null)
+            _image = GetComponent<Image>();
+        if (_image != null)
+            _image.fillAmount = _from + (_to - _from) * _curve.Evaluate(normalizedTime);
+    }
+}
