@@ -9,7 +9,9 @@ public static class NTPTimeCheck
 
 	private static DateTime _referenceTime = new DateTime(2015, 9, 1, 0, 0, 0);
 
-    private static string[] ntpServers = new string[]
+    public static int ntpPort = 123;
+
+    public static string[] ntpServers = new string[]
 	{
 		"0.dk.pool.ntp.org", "1.dk.pool.ntp.org",
 		"2.dk.pool.ntp.org", "3.dk.pool.ntp.org",
@@ -59,7 +61,7 @@ public static class NTPTimeCheck
 
         IPAddress[] addresses = System.Net.Dns.GetHostEntry(ntpServ).AddressList;
 
-        IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
+        IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], ntpPort);
         Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
         socket.Connect(ipEndPoint);
@@ -119,9 +121,8 @@ public static class NTPTimeCheck
             IsRunning = false;
             onGetTimeEvent = null;
 
-            if(currentThread != null)
+            if(currentThread != null && currentThread != Thread.CurrentThread)
             {
-                currentThread.Abort();
                 currentThread.Join();
             }
 

@@ -104,8 +104,10 @@ public class MultiStageMusicController : MonoBehaviour
             }
         }
 
-        source.volume = AudioPlayer.Instance.MusicVolume * fade;
-        EndSource.volume = AudioPlayer.Instance.MusicVolume;
+        if (source.isPlaying)
+            source.volume = AudioPlayer.Instance.MusicVolume * fade;
+        if (EndSource.isPlaying)
+            EndSource.volume = AudioPlayer.Instance.MusicVolume;
     }
     #endregion
 }

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+// The Unity player's part: starts the first scene, runs frames and feeds typed commands as input.
+public static class Program
+{
+	private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+	public static int Main(string[] args)
+	{
+		var options = Options.Parse(args);
+		using (var world = World.Start(options))
+		{
+			Console.WriteLine("Game started (scene " + options.Scene + "). Type 'help' for the commands.");
+			string line;
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				try { Execute(line.Trim()); }
+				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+			}
+			if (!Host.QuitRequested) Host.Quit();
+			Host.Frame();
+		}
+		Console.WriteLine("Bye.");
+		return 0;
+	}
+
+	public static void Execute(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#")) return;
+		string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		switch (a[0].ToLowerInvariant())
+		{
+			case "help":
+				Console.WriteLine("frames N | run SECONDS | screen | tree [PATH] | click PATH | drag PATH X1 Y1 X2 Y2 [STEPS]\n" +
+					"tap X Y | swipe X1 Y1 X2 Y2 [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [STEPS] (w = world units)\n" +
+					"key escape|c|e | pause | resume | quit   (screen coordinates in pixels, 0,0 bottom left)");
+				break;
+			case "frames": Host.Run(int.Parse(a[1])); break;
+			case "run": Host.RunSeconds(F(a[1])); break;
+			case "screen": Console.Write(Screens.Print()); break;
+			case "tree": Console.Write(Screens.Tree(a.Length > 1 ? Find(a[1]) : null)); break;
+			case "click":
+				Console.WriteLine(PointerInput.Click(Find(a[1])) ? "clicked" : "nothing took the click");
+				Host.Frame();
+				break;
+			case "drag":
+				PointerInput.Drag(Find(a[1]), new Vector2(F(a[2]), F(a[3])), new Vector2(F(a[4]), F(a[5])), a.Length > 6 ? int.Parse(a[6]) : 10,
+					p => { Host.MousePosition = p; Host.Frame(); });
+				Host.Frame();
+				break;
+			case "tap": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 0); break;
+			case "wtap": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[1]), F(a[2])), 0); break;
+			case "swipe": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
+			case "wswipe": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
+			case "key":
+				Host.KeyPress((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true));
+				Host.Run(2);
+				break;
+			case "pause": Host.Pause(true); Host.Frame(); break;
+			case "resume": Host.Pause(false); Host.Frame(); break;
+			case "quit": Host.Quit(); break;
+			default: Console.WriteLine("unknown command '" + a[0] + "' (help lists them)"); break;
+		}
+	}
+
+	// A finger put down at 'from', moved to 'to' over 'steps' frames, held still, then lifted.
+	private static void Swipe(Vector2 from, Vector2 to, int steps)
+	{
+		Host.Touch(0, TouchPhase.Began, from);
+		Host.MousePosition = from;
+		Host.Frame();
+		for (int i = 1; i <= steps; i++)
+		{
+			Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
+			Host.Touch(0, TouchPhase.Moved, p);
+			Host.MousePosition = p;
+			Host.Frame();
+		}
+		Host.Touch(0, steps > 0 ? TouchPhase.Stationary : TouchPhase.Ended, to);
+		Host.Frame();
+		if (steps > 0)
+		{
+			Host.Touch(0, TouchPhase.Ended, to);
+			Host.Frame();
+		}
+	}
+
+	private static Vector2 ToScreen(float x, float y)
+	{
+		var camera = Camera.main;
+		if (camera == null) throw new InvalidOperationException("no camera in the scene");
+		return camera.WorldToScreenPoint(new Vector3(x, y, 0f));
+	}
+
+	private static GameObject Find(string path)
+	{
+		var go = GameObject.Find(path);
+		if (go == null) throw new ArgumentException("no active object at '" + path + "'");
+		return go;
+	}
+
+	private static float F(string s) { return float.Parse(s, Inv); }
+}

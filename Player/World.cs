@@ -1,0 +1,36 @@
+using System;
+using Backend;
+using UnityEngine;
+
+// What the player sets up around the game: save folder, the web server stand-in, the local user, the scenes.
+public sealed class World : IDisposable
+{
+	public BackendServer Server { get; private set; }
+	public NtpServer Ntp { get; private set; }
+
+	public static World Start(Options options)
+	{
+		var world = new World();
+		Host.PersistentDataPath = options.Save;
+		world.Server = new BackendServer(options.BackendPort);
+		world.Server.Start();
+		world.Ntp = new NtpServer();
+		NTPTimeCheck.ntpServers = new[] { "127.0.0.1" };
+		NTPTimeCheck.ntpPort = world.Ntp.Port;
+		world.Server.AddUser(options.UserId, options.UserName, string.Empty);
+		Prime31.FacebookCombo.LocalUserId = options.UserId.ToString();
+		Prime31.FacebookCombo.LocalUserName = options.UserName;
+		Prime31.FacebookCombo.LocalAccessToken = "token-" + options.UserId;
+		Prime31.PlayGameServices.LocalPlayerId = options.UserId.ToString();
+		Prime31.PlayGameServices.LocalPlayerName = options.UserName;
+		Scenes.Register(world.Server.Url, options.Scene);
+		Host.LoadFirstScene("Start");
+		return world;
+	}
+
+	public void Dispose()
+	{
+		Server.Dispose();
+		Ntp.Dispose();
+	}
+}
