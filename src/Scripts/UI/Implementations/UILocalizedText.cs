@@ -20,6 +20,7 @@ public class UILocalizedText : MonoBehaviour
     private void Awake()
     {
         Localization.AddListener(OnLanguageUpdated);
+        OnLanguageUpdated();
     }
 
     private void OnDestroy()

@@ -40,6 +40,7 @@ public class CPlayerPrefsSave : MonoCreateSingleton<CPlayerPrefsSave>
 
     private void OnApplicationQuit()
     {
+        CPlayerPrefs.SetAsDirty();
         Save();
     }
 
