@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	// World-space layout of the map: level l of world w sits at (LevelX + LevelStep * l, WorldStep * w).
-	public const float LevelX = -8f, LevelStep = 8f, WorldStep = 12f;
+	public const float LevelX = -8f, LevelStep = 8f, WorldStep = 20f;
 
 	public static Vector2 LevelPosition(int worldIndex, int levelIndex)
 	{
@@ -20,6 +20,19 @@ public static partial class Scenes
 		Host.RegisterScene("Main", BuildMain);
 		Host.RegisterScene("Map", BuildMap);
 		Host.RegisterPrefab("UI/StartWorld", BuildStartWorld);
+		Host.RegisterPrefab("Player/EnemyIcon", () =>
+		{
+			var icon = new GameObject("EnemyIcon", typeof(RectTransform), typeof(Image), typeof(UIEnemyIcon));
+			var element = icon.AddComponent<LayoutElement>();
+			element.preferredWidth = element.preferredHeight = 64f;
+			return icon;
+		});
+		Host.RegisterPrefab("Player/Achievement", () =>
+		{
+			var achievement = new GameObject("Achievement", typeof(RectTransform), typeof(UIAchievement));
+			achievement.AddComponent<LayoutElement>().minWidth = 200f;
+			return achievement;
+		});
 	}
 
 	#region Main
@@ -90,10 +103,7 @@ public static partial class Scenes
 		Set(shop, "tabs", new[] { Button<UIButtonTab>("WeaponsTab", shop.transform, "LABEL_WEAPONS"),
 			Button<UIButtonTab>("OutfitsTab", shop.transform, "LABEL_OUTFITS"), Button<UIButtonTab>("RunesTab", shop.transform, "LABEL_RUNES") });
 		var achievements = Form<UIFormAchievements>(root, false, true);
-		var achievement = Make<UIAchievement>("AchievementPrefab", achievements.transform);
-		achievement.gameObject.AddComponent<LayoutElement>().minWidth = 200f;
-		achievement.gameObject.SetActive(false);
-		Set(achievements, "achievementPrefab", achievement);
+		Set(achievements, "achievementPrefab", Prefab<UIAchievement>("Player/Achievement"));
 		Form<UIFormDailyReward>(root, false, true);
 		Form<UIFormGift>(root, false);
 		Form<UIFormShopEnergy>(root, false, true);
@@ -102,7 +112,10 @@ public static partial class Scenes
 		Form<UIFormFriendsInviter>(root, false, true);
 		Form<UIFormLoginReward>(root, false);
 		Form<UIFormRateMyApp>(root, false);
-		Form<UIFormNarrator>(root, false);
+		var narrator = Form<UIFormNarrator>(root, false);
+		var characters = new UIFormNarrator.Character[6];
+		for (int i = 0; i < characters.Length; i++) characters[i] = new UIFormNarrator.Character { key = (ENarrator)i, assetId = 90 + i };
+		Set(narrator, "characters", characters);
 		Form<UIFormBuyConfirmation>(root, false, true);
 		Form<UIFormConfirmation>(root, false, true);
 		Form<UIFormPleaseWait>(root, false);
@@ -142,13 +155,9 @@ public static partial class Scenes
 		Set(button, "animateRefill", new UIModifier[0]);
 		Set(play, "playButton", button);
 		Set(play, "backButton", Button<UIButton>("BackButton", t, "BTN_CLOSE"));
-		var unit = Make<RectTransform>("UnitPrefab", t);
-		unit.gameObject.AddComponent<Image>();
-		unit.gameObject.AddComponent<UIEnemyIcon>();
-		var element = unit.gameObject.AddComponent<LayoutElement>();
-		element.preferredWidth = element.preferredHeight = 64f;
-		unit.gameObject.SetActive(false);
-		Set(play, "unitPrefab", unit);
+		Set(play, "facebookButton", Button<UIButtonBehaviour>("FacebookButton", t, "BTN_CONNECT"));
+		Set(play, "inviteButton", Button<UIButtonBehaviour>("InviteButton", t, "BTN_INVITE"));
+		Set(play, "unitPrefab", Prefab<RectTransform>("Player/EnemyIcon"));
 	}
 
 	// Redbeard on the title screen and in the shop: a Spine skeleton with a weapon slot.
@@ -244,6 +253,23 @@ public static partial class Scenes
 				Set(level, "text", text);
 			}
 		}
+
+		// The daily treasure chest, hidden at one spot per world until it is due.
+		var treasure = Make<MapDailyTreasure>("DailyTreasure", root.transform);
+		var chest = Make<MapChest>("Chest", treasure.transform);
+		chest.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+		Set(treasure, "chest", chest);
+		var spots = Make("Positions", treasure.transform);
+		for (int w = 0; w < worlds; w++)
+		{
+			var spot = Make<MapChestPosition>("World" + w, spots.transform);
+			spot.transform.position = new Vector2(12f, WorldStep * w - 5f);
+			Set(spot, "_world", DataStorage.Worlds.GetAt(w).Id);
+		}
+		Set(treasure, "rootPositions", spots.transform);
+		Set(treasure, "pirateFirstTime", "NPC_TREASURE_FIRST");
+		Set(treasure, "pirateTextKeys", new[] { "NPC_TREASURE_W1", "NPC_TREASURE_W2", "NPC_TREASURE_W3" });
+		Set(treasure, "pirateTomorrowKey", "NPC_TREASURE_TOMORROW");
 	}
 
 	#endregion
@@ -276,7 +302,6 @@ public static partial class Scenes
 	private static T Button<T>(string name, Transform parent, string key) where T : Component
 	{
 		var button = Make<T>(name, parent);
-		if (button is UIButton) Set(button, "button", button.GetComponent<Button>());
 		Label("Text", button.transform, "", key);
 		return button;
 	}

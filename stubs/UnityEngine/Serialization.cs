@@ -127,7 +127,8 @@ namespace UnityEngine
 				else if (ft.IsAbstract || ft.IsValueType || ft == typeof(Object)) continue;
 				else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
 				{
-					if (host is null || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) continue;
+					// A [HideInInspector] reference can't be set in the inspector: the scene leaves it null.
+					if (host is null || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || f.IsDefined(typeof(HideInInspector), true)) continue;
 					var go = new GameObject(f.Name);
 					if (ft == typeof(RectTransform) || host.transform is RectTransform) go.AddComponent<RectTransform>();
 					go.m_Transform.SetParent(host.transform, false);

@@ -8,13 +8,15 @@ using Xunit;
 // Issue 8: the title screen and the map, booted through the Player's scene builders as a returning player.
 public class MenuTests : IDisposable
 {
-	readonly World world;
+	World world;
 
-	public MenuTests()
+	// A player who has played level 1 starts the game: boot, splash, then the title screen.
+	void Boot(bool level2Unlocked = false)
 	{
 		Host.Reset();
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
 		Prefs.SetLastPlayedLevel(0, 0);
+		if (level2Unlocked) Prefs.SetLevelUnlocked(0, 1, true);
 		world = World.Start(new Options { Save = Host.PersistentDataPath });
 		Host.RunSeconds(6f);
 	}
@@ -22,7 +24,7 @@ public class MenuTests : IDisposable
 	public void Dispose()
 	{
 		Host.Reset();
-		world.Dispose();
+		if (world != null) world.Dispose();
 	}
 
 	static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }
@@ -54,6 +56,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void J03_TapToStartOpensTheMapWithTheCurrencyBar()
 	{
+		Boot();
 		Assert.True(Form<UIFormMain>().IsVisible);
 		Assert.False(Form<UIFormMap>().IsVisible);
 		OpenMap();
@@ -61,5 +64,72 @@ public class MenuTests : IDisposable
 		Assert.True(Form<UIFormMap>().IsVisible && Form<UIFormBase>().IsVisible);
 		Assert.Equal(Prefs.GetSoftCurrency().ToString("#,##0"), Text("UI/UIFormBase/CurrencyButton/Text"));
 		Assert.Equal("5", Text("UI/EnergyBar/EnergyButton/Text"));
+	}
+
+	[Fact]
+	public void J05_ALevelOpensItsCardAndALockedLevelItsMessage()
+	{
+		Boot();
+		OpenMap();
+		Tap(Scenes.LevelPosition(0, 0));
+		Assert.True(Form<UIFormPlay>().IsVisible);
+		Assert.Equal("1", Text("UI/UIFormPlay/LevelNumber"));
+		Assert.Equal("Kill 3 enemies", Text("UI/UIFormPlay/Objective0/Text"));
+		Assert.False(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
+		Click("UI/UIFormPlay/BackButton");
+		Assert.False(Form<UIFormPlay>().IsVisible);
+
+		// Locked levels are hidden on the map (MapLevel.SetState); a click on one shows the message.
+		var level2 = Array.Find(GameObject.Find("Map").GetComponentsInChildren<MapLevel>(true), l => l.LevelId == 1);
+		Assert.False(level2.gameObject.activeSelf);
+		level2.OnClick();
+		Host.RunSeconds(1f);
+		Assert.False(Form<UIFormPlay>().IsVisible);
+		Assert.Equal("Level locked!", Text("UI/UIFormMap/Locked/Text"));
+	}
+
+	[Fact]
+	public void J06_PlaySpendsOneEnergyAndLoadsTheLevel()
+	{
+		Boot(true);
+		OpenMap();
+		Tap(Scenes.LevelPosition(0, 1));
+		Assert.Equal("2", Text("UI/UIFormPlay/LevelNumber"));
+		Assert.True(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
+		Assert.Equal(5, Energy.Instance.Value);
+		Click("UI/UIFormPlay/PlayButton");
+		Assert.Equal(4, Energy.Instance.Value);
+		Host.RunSeconds(3f);
+		int worldId, levelId;
+		Prefs.GetLastPlayedLevel(out worldId, out levelId);
+		Assert.Equal((0, 1), (worldId, levelId));
+		Assert.Equal("Game", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void J31_TextsOnScreenAreTheEnglishStrings()
+	{
+		Boot();
+		Assert.Equal("Tap to start", Text("UI/UIFormMain/TapToStart/Text"));
+		OpenMap();
+		Assert.Equal("Viking Shore", Text("UI/UIFormMap/WorldSign/Label"));
+		Assert.Equal("Settings", Text("UI/UIFormMap/SettingsButton/Text"));
+		Tap(Scenes.LevelPosition(0, 0));
+		Assert.Equal("Viking Shore", Text("UI/UIFormPlay/LevelName"));
+		Assert.Equal("Play", Text("UI/UIFormPlay/PlayButton/Text"));
+	}
+
+	[Fact]
+	public void J36_BackKeyOnTheMapAsksAndQuits()
+	{
+		Boot();
+		OpenMap();
+		Host.KeyPress(KeyCode.Escape);
+		Host.Run(2);
+		Assert.True(Form<UIFormQuitConfirmation>().IsVisible);
+		Assert.Equal("Do you want to quit?", Text("UI/UIFormQuitConfirmation/Label"));
+		Assert.False(Host.QuitRequested);
+		Click("UI/UIFormQuitConfirmation/Yes");
+		Assert.True(Host.QuitRequested);
 	}
 }
