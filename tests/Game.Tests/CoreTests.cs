@@ -35,13 +35,28 @@ public class CoreTests
 	public void SavedPrefsSurviveARestart()
 	{
 		string folder = Host.PersistentDataPath;
-		CPlayerPrefs.SetInt("player_softCurrency", 250);
+		Prefs.SetPlayerEquipment(0, EEquipmentType.Outfit, 3);
 		CPlayerPrefs.Save();
 
 		Host.PersistentDataPath = folder + "-other";
-		Assert.Equal(0, CPlayerPrefs.GetInt("player_softCurrency"));
+		Assert.Equal(1, Prefs.GetPlayerEquipment(0, EEquipmentType.Outfit, 1));
 		Host.PersistentDataPath = folder;
-		Assert.Equal(250, CPlayerPrefs.GetInt("player_softCurrency"));
+		Assert.Equal(3, Prefs.GetPlayerEquipment(0, EEquipmentType.Outfit, 1));
+		Assert.Equal(3, CPlayerPrefs.GetInt("Player0_Equipment_Outfit"));
+	}
+
+	[Fact]
+	public void StorageKeepsTheTypesOfAPolymorphicList()
+	{
+		Host.DataPath = Path.Combine(Host.PersistentDataPath, "Resources");
+		Directory.CreateDirectory(Path.Combine(Host.DataPath, "Data"));
+		File.WriteAllText(Path.Combine(Host.DataPath, "Data", "ObjectiveList.txt"),
+			"{ \"objectives\": [ { \"$type\": \"Data.ObjectiveKill\", \"_id\": 4, \"_unitId\": 2 }, { \"$type\": \"Data.ObjectivePoints\", \"_id\": 5 } ] }");
+
+		var list = Data.Storage.Get<Data.ObjectiveList>();
+		Assert.IsType<Data.ObjectiveKill>(list.Get(4));
+		Assert.IsType<Data.ObjectivePoints>(list.Get(5));
+		Assert.Null(list.Get(6));
 	}
 
 	[Fact]
