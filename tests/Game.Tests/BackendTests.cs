@@ -49,6 +49,25 @@ public class BackendTests : IDisposable
 	}
 
 	[Fact]
+	public void SignedRequestsCarryTheTokenHash()
+	{
+		server.AddUser(43, "Ingrid", string.Empty, "token-43");
+		server.TokenKey = "X-Token";
+		Prefs.SetFacebookId(43);
+		var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		typeof(WebBackend).GetField("_useToken", flags).SetValue(backend, true);
+		typeof(WebBackend).GetField("_tokenKey", flags).SetValue(backend, "X-Token");
+
+		WebRequest<WebDataLevelGetProgress> signed = null, forged = null;
+		typeof(WebBackend).GetField("_token", flags).SetValue(backend, "token-43");
+		backend.GetProgress(r => signed = r);
+		Assert.False(Wait(() => signed).IsError);
+		typeof(WebBackend).GetField("_token", flags).SetValue(backend, "token-44");
+		backend.GetProgress(r => forged = r);
+		Assert.True(Wait(() => forged).IsError);
+	}
+
+	[Fact]
 	public void AnUnknownUserIsAnError()
 	{
 		Prefs.SetFacebookId(7);
