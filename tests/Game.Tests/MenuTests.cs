@@ -1,9 +1,13 @@
+extern alias player;
 using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Options = player::Options;
+using Scenes = player::Scenes;
+using World = player::World;
 
 // Issue 8: the title screen and the map, booted through the Player's scene builders as a returning player.
 public class MenuTests : IDisposable
