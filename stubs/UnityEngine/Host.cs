@@ -29,7 +29,8 @@ namespace UnityEngine
 
 		#region Settings and registration
 
-		public static string DataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static string DataPath { get; set; } = DefaultDataPath;
+		private static string DefaultDataPath { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 		public static string StreamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
 		public static string PersistentDataPath
@@ -53,7 +54,8 @@ namespace UnityEngine
 		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused, false); }
 		public static void Quit() { Application.Quit(); }
 
-		// Destroys everything (DontDestroyOnLoad and prefab templates too) and rewinds time and input; registrations stay.
+		// Destroys everything (DontDestroyOnLoad and prefab templates too), rewinds time and input and points Resources at
+		// the default data folder; registrations stay.
 		public static void Reset()
 		{
 			s_Loads.Clear();
@@ -61,6 +63,7 @@ namespace UnityEngine
 			s_Objects.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_Templates.Clear(); s_Builds.Clear();
 			Resources.s_Cache.Clear();
 			Input.Reset();
+			DataPath = DefaultDataPath;
 			s_Suspend = 0; s_FixedAcc = 0; s_Level = ""; QuitRequested = false; MousePosition = Vector2.zero;
 			Time.s_Frame = 0; Time.s_Time = Time.s_Unscaled = Time.s_FixedTime = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f; Time.s_InFixed = false;
 			Screen.SetResolution(1280, 720, true);

@@ -79,7 +79,7 @@ public class MenuTests : IDisposable
 		Assert.True(Form<UIFormPlay>().IsVisible);
 		Assert.Equal("1", Text("UI/UIFormPlay/LevelNumber"));
 		Assert.Equal("Kill 3 enemies", Text("UI/UIFormPlay/Objective0/Text"));
-		Assert.False(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
+		Assert.True(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
 		Click("UI/UIFormPlay/BackButton");
 		Assert.False(Form<UIFormPlay>().IsVisible);
 
