@@ -27,7 +27,7 @@ public static class Screens
 		var selectable = t.GetComponent<Selectable>();
 		if (selectable != null)
 			sb.Append(' ', depth * 2).Append(selectable.GetType().Name.ToLowerInvariant()).Append(' ').Append(Path(t))
-				.Append(selectable.IsInteractable() ? "" : " (inactive)").Append(Label(t)).Append('\n');
+				.Append(selectable.IsInteractable() ? "" : " (inactive)").Append(Label(t)).Append(State(selectable)).Append('\n');
 		else if (text != null && !string.IsNullOrEmpty(text.text) && t.GetComponentInParent<Selectable>() == null)
 			sb.Append(' ', depth * 2).Append('"').Append(text.text.Replace("\n", " ")).Append('"').Append('\n');
 		for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), sb, depth);
@@ -37,6 +37,14 @@ public static class Screens
 	{
 		var text = t.GetComponentInChildren<Text>();
 		return text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text.Replace("\n", " ") + "\"" : "";
+	}
+
+	// A slider's value, a toggle's tick.
+	private static string State(Selectable s)
+	{
+		if (s is Slider slider) return " = " + slider.normalizedValue.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+		if (s is Toggle toggle) return toggle.isOn ? " [x]" : " [ ]";
+		return "";
 	}
 
 	public static string Path(Transform t)

@@ -27,12 +27,7 @@ public static partial class Scenes
 			element.preferredWidth = element.preferredHeight = 64f;
 			return icon;
 		});
-		Host.RegisterPrefab("Player/Achievement", () =>
-		{
-			var achievement = new GameObject("Achievement", typeof(RectTransform), typeof(UIAchievement));
-			achievement.AddComponent<LayoutElement>().minWidth = 200f;
-			return achievement;
-		});
+		Host.RegisterPrefab("Player/Achievement", BuildAchievementEntry);
 	}
 
 	#region Main
@@ -125,6 +120,7 @@ public static partial class Scenes
 		Set(quit, "buttonYes", Button<UIButtonBehaviour>("Yes", quit.transform, "BTN_YES"));
 		Set(quit, "buttonNo", Button<UIButtonBehaviour>("No", quit.transform, "BTN_NO"));
 		Set(quit, "buttonClose", Button<UIButton>("Close", quit.transform, "BTN_CLOSE"));
+		MetaMain(root);
 	}
 
 	// The level card: number, world, objectives, enemies, energy cost and the Play button.
