@@ -100,7 +100,7 @@ namespace Data {
     private void OnPreGameEnded() {
       gameEnded = true;
       if ( !hasShown && this._operator == OperatorType.Less || this._operator == OperatorType.LessEqual ) {
-        this.onValueChanged.Invoke(this);
+        if (this.onValueChanged != null) this.onValueChanged.Invoke(this);
         hasShown = true;
       }
     }

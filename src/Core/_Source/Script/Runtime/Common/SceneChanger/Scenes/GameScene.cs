@@ -98,7 +98,7 @@ public class GameScene : Scene
 
         Data.Environment environment = DataStorage.GetEnvironment(levelInfo.EnvironmentId);
 
-        yield return StartCoroutine(controller.AsyncSetup(levelInfo, level, environment, null));
+        yield return StartCoroutine(controller.AsyncSetup(levelInfo, level, environment, levelInfo.Mode));
 
         UIFormGame uiGame = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
         if (uiGame != null)
