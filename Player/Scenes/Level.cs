@@ -116,7 +116,7 @@ public static partial class Scenes
 		ui.AddComponent<UIManager>();
 		var root = ui.transform;
 
-		var game = LForm<UIFormGame>(root, true);
+		var game = LForm<UIFormGame>(root, true, true);
 		Set(game, "backButton", LButton<UIButtonBehaviour>("BackButton", game.transform, "II"));
 		var points = LText("Points", game.transform, "0");
 		Set(game, "pointText", points);
@@ -159,11 +159,18 @@ public static partial class Scenes
 		Set(claim, "timeBetweenObjectives", 0.1f);
 		Set(endGame, "subClaimReward", claim);
 		var high = Make<UISubHighscore>("Highscore", endGame.transform);
-		var ht = high.transform;
-		Set(high, "buttonSuccesReplay", EnergyButton("Replay", ht, "Replay"));
-		Set(high, "buttonSuccesNext", LButton<UIButtonBehaviour>("Next", ht, "Next"));
-		Set(high, "buttonFailureHome", LButton<UIButtonBehaviour>("Home", ht, "Home"));
-		Set(high, "buttonFailureReplay", EnergyButton("Retry", ht, "Retry"));
+		Set(high, "textPoints", LText("Points", high.transform, ""));
+		var starImages = new Image[4];
+		for (int i = 0; i < starImages.Length; i++) LText(i + " stars", (starImages[i] = Make<Image>("Stars" + i, high.transform)).transform, new string('*', i));
+		Set(high, "stars", starImages);
+		var won = Make("Won", high.transform).transform;
+		var lost = Make("Lost", high.transform).transform;
+		Set(high, "buttonsSuccessObj", won.gameObject);
+		Set(high, "buttonsFailureObj", lost.gameObject);
+		Set(high, "buttonSuccesReplay", EnergyButton("Replay", won, "Replay"));
+		Set(high, "buttonSuccesNext", LButton<UIButtonBehaviour>("Next", won, "Next"));
+		Set(high, "buttonFailureHome", LButton<UIButtonBehaviour>("Home", lost, "Home"));
+		Set(high, "buttonFailureReplay", EnergyButton("Replay", lost, "Replay"));
 		Set(endGame, "subHighscore", high);
 		Set(endGame, "pageChangeDelay", 0.5f);
 

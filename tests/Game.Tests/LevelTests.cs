@@ -1,0 +1,118 @@
+extern alias PlayerApp;
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Issue 9: levels played through the Player's scenes (Start -> Game + GameUI), with touches as the Player feeds them.
+[Collection("Host")]
+public class LevelTests : IDisposable
+{
+	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
+	PlayerApp::World world;
+
+	// A first run: the Start scene sends a new player straight into world 1, level 1.
+	public LevelTests()
+	{
+		Host.Reset();
+		world = PlayerApp::World.Start(new PlayerApp::Options { Save = save });
+	}
+
+	public void Dispose() { world.Dispose(); }
+
+	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
+
+	static AiControls[] Units(AiControls.EState state)
+	{
+		return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == state).ToArray();
+	}
+
+	static void RunUntil(Func<bool> done, float seconds = 30f)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
+		Assert.True(done());
+	}
+
+	static void Click(string path)
+	{
+		PointerInput.Click(GameObject.Find(path));
+		Host.Frame();
+	}
+
+	// Another level, loaded the way the game does it (GameScene.Set, SceneChanger.ChangeTo).
+	static void Play(int worldIndex, int levelIndex)
+	{
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+		var info = DataStorage.Worlds.Get(worldIndex).Get(levelIndex);
+		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);
+		SceneChanger.Instance.ChangeTo(EScene.Game);
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.CurrentInfo == info && LevelController.Instance.PlayState == EPlayState.Playing);
+	}
+
+	// A finger put down on the first world point, moved through the others a little each frame, held still, lifted.
+	static void Stroke(params Vector2[] points)
+	{
+		Vector2 Screen(Vector2 p) { return Camera.main.WorldToScreenPoint(p); }
+		Host.Touch(0, TouchPhase.Began, Screen(points[0]));
+		Host.Frame();
+		for (int i = 1; i < points.Length; i++)
+			for (int s = 1; s <= 20; s++)
+			{
+				Host.Touch(0, TouchPhase.Moved, Screen(Vector2.Lerp(points[i - 1], points[i], s / 20f)));
+				Host.Frame();
+			}
+		Host.Touch(0, TouchPhase.Stationary, Screen(points[points.Length - 1]));
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, Screen(points[points.Length - 1]));
+		Host.Frame();
+	}
+
+	// A stroke from the hero down the lane at height y, then the axe's flight and return.
+	static void ThrowAlong(float y)
+	{
+		Vector3 hero = PlayerApp::Scenes.HeroPosition;
+		Stroke(new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y));
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
+	}
+
+	static float LaneY(int lane) { return WaveUtility.GetLaneYPosition(lane); }
+
+	[Fact]
+	public void J07_AStrokeFromTheHeroThrowsTheAxeKillsTheWaveAndTheWinIsSaved()
+	{
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		var stats = Game.Instance.Statistics;
+
+		Stroke(new Vector2(0f, LaneY(3)), new Vector2(12f, LaneY(3)));
+		Host.RunSeconds(1);
+		Assert.Equal(0, stats.ThrowCount.Value);
+
+		ThrowAlong(LaneY(3));
+		Assert.Equal(1, stats.ThrowCount.Value);
+		Assert.Equal(1, stats.TotalKilled.Value);
+		Assert.True(stats.Points.Value > 0);
+		Assert.Contains(UIManager.Instance.GetForm<UIFormNumbers>().GetComponentsInChildren<UINumber>(true), n => n.Value > 0);
+		ThrowAlong(LaneY(4));
+		ThrowAlong(LaneY(1));
+
+		RunUntil(() => Game.Instance.Current == Game.EState.Won);
+		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
+		int points = stats.Points.Value;
+		Host.Quit();
+		Host.Frame();
+		world.Dispose();
+
+		// a restart reads the save: stars, points, the next level unlocked
+		Host.Reset();
+		Host.PersistentDataPath = save + "-elsewhere";
+		Assert.False(CPlayerPrefs.HasKey("Level_0x0_stars"));
+		world = PlayerApp::World.Start(new PlayerApp::Options { Save = save });
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+		var level = DataStorage.Worlds.Get(0).Get(0);
+		Assert.Equal(3, level.Stars);
+		Assert.Equal(points, level.Points);
+		Assert.True(DataStorage.Worlds.Get(0).Get(1).IsUnlocked);
+	}
+}
