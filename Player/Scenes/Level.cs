@@ -326,6 +326,8 @@ public static partial class Scenes
 	{
 		var button = Make<T>(name, parent);
 		LText("Text", button.transform, label);
+		// a UIButton looks its Button up only when the field is empty, as a scene leaves it
+		if (button is UIButton) Set(button, "button", button.GetComponent<Button>());
 		return button;
 	}
 

@@ -115,4 +115,54 @@ public class LevelTests : IDisposable
 		Assert.Equal(points, level.Points);
 		Assert.True(DataStorage.Worlds.Get(0).Get(1).IsUnlocked);
 	}
+
+	[Fact]
+	public void J09_J10_AUnitAtTheFlowersOpensReviveThenTheLossIsShownAndHomeGoesToTheMap()
+	{
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		var revive = UIManager.Instance.GetForm<UIFormRevive>();
+		RunUntil(() => revive.IsVisible, 60f);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		int coins = Prefs.GetSoftCurrency();
+
+		Click("GameUI/UIFormRevive/Revive");
+		Assert.Equal(coins - DataStorage.Configuration.GetRevivePrice(0).Soft, Prefs.GetSoftCurrency());
+		Assert.False(revive.IsVisible);
+		Assert.Equal(EPlayState.Playing, LevelController.Instance.PlayState);
+		Assert.Equal(Game.EState.Running, Game.Instance.Current);
+
+		RunUntil(() => revive.IsVisible, 60f);
+		Click("GameUI/UIFormRevive/Close");
+		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
+		var endGame = UIManager.Instance.GetForm<UIFormEndGame>();
+		RunUntil(() => endGame.IsVisible, 10f);
+		Assert.NotNull(GameObject.Find("GameUI/UIFormEndGame/Highscore/Lost/Home"));
+		Assert.Null(GameObject.Find("GameUI/UIFormEndGame/Highscore/Won"));
+		Assert.Equal(0, DataStorage.Worlds.Get(0).Get(0).Stars);
+
+		Click("GameUI/UIFormEndGame/Highscore/Lost/Home");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J10_AWinOpensTheRewardsWhichAreCreditedWhenClaimed()
+	{
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		ThrowAlong(LaneY(3));
+		ThrowAlong(LaneY(4));
+		ThrowAlong(LaneY(1));
+		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
+		int coins = Prefs.GetSoftCurrency(), energy = Energy.Instance.Value;
+		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
+		RunUntil(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating), 10f);
+
+		for (int i = 0; i < 3; i++) Click("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim");
+		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
+		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
+		Assert.Equal(energy + 1, Energy.Instance.Value);
+		Assert.True(DataStorage.Worlds.Get(0).Get(0).Objectives.All(o => o.IsCollected));
+
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
 }
