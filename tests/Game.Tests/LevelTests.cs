@@ -47,7 +47,7 @@ public class LevelTests : IDisposable
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
 		var info = DataStorage.Worlds.Get(worldIndex).Get(levelIndex);
 		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);
-		SceneChanger.Instance.ChangeTo(EScene.Game);
+		SceneChanger.Instance.ChangeTo(EScene.Game, true);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.CurrentInfo == info && LevelController.Instance.PlayState == EPlayState.Playing);
 	}
 
@@ -164,5 +164,63 @@ public class LevelTests : IDisposable
 
 		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J08_BackPausesResumeCountsDownReplaySpendsEnergyHomeLeaves()
+	{
+		Play(0, 1);
+		var pause = UIManager.Instance.GetForm<UIFormPause>();
+		Host.KeyPress(KeyCode.Escape);
+		Host.Run(2);
+		Assert.True(pause.IsVisible);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		Assert.Equal(DataStorage.Worlds.Get(0).Get(1).Objectives[0].GetDescription(true), GameObject.Find("GameUI/UIFormPause/Objective0/Text").GetComponent<UnityEngine.UI.Text>().text);
+
+		Click("GameUI/UIFormPause/Resume");
+		Assert.False(pause.IsVisible);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		RunUntil(() => LevelController.Instance.PlayState == EPlayState.Playing, 5f);
+
+		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+		Click("GameUI/UIFormGame/BackButton");
+		Assert.True(pause.IsVisible);
+		int energy = Energy.Instance.Value;
+		Click("GameUI/UIFormPause/Replay");
+		RunUntil(() => !pause.IsVisible, 5f);
+		Assert.Equal(energy - 1, Energy.Instance.Value);
+		Assert.Empty(Units(AiControls.EState.Alive));
+		Assert.Equal(EPlayState.Playing, LevelController.Instance.PlayState);
+		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+
+		Host.KeyPress(KeyCode.Escape);
+		Host.Run(2);
+		Click("GameUI/UIFormPause/Home");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J12_AKillLeavesADropWhichATapCollects()
+	{
+		Play(0, 1);
+		Console.WriteLine("DBG players " + Game.Instance.PlayerCount + " games " + UnityEngine.Object.FindObjectsOfType<Game>().Length + " ui " + UIManager.Instance.GetForm<UIFormGame>().gameObject.activeSelf);
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 2);
+		Console.WriteLine("DBG players " + Game.Instance.PlayerCount);
+		int coins = Prefs.GetSoftCurrency();
+		ThrowAlong(LaneY(2));
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType<DropItem>().Length > 0, 5f);
+		var drops = UnityEngine.Object.FindObjectsOfType<DropItem>();
+		Console.WriteLine("DBG drops " + drops.Length + " " + string.Join(",", drops.Select(d => d.name + "@" + d.transform.position)));
+		Host.RunSeconds(1);
+		var drop = drops[0];
+		Vector2 at = Camera.main.WorldToScreenPoint(drop.transform.position);
+		Host.Touch(0, TouchPhase.Began, at);
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, at);
+		Host.Frame();
+		Assert.True(drop.IsCollected);
+		Host.RunSeconds(2);
+		Console.WriteLine("DBG coins " + coins + " -> " + Prefs.GetSoftCurrency());
+		Assert.True(Prefs.GetSoftCurrency() > coins);
 	}
 }
