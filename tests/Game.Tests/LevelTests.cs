@@ -1,4 +1,4 @@
-extern alias PlayerApp;
+extern alias player;
 using System;
 using System.IO;
 using System.Linq;
@@ -11,13 +11,13 @@ using Xunit;
 public class LevelTests : IDisposable
 {
 	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
-	PlayerApp::World world;
+	player::World world;
 
 	// A first run: the Start scene sends a new player straight into world 1, level 1.
 	public LevelTests()
 	{
 		Host.Reset();
-		world = PlayerApp::World.Start(new PlayerApp::Options { Save = save });
+		world = player::World.Start(new player::Options { Save = save });
 	}
 
 	public void Dispose() { world.Dispose(); }
@@ -72,7 +72,7 @@ public class LevelTests : IDisposable
 	// A stroke from the hero down the lane at height y, then the axe's flight and return.
 	static void ThrowAlong(float y)
 	{
-		Vector3 hero = PlayerApp::Scenes.HeroPosition;
+		Vector3 hero = player::Scenes.HeroPosition;
 		Stroke(new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y));
 		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
 	}
@@ -108,7 +108,7 @@ public class LevelTests : IDisposable
 		Host.Reset();
 		Host.PersistentDataPath = save + "-elsewhere";
 		Assert.False(CPlayerPrefs.HasKey("Level_0x0_stars"));
-		world = PlayerApp::World.Start(new PlayerApp::Options { Save = save });
+		world = player::World.Start(new player::Options { Save = save });
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
 		var level = DataStorage.Worlds.Get(0).Get(0);
 		Assert.Equal(3, level.Stars);
