@@ -13,14 +13,20 @@ public class LevelTests : IDisposable
 	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
 	player::World world;
 
-	// A first run: the Start scene sends a new player straight into world 1, level 1.
-	public LevelTests()
+	// A first run: the Start scene sends a new player straight into world 1, level 1. A returning player gets the map.
+	void Boot(bool returning = false)
 	{
 		Host.Reset();
+		Host.PersistentDataPath = save;
+		if (returning) Prefs.SetLastPlayedLevel(0, 0);
 		world = player::World.Start(new player::Options { Save = save });
 	}
 
-	public void Dispose() { world.Dispose(); }
+	public void Dispose()
+	{
+		Host.Reset();
+		if (world != null) world.Dispose();
+	}
 
 	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
 
@@ -41,13 +47,14 @@ public class LevelTests : IDisposable
 		Host.Frame();
 	}
 
-	// Another level, loaded the way the game does it (GameScene.Set, SceneChanger.ChangeTo).
-	static void Play(int worldIndex, int levelIndex)
+	// A level started from the map, the way the level card does it (GameScene.Set, SceneChanger.ChangeTo).
+	void Play(int worldIndex, int levelIndex)
 	{
-		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+		Boot(true);
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && !SceneChanger.Instance.IsLoading);
 		var info = DataStorage.Worlds.Get(worldIndex).Get(levelIndex);
 		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);
-		SceneChanger.Instance.ChangeTo(EScene.Game, true);
+		SceneChanger.Instance.ChangeTo(EScene.Game);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.CurrentInfo == info && LevelController.Instance.PlayState == EPlayState.Playing);
 	}
 
@@ -82,6 +89,7 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void J07_AStrokeFromTheHeroThrowsTheAxeKillsTheWaveAndTheWinIsSaved()
 	{
+		Boot();
 		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
 		var stats = Game.Instance.Statistics;
 
@@ -119,6 +127,7 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void J09_J10_AUnitAtTheFlowersOpensReviveThenTheLossIsShownAndHomeGoesToTheMap()
 	{
+		Boot();
 		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
 		var revive = UIManager.Instance.GetForm<UIFormRevive>();
 		RunUntil(() => revive.IsVisible, 60f);
@@ -147,6 +156,7 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void J10_AWinOpensTheRewardsWhichAreCreditedWhenClaimed()
 	{
+		Boot();
 		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
 		ThrowAlong(LaneY(3));
 		ThrowAlong(LaneY(4));
@@ -203,16 +213,13 @@ public class LevelTests : IDisposable
 	public void J12_AKillLeavesADropWhichATapCollects()
 	{
 		Play(0, 1);
-		Console.WriteLine("DBG players " + Game.Instance.PlayerCount + " games " + UnityEngine.Object.FindObjectsOfType<Game>().Length + " ui " + UIManager.Instance.GetForm<UIFormGame>().gameObject.activeSelf);
 		RunUntil(() => Units(AiControls.EState.Alive).Length == 2);
-		Console.WriteLine("DBG players " + Game.Instance.PlayerCount);
 		int coins = Prefs.GetSoftCurrency();
-		ThrowAlong(LaneY(2));
+		Vector3 hero = player::Scenes.HeroPosition;
+		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(12f, LaneY(2)));
 		RunUntil(() => UnityEngine.Object.FindObjectsOfType<DropItem>().Length > 0, 5f);
-		var drops = UnityEngine.Object.FindObjectsOfType<DropItem>();
-		Console.WriteLine("DBG drops " + drops.Length + " " + string.Join(",", drops.Select(d => d.name + "@" + d.transform.position)));
-		Host.RunSeconds(1);
-		var drop = drops[0];
+		Host.RunSeconds(0.5f);
+		var drop = UnityEngine.Object.FindObjectsOfType<DropItem>()[0];
 		Vector2 at = Camera.main.WorldToScreenPoint(drop.transform.position);
 		Host.Touch(0, TouchPhase.Began, at);
 		Host.Frame();
@@ -220,7 +227,6 @@ public class LevelTests : IDisposable
 		Host.Frame();
 		Assert.True(drop.IsCollected);
 		Host.RunSeconds(2);
-		Console.WriteLine("DBG coins " + coins + " -> " + Prefs.GetSoftCurrency());
 		Assert.True(Prefs.GetSoftCurrency() > coins);
 	}
 }
