@@ -229,4 +229,23 @@ public class LevelTests : IDisposable
 		Host.RunSeconds(2);
 		Assert.True(Prefs.GetSoftCurrency() > coins);
 	}
+
+	[Fact]
+	public void J11_ATargetsLevelCountsThrowsAndEndsWhenTheyRunOut()
+	{
+		Play(0, 2);
+		var mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
+		Assert.NotNull(mode);
+		Assert.True(UIManager.Instance.GetForm<UIFormGMTargets>().IsVisible);
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		Host.RunSeconds(2.5f);
+
+		ThrowAlong(LaneY(1));
+		Assert.Equal(2, mode.ThrowsRemaining);
+		Assert.Equal(1, Game.Instance.Statistics.TotalKilled.Value);
+		ThrowAlong(LaneY(5));
+		ThrowAlong(LaneY(5));
+		Assert.Equal(0, mode.ThrowsRemaining);
+		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
+	}
 }
