@@ -116,13 +116,13 @@ public static partial class Scenes
 		ui.AddComponent<UIManager>();
 		var root = ui.transform;
 
-		var game = LForm<UIFormGame>(root, true, true);
-		Set(game, "backButton", LButton<UIButtonBehaviour>("BackButton", game.transform, "II"));
-		var points = LText("Points", game.transform, "0");
+		var game = Form<UIFormGame>(root, true, true);
+		Set(game, "backButton", Button<UIButtonBehaviour>("BackButton", game.transform, null));
+		var points = Label("Points", game.transform, "0");
 		Set(game, "pointText", points);
-		var effect = LText("PointsEffect", game.transform, "");
+		var effect = Label("PointsEffect", game.transform, "");
 		effect.gameObject.AddComponent<UITextColorModifier>();
-		var extra = LText("AdditionalPoints", game.transform, "");
+		var extra = Label("AdditionalPoints", game.transform, "");
 		var colors = new[] { Color.white, Color.yellow, new Color(1f, 0.5f, 0f), Color.red };
 		Set(game, "scoreModifier", Nested(typeof(UIFormGame), "UIScoreModifier", ("colors", colors), ("outlineColors", colors), ("pointsObject", points),
 			("original", effect), ("rootObject", game.transform), ("additionalPointsText", extra), ("additionalOutline", extra.gameObject.AddComponent<Outline>()),
@@ -130,17 +130,17 @@ public static partial class Scenes
 		Set(game, "objectiveHandler", Nested(typeof(UIFormGame), "UIObjectiveHandler", ("prefab", ObjectiveSign(game.transform)), ("rootObject", game.transform),
 			("cogRotationModifier", Make<UIRotationModifier>("Cog", game.transform))));
 
-		var pause = LForm<UIFormPause>(root, false, true);
+		var pause = Form<UIFormPause>(root, false, true);
 		var pt = pause.transform;
-		Set(pause, "levelNumber", LText("LevelNumber", pt, ""));
-		Set(pause, "levelName", LText("LevelName", pt, ""));
-		Set(pause, "pauseHomeButton", LButton<UIButtonBehaviour>("Home", pt, "Home"));
-		Set(pause, "pauseReplayButton", EnergyButton("Replay", pt, "Replay"));
-		Set(pause, "pauseResumeButton", LButton<UIButtonBehaviour>("Resume", pt, "Resume"));
+		Set(pause, "levelNumber", Label("LevelNumber", pt, ""));
+		Set(pause, "levelName", Label("LevelName", pt, ""));
+		Set(pause, "pauseHomeButton", Button<UIButtonBehaviour>("Home", pt, "BTN_HOME"));
+		Set(pause, "pauseReplayButton", EnergyButton("Replay", pt, "BTN_REPLAY"));
+		Set(pause, "pauseResumeButton", Button<UIButtonBehaviour>("Resume", pt, "BTN_RESUME"));
 		Set(pause, "currentObjectives", LargeObjectives(pt));
 		Set(pause, "unitPrefab", UnitIcon(pt));
 
-		var endGame = LForm<UIFormEndGame>(root, false, true);
+		var endGame = Form<UIFormEndGame>(root, false, true);
 		var claim = Make<UISubClaimReward>("ClaimReward", endGame.transform);
 		Set(claim, "group", claim.gameObject.AddComponent<CanvasGroup>());
 		var claims = new UIObjectiveClaim[3];
@@ -148,7 +148,7 @@ public static partial class Scenes
 		{
 			claims[i] = Make<UIObjectiveClaim>("Objective" + i, claim.transform);
 			Set(claims[i], "background", new Image[0]);
-			Set(claims[i], "button", LButton<UIButtonBehaviour>("Claim", claims[i].transform, ""));
+			Set(claims[i], "button", Button<UIButtonBehaviour>("Claim", claims[i].transform, null));
 			Set(claims[i], "claimText", "LABEL_CLAIM");
 			Set(claims[i], "claimedText", "LABEL_CLAIMED");
 			Set(claims[i], "lockedText", "LABEL_LOCKED");
@@ -159,28 +159,28 @@ public static partial class Scenes
 		Set(claim, "timeBetweenObjectives", 0.1f);
 		Set(endGame, "subClaimReward", claim);
 		var high = Make<UISubHighscore>("Highscore", endGame.transform);
-		Set(high, "textPoints", LText("Points", high.transform, ""));
+		Set(high, "textPoints", Label("Points", high.transform, ""));
 		var starImages = new Image[4];
-		for (int i = 0; i < starImages.Length; i++) LText(i + " stars", (starImages[i] = Make<Image>("Stars" + i, high.transform)).transform, new string('*', i));
+		for (int i = 0; i < starImages.Length; i++) Label(i + " stars", (starImages[i] = Make<Image>("Stars" + i, high.transform)).transform, new string('*', i));
 		Set(high, "stars", starImages);
 		var won = Make("Won", high.transform).transform;
 		var lost = Make("Lost", high.transform).transform;
 		Set(high, "buttonsSuccessObj", won.gameObject);
 		Set(high, "buttonsFailureObj", lost.gameObject);
-		Set(high, "buttonSuccesReplay", EnergyButton("Replay", won, "Replay"));
-		Set(high, "buttonSuccesNext", LButton<UIButtonBehaviour>("Next", won, "Next"));
-		Set(high, "buttonFailureHome", LButton<UIButtonBehaviour>("Home", lost, "Home"));
-		Set(high, "buttonFailureReplay", EnergyButton("Replay", lost, "Replay"));
+		Set(high, "buttonSuccesReplay", EnergyButton("Replay", won, "BTN_REPLAY"));
+		Set(high, "buttonSuccesNext", Button<UIButtonBehaviour>("Next", won, "BTN_NEXT"));
+		Set(high, "buttonFailureHome", Button<UIButtonBehaviour>("Home", lost, "BTN_HOME"));
+		Set(high, "buttonFailureReplay", EnergyButton("Replay", lost, "BTN_REPLAY"));
 		Set(endGame, "subHighscore", high);
 		Set(endGame, "pageChangeDelay", 0.5f);
 
-		var revive = LForm<UIFormRevive>(root, false, true);
-		Set(revive, "textCurrency", LText("Currency", revive.transform, ""));
-		Set(revive, "textPrice", LText("Price", revive.transform, ""));
-		Set(revive, "buttonPrice", LButton<UIButton>("Revive", revive.transform, "Revive"));
-		Set(revive, "buttonClose", LButton<UIButton>("Close", revive.transform, "Close"));
+		var revive = Form<UIFormRevive>(root, false, true);
+		Set(revive, "textCurrency", Label("Currency", revive.transform, ""));
+		Set(revive, "textPrice", Label("Price", revive.transform, ""));
+		Set(revive, "buttonPrice", Button<UIButton>("Revive", revive.transform, "BTN_REVIVE"));
+		Set(revive, "buttonClose", Button<UIButton>("Close", revive.transform, "BTN_CLOSE"));
 
-		var numbers = LForm<UIFormNumbers>(root, true);
+		var numbers = Form<UIFormNumbers>(root, true);
 		var templates = Make("Templates", numbers.transform);
 		templates.SetActive(false);
 		var elements = new object[(int)UIFormNumbers.EType.Count];
@@ -189,7 +189,7 @@ public static partial class Scenes
 		for (int i = 0; i < elements.Length; i++)
 		{
 			var number = Make<UINumber>("Number" + (UIFormNumbers.EType)i, templates.transform);
-			Set(number, "text", LText("Text", number.transform, ""));
+			Set(number, "text", Label("Text", number.transform, ""));
 			object e = Activator.CreateInstance(numberType, true);
 			Set(e, "prefab", number);
 			Set(e, "count", 6);
@@ -198,39 +198,43 @@ public static partial class Scenes
 		}
 		Set(numbers, "elements", elementArray);
 
-		var countdown = LForm<UIFormCountdown>(root, false);
-		Set(countdown, "label", LText("Label", countdown.transform, ""));
+		var countdown = Form<UIFormCountdown>(root, false);
+		Set(countdown, "label", Label("Label", countdown.transform, ""));
 		Set(countdown, "overlay", Make<Image>("Overlay", countdown.transform));
 		Set(countdown, "modifier", Make<UIScaleModifier>("Modifier", countdown.transform));
 
-		LForm<UIFormTap>(root, true);
-		var notify = LForm<UIFormObjectiveNotify>(root, true);
+		Form<UIFormTap>(root, true);
+		var notify = Form<UIFormObjectiveNotify>(root, true);
 		Set(notify, "pointPrefab", Notification("PointNotification", notify.transform, true));
 		Set(notify, "questPrefab", Notification("QuestNotification", notify.transform, false));
-		Set(LForm<UIFormConsumables>(root, false, true), "contentSizes", new[] { 400f });
-		LForm<UIFormNarrator>(root, false);
-		LForm<UIFormTutorial>(root, false);
-		LForm<UIFormGMTargets>(root, false);
-		LForm<UIFormGMDragUnit>(root, false);
+		Set(Form<UIFormConsumables>(root, false, true), "contentSizes", new[] { 400f });
+		Form<UIFormNarrator>(root, false);
+		Form<UIFormTutorial>(root, false);
+		Form<UIFormGMTargets>(root, false);
+		Form<UIFormGMDragUnit>(root, false);
 
-		var bar = LForm<UIFormBase>(root, false);
-		var currency = LButton<UIButtonBehaviour>("CurrencyButton", bar.transform, "");
+		var bar = Form<UIFormBase>(root, false);
+		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
 		Set(bar, "currencyButton", currency);
 		Set(bar, "currencySoftText", currency.GetComponentInChildren<Text>());
-		var energy = LButton<UIButtonBehaviour>("EnergyButton", bar.transform, "");
+		var energy = Button<UIButtonBehaviour>("EnergyButton", bar.transform, null);
 		Set(bar, "energyButton", energy);
 		Set(bar, "energyAmountText", energy.GetComponentInChildren<Text>());
-		LForm<UIFormShopEnergy>(root, false, true);
-		LForm<UIFormShopIAP>(root, false, true);
-		LForm<UIFormBuyConfirmation>(root, false, true);
-		LForm<UIFormPleaseWait>(root, false);
+		var energyBar = Make<UIForm>("EnergyBar", root);
+		Set(energyBar, "_isVisible", false);
+		Set(bar, "repositionForm", energyBar);
+		Set(bar, "repositionRect", energyBar.transform);
+		Form<UIFormShopEnergy>(root, false, true);
+		Form<UIFormShopIAP>(root, false, true);
+		Form<UIFormBuyConfirmation>(root, false, true);
+		Form<UIFormPleaseWait>(root, false);
 	}
 
 	// The in-level objective sign: one axe decoration per objective index, each with the three modifiers it plays.
 	private static UIObjective ObjectiveSign(Transform parent)
 	{
 		var sign = Make<UIObjective>("ObjectiveSign", parent);
-		Set(sign, "objectiveText", LText("Text", sign.transform, ""));
+		Set(sign, "objectiveText", Label("Text", sign.transform, ""));
 		var axes = Make("Axes", sign.transform);
 		for (int i = 0; i < 4; i++)
 		{
@@ -250,7 +254,7 @@ public static partial class Scenes
 		go.AddComponent<UIButton>();
 		var n = go.AddComponent<UIObjectiveNotification>();
 		Set(n, "_isPointNotification", points);
-		Set(n, "text", LText("Text", go.transform, ""));
+		Set(n, "text", Label("Text", go.transform, ""));
 		var stars = new UIStarActivator[4];
 		for (int i = 0; i < stars.Length; i++)
 		{
@@ -268,7 +272,7 @@ public static partial class Scenes
 		var chest = Make<UIChest>("Chest", parent);
 		foreach (var (field, key) in new[] { ("contentSoft", "COINS"), ("contentHard", "GEMS"), ("contentEnergy", "ENERGY") })
 		{
-			var text = LText(field, chest.transform, "");
+			var text = Label(field, chest.transform, "");
 			Set(chest, field, Nested(typeof(UIChest), "Content", ("text", text), ("outline", text.gameObject.AddComponent<Outline>()), ("key", key)));
 		}
 		Set(chest, "textModifiers", new UIModifier[0]);
@@ -281,7 +285,7 @@ public static partial class Scenes
 		for (int i = 0; i < objectives.Length; i++)
 		{
 			objectives[i] = Make<UILargeObjective>("Objective" + i, parent);
-			Set(objectives[i], "text", LText("Text", objectives[i].transform, ""));
+			Set(objectives[i], "text", Label("Text", objectives[i].transform, ""));
 			Set(objectives[i], "toGreyscale", new Image[0]);
 			Set(objectives[i], "toTint", new Image[0]);
 		}
@@ -298,36 +302,12 @@ public static partial class Scenes
 		return unit;
 	}
 
-	private static UIButtonEnergy EnergyButton(string name, Transform parent, string label)
+	private static UIButtonEnergy EnergyButton(string name, Transform parent, string key)
 	{
-		var button = LButton<UIButtonEnergy>(name, parent, label);
+		var button = Button<UIButtonEnergy>(name, parent, key);
 		Set(button, "withoutEnergyText", button.GetComponentInChildren<Text>());
 		Set(button, "animateUsage", new UIModifier[0]);
 		Set(button, "animateRefill", new UIModifier[0]);
-		return button;
-	}
-
-	private static T LForm<T>(Transform canvas, bool visible, bool closable = false) where T : UIForm
-	{
-		var form = Make<T>(typeof(T).Name, canvas);
-		Set(form, "_isVisible", visible);
-		Set(form, "_isClosable", closable);
-		return form;
-	}
-
-	private static Text LText(string name, Transform parent, string text)
-	{
-		var label = Make<Text>(name, parent);
-		label.text = text;
-		return label;
-	}
-
-	private static T LButton<T>(string name, Transform parent, string label) where T : Component
-	{
-		var button = Make<T>(name, parent);
-		LText("Text", button.transform, label);
-		// a UIButton looks its Button up only when the field is empty, as a scene leaves it
-		if (button is UIButton) Set(button, "button", button.GetComponent<Button>());
 		return button;
 	}
 
