@@ -1,0 +1,251 @@
+extern alias player;
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Issue 9: levels played through the Player's scenes (Start -> Game + GameUI), with touches as the Player feeds them.
+[Collection("Host")]
+public class LevelTests : IDisposable
+{
+	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
+	player::World world;
+
+	// A first run: the Start scene sends a new player straight into world 1, level 1. A returning player gets the map.
+	void Boot(bool returning = false)
+	{
+		Host.Reset();
+		Host.PersistentDataPath = save;
+		if (returning) Prefs.SetLastPlayedLevel(0, 0);
+		world = player::World.Start(new player::Options { Save = save });
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		if (world != null) world.Dispose();
+	}
+
+	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
+
+	static AiControls[] Units(AiControls.EState state)
+	{
+		return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == state).ToArray();
+	}
+
+	static void RunUntil(Func<bool> done, float seconds = 30f)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
+		Assert.True(done());
+	}
+
+	static void Click(string path)
+	{
+		PointerInput.Click(GameObject.Find(path));
+		Host.Frame();
+	}
+
+	// A level started from the map, the way the level card does it (GameScene.Set, SceneChanger.ChangeTo).
+	void Play(int worldIndex, int levelIndex)
+	{
+		Boot(true);
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && !SceneChanger.Instance.IsLoading);
+		var info = DataStorage.Worlds.Get(worldIndex).Get(levelIndex);
+		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);
+		SceneChanger.Instance.ChangeTo(EScene.Game);
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.CurrentInfo == info && LevelController.Instance.PlayState == EPlayState.Playing);
+	}
+
+	// A finger put down on the first world point, moved through the others a little each frame, held still, lifted.
+	static void Stroke(params Vector2[] points)
+	{
+		Vector2 Screen(Vector2 p) { return Camera.main.WorldToScreenPoint(p); }
+		Host.Touch(0, TouchPhase.Began, Screen(points[0]));
+		Host.Frame();
+		for (int i = 1; i < points.Length; i++)
+			for (int s = 1; s <= 20; s++)
+			{
+				Host.Touch(0, TouchPhase.Moved, Screen(Vector2.Lerp(points[i - 1], points[i], s / 20f)));
+				Host.Frame();
+			}
+		Host.Touch(0, TouchPhase.Stationary, Screen(points[points.Length - 1]));
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, Screen(points[points.Length - 1]));
+		Host.Frame();
+	}
+
+	// A stroke from the hero down the lane at height y, then the axe's flight and return.
+	static void ThrowAlong(float y)
+	{
+		Vector3 hero = player::Scenes.HeroPosition;
+		Stroke(new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y));
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
+	}
+
+	static float LaneY(int lane) { return WaveUtility.GetLaneYPosition(lane); }
+
+	[Fact]
+	public void J07_AStrokeFromTheHeroThrowsTheAxeKillsTheWaveAndTheWinIsSaved()
+	{
+		Boot();
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		var stats = Game.Instance.Statistics;
+
+		Stroke(new Vector2(0f, LaneY(3)), new Vector2(12f, LaneY(3)));
+		Host.RunSeconds(1);
+		Assert.Equal(0, stats.ThrowCount.Value);
+
+		ThrowAlong(LaneY(3));
+		Assert.Equal(1, stats.ThrowCount.Value);
+		Assert.Equal(1, stats.TotalKilled.Value);
+		Assert.True(stats.Points.Value > 0);
+		Assert.Contains(UIManager.Instance.GetForm<UIFormNumbers>().GetComponentsInChildren<UINumber>(true), n => n.Value > 0);
+		ThrowAlong(LaneY(4));
+		ThrowAlong(LaneY(1));
+
+		RunUntil(() => Game.Instance.Current == Game.EState.Won);
+		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
+		int points = stats.Points.Value;
+		Host.Quit();
+		Host.Frame();
+		world.Dispose();
+
+		// a restart reads the save: stars, points, the next level unlocked
+		Host.Reset();
+		Host.PersistentDataPath = save + "-elsewhere";
+		Assert.False(CPlayerPrefs.HasKey("Level_0x0_stars"));
+		world = player::World.Start(new player::Options { Save = save });
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+		var level = DataStorage.Worlds.Get(0).Get(0);
+		Assert.Equal(3, level.Stars);
+		Assert.Equal(points, level.Points);
+		Assert.True(DataStorage.Worlds.Get(0).Get(1).IsUnlocked);
+	}
+
+	[Fact]
+	public void J09_J10_AUnitAtTheFlowersOpensReviveThenTheLossIsShownAndHomeGoesToTheMap()
+	{
+		Boot();
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		var revive = UIManager.Instance.GetForm<UIFormRevive>();
+		RunUntil(() => revive.IsVisible, 60f);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		int coins = Prefs.GetSoftCurrency();
+
+		Click("GameUI/UIFormRevive/Revive");
+		Assert.Equal(coins - DataStorage.Configuration.GetRevivePrice(0).Soft, Prefs.GetSoftCurrency());
+		Assert.False(revive.IsVisible);
+		Assert.Equal(EPlayState.Playing, LevelController.Instance.PlayState);
+		Assert.Equal(Game.EState.Running, Game.Instance.Current);
+
+		RunUntil(() => revive.IsVisible, 60f);
+		Click("GameUI/UIFormRevive/Close");
+		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
+		var endGame = UIManager.Instance.GetForm<UIFormEndGame>();
+		RunUntil(() => endGame.IsVisible, 10f);
+		Assert.NotNull(GameObject.Find("GameUI/UIFormEndGame/Highscore/Lost/Home"));
+		Assert.Null(GameObject.Find("GameUI/UIFormEndGame/Highscore/Won"));
+		Assert.Equal(0, DataStorage.Worlds.Get(0).Get(0).Stars);
+
+		Click("GameUI/UIFormEndGame/Highscore/Lost/Home");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J10_AWinOpensTheRewardsWhichAreCreditedWhenClaimed()
+	{
+		Boot();
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		ThrowAlong(LaneY(3));
+		ThrowAlong(LaneY(4));
+		ThrowAlong(LaneY(1));
+		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
+		int coins = Prefs.GetSoftCurrency(), energy = Energy.Instance.Value;
+		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
+		RunUntil(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating), 10f);
+
+		for (int i = 0; i < 3; i++) Click("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim");
+		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
+		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
+		Assert.Equal(energy + 1, Energy.Instance.Value);
+		Assert.True(DataStorage.Worlds.Get(0).Get(0).Objectives.All(o => o.IsCollected));
+
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J08_BackPausesResumeCountsDownReplaySpendsEnergyHomeLeaves()
+	{
+		Play(0, 1);
+		var pause = UIManager.Instance.GetForm<UIFormPause>();
+		Host.KeyPress(KeyCode.Escape);
+		Host.Run(2);
+		Assert.True(pause.IsVisible);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		Assert.Equal(DataStorage.Worlds.Get(0).Get(1).Objectives[0].GetDescription(true), GameObject.Find("GameUI/UIFormPause/Objective0/Text").GetComponent<UnityEngine.UI.Text>().text);
+
+		Click("GameUI/UIFormPause/Resume");
+		Assert.False(pause.IsVisible);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		RunUntil(() => LevelController.Instance.PlayState == EPlayState.Playing, 5f);
+
+		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+		Click("GameUI/UIFormGame/BackButton");
+		Assert.True(pause.IsVisible);
+		int energy = Energy.Instance.Value;
+		Click("GameUI/UIFormPause/Replay");
+		RunUntil(() => !pause.IsVisible, 5f);
+		Assert.Equal(energy - 1, Energy.Instance.Value);
+		Assert.Empty(Units(AiControls.EState.Alive));
+		Assert.Equal(EPlayState.Playing, LevelController.Instance.PlayState);
+		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+
+		Host.KeyPress(KeyCode.Escape);
+		Host.Run(2);
+		Click("GameUI/UIFormPause/Home");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+	}
+
+	[Fact]
+	public void J12_AKillLeavesADropWhichATapCollects()
+	{
+		Play(0, 1);
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 2);
+		int coins = Prefs.GetSoftCurrency();
+		Vector3 hero = player::Scenes.HeroPosition;
+		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(12f, LaneY(2)));
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType<DropItem>().Length > 0, 5f);
+		Host.RunSeconds(0.5f);
+		var drop = UnityEngine.Object.FindObjectsOfType<DropItem>()[0];
+		Vector2 at = Camera.main.WorldToScreenPoint(drop.transform.position);
+		Host.Touch(0, TouchPhase.Began, at);
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, at);
+		Host.Frame();
+		Assert.True(drop.IsCollected);
+		Host.RunSeconds(2);
+		Assert.True(Prefs.GetSoftCurrency() > coins);
+	}
+
+	[Fact]
+	public void J11_ATargetsLevelCountsThrowsAndEndsWhenTheyRunOut()
+	{
+		Play(0, 2);
+		var mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
+		Assert.NotNull(mode);
+		Assert.True(UIManager.Instance.GetForm<UIFormGMTargets>().IsVisible);
+		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		Host.RunSeconds(2.5f);
+
+		ThrowAlong(LaneY(1));
+		Assert.Equal(2, mode.ThrowsRemaining);
+		Assert.Equal(1, Game.Instance.Statistics.TotalKilled.Value);
+		ThrowAlong(LaneY(5));
+		ThrowAlong(LaneY(5));
+		Assert.Equal(0, mode.ThrowsRemaining);
+		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
+	}
+}
