@@ -64,6 +64,7 @@ public static partial class Scenes
 		var line = Make<ContinuousLine>("Line");
 		line.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Line"));
 		line.gameObject.AddComponent<LineParticles>();
+		MetaGame(lt);
 	}
 
 	// A level trigger: a tall trigger box tagged LevelTrigger, named as AiControls expects.
@@ -228,6 +229,7 @@ public static partial class Scenes
 		Form<UIFormShopIAP>(root, false, true);
 		Form<UIFormBuyConfirmation>(root, false, true);
 		Form<UIFormPleaseWait>(root, false);
+		MetaGameUI(root);
 	}
 
 	// The in-level objective sign: one axe decoration per objective index, each with the three modifiers it plays.

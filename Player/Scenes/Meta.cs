@@ -14,6 +14,7 @@ public static partial class Scenes
 			string n = name;
 			Host.RegisterPrefab("UI/Narrators/" + n, () => BuildNarrator(n));
 		}
+		Host.RegisterPrefab("Audio/CutsceneAudio", () => Make<AudioController>("CutsceneAudio").gameObject);
 	}
 
 	// The first scene's long-lived parts: notification texts and ids, the energy tutorials, the music.
@@ -269,6 +270,100 @@ public static partial class Scenes
 		Set(slide, "_duration", 0.3f);
 		Set(narrator, "modifiers", new UIModifier[] { slide });
 		return go;
+	}
+
+	#endregion
+
+	#region Level
+
+	// The level's tutorial (level 1: draw to throw) and cutscene (level 2: Redbeard steps up, a Viking walks in).
+	static void MetaGame(Transform level)
+	{
+		var tutorials = level.Find("Tutorial");
+		var controller = tutorials.GetComponent<TutorialController>();
+		// a unit walking past x = 9 starts the hand's demonstration
+		var trigger = Make<BoxCollider2D>("Trigger", tutorials);
+		trigger.transform.position = new Vector3(9f, 1f, 0f);
+		trigger.isTrigger = true;
+		trigger.size = new Vector2(1f, 30f);
+		Set(controller, "trigger", trigger.gameObject.AddComponent<EventCollider2D>());
+		var draw = Make<TutorialDraw>("Draw", tutorials);
+		Set(draw, "_id", 0);
+		Set(draw, "handStartDelay", 0.5f);
+		Set(draw, "handStartPressTime", 0.2f);
+		Set(draw, "handDuration", 1.5f);
+		Set(draw, "drawStartDelay", 0.2f);
+		Set(draw, "postDelayTime", 0.5f);
+		Set(draw, "handPostRemoveTime", 0.5f);
+		// from Redbeard along lane 3 (0.9 above his feet); the stroke's samples pass the axe's 30-unit throw distance on its last frame, so it flies then
+		Set(draw, "drawPositions", new[] { new Vector3(0f, 0.9f, 0f), new Vector3(1.8f, 0.9f, 0f), new Vector3(28.7f, 0.9f, 0f) });
+
+		var cutscenes = Make<CutsceneController>("Cutscene", level);
+		var cutscene = Make<Cutscene>("Intro", cutscenes.transform);
+		Set(cutscene, "_id", 0);
+		Set(cutscene, "duration", 3f);
+		Set(cutscene, "preDelay", 0.5f);
+		Set(cutscene, "postDelayTime", 0.5f);
+		Set(cutscene, "_showBars", true);
+		// the wave loader is not paused: nothing but a tutorial after the cutscene would restart it (CutsceneController.EndCutscene)
+		Set(cutscene, "audioControllerAsset", 3);
+		var hero = Make<CCPlayer>("Redbeard", cutscene.transform);
+		Set(hero, "startPosition", (Vector2)HeroPosition + new Vector2(-3f, 0f));
+		Set(hero, "clips", new[] { CCClip<CCPlayer.Clip>("Idle", 3f) });
+		var walk = new CCPlayer.Movement();
+		Set(walk, "_duration", 1.5f);
+		Set(walk, "xLength", 3f);
+		Set(walk, "xMovementCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+		Set(walk, "yLength", 0f);
+		Set(hero, "movements", new[] { walk });
+		var viking = Make<CCUnit>("Viking", cutscene.transform);
+		Set(viking, "unitId", 1);
+		Set(viking, "startPosition", new Vector2(12f, HeroPosition.y));
+		Set(viking, "clips", new[] { CCClip<CCUnit.Clip>("WalkCycle", 3f) });
+	}
+
+	static T CCClip<T>(string clip, float duration) where T : new()
+	{
+		var c = new T();
+		Set(c, "_clipName", clip);
+		Set(c, "_duration", duration);
+		return c;
+	}
+
+	// The level's UI parts: the tutorial's bars, texts and continue button, the narrators, the achievement pop-up.
+	static void MetaGameUI(Transform root)
+	{
+		var narrator = root.Find("UIFormNarrator").GetComponent<UIFormNarrator>();
+		Narrators(narrator);
+		var tutorial = root.Find("UIFormTutorial").GetComponent<UIFormTutorial>();
+		var t = tutorial.transform;
+		// the tutorial's own canvas: its continue button takes input while the game's UI is switched off
+		tutorial.gameObject.AddComponent<Canvas>();
+		tutorial.gameObject.AddComponent<GraphicRaycaster>();
+		Set(tutorial, "narrator", narrator);
+		Set(tutorial, "defaultText", "NPC_TUTORIAL_DEFAULT");
+		Set(tutorial, "barAnimationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+		Set(tutorial, "narratorDuration", 2f);
+		var go = Button<UIButtonBehaviour>("Continue", t, "LABEL_GO");
+		Set(tutorial, "continueButton", go);
+		Set(tutorial, "continueGroup", go.gameObject.AddComponent<CanvasGroup>());
+		var text = Make<TutorialText>("Draw", t);
+		Set(text, "_id", 0);
+		Set(text, "_narratorText", "NPC_TUTORIAL_DRAW");
+		// The game form slides out rather than vanishing at once: a cutscene hides it just before it sets up its objective signs.
+		var game = root.Find("UIFormGame").GetComponent<UIForm>();
+		var slide = game.gameObject.AddComponent<UIScaleModifier>();
+		Set(slide, "_duration", 0.3f);
+		Set(game, "_hideModifiers", new[] { new UIForm.VModifier { modifier = slide } });
+		BuildAchievementNotification(root);
+	}
+
+	static void Narrators(UIFormNarrator narrator)
+	{
+		var characters = new UIFormNarrator.Character[6];
+		for (int i = 0; i < characters.Length; i++) characters[i] = new UIFormNarrator.Character { key = (ENarrator)i, assetId = 90 + i };
+		Set(narrator, "characters", characters);
+		Set(narrator, "button", Button<UIButton>("Tap", narrator.transform, null));
 	}
 
 	#endregion

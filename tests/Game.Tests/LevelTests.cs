@@ -20,6 +20,10 @@ public class LevelTests : IDisposable
 		Host.PersistentDataPath = save;
 		if (returning) Prefs.SetLastPlayedLevel(0, 0);
 		world = player::World.Start(new player::Options { Save = save });
+		if (returning) return;
+		// level 1's tutorial (statistics off while it runs): its hand throws once, then "GO!" hands the level over
+		RunUntil(() => Game.Instance != null && !Game.Instance.Statistics.isEnabled && UIManager.Instance.GetForm<UIFormTutorial>().IsInputEnabled, 60f);
+		Click("GameUI/UIFormTutorial/Continue");
 	}
 
 	public void Dispose()
@@ -56,6 +60,7 @@ public class LevelTests : IDisposable
 		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);
 		SceneChanger.Instance.ChangeTo(EScene.Game);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.CurrentInfo == info && LevelController.Instance.PlayState == EPlayState.Playing);
+		RunUntil(() => CutsceneController.Instance.Current == null, 10f); // level 2 opens with its cutscene
 	}
 
 	// A finger put down on the first world point, moved through the others a little each frame, held still, lifted.

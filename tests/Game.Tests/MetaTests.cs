@@ -1,6 +1,7 @@
 extern alias player;
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -203,4 +204,162 @@ public class MetaTests : IDisposable
 		Assert.True(Form<UIFormNarrator>().IsVisible);
 		Assert.Equal("Out of energy? Have this refill on me!", Text("UI/UIFormNarrator/pivotTransform/Tutorial(Clone)/Text"));
 	}
+
+	#region Levels
+
+	static void RunUntil(Func<bool> done, float seconds = 30f)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
+		Assert.True(done());
+	}
+
+	// A new player: the first run goes straight into level 1.
+	void BootFirstRun(Action prefs = null)
+	{
+		Host.Reset();
+		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "meta-tests-" + Guid.NewGuid().ToString("N"));
+		if (prefs != null) prefs();
+		world = World.Start(new Options { Save = Host.PersistentDataPath });
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+	}
+
+	// Level 2 from the map's level card.
+	void PlaySecondLevel(Action prefs = null)
+	{
+		Boot(() => { NothingDue(); if (prefs != null) prefs(); });
+		OpenMap();
+		Vector2 p = Camera.main.WorldToScreenPoint(Scenes.LevelPosition(0, 1));
+		Host.Touch(0, TouchPhase.Began, p);
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, p);
+		Host.RunSeconds(1f);
+		Click("UI/UIFormPlay/PlayButton");
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+	}
+
+	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
+
+	static AiControls[] Alive { get { return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == AiControls.EState.Alive).ToArray(); } }
+
+	// A finger drawn from Redbeard along height y to the right edge; false when the axe was not thrown.
+	static bool ThrowAlong(float y)
+	{
+		Vector3 hero = player::Scenes.HeroPosition;
+		var points = new[] { new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y) };
+		Host.Touch(0, TouchPhase.Began, Camera.main.WorldToScreenPoint(points[0]));
+		Host.Frame();
+		for (int i = 1; i < points.Length; i++)
+			for (int s = 1; s <= 20; s++)
+			{
+				Host.Touch(0, TouchPhase.Moved, Camera.main.WorldToScreenPoint(Vector2.Lerp(points[i - 1], points[i], s / 20f)));
+				Host.Frame();
+			}
+		Host.Touch(0, TouchPhase.Stationary, Camera.main.WorldToScreenPoint(points[2]));
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, Camera.main.WorldToScreenPoint(points[2]));
+		Host.Frame();
+		if (Hero.Weapon.State == EIWeapon.EState.Held) return false;
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
+		return true;
+	}
+
+	// Throws at the units on screen until the level is won.
+	static void WinLevel()
+	{
+		for (int i = 0; i < 40 && Game.Instance.Current != Game.EState.Won; i++)
+		{
+			var target = Alive.Where(u => u.transform.position.x < 11f).OrderBy(u => u.transform.position.x).FirstOrDefault();
+			if (target != null) ThrowAlong(target.transform.position.y); else Host.RunSeconds(0.5f);
+		}
+		Assert.Equal(Game.EState.Won, Game.Instance.Current);
+	}
+
+	[Fact]
+	public void J32_FirstLevelTutorialShowsTheThrowThenHandsOver()
+	{
+		BootFirstRun();
+		var tutorial = Form<UIFormTutorial>();
+		RunUntil(() => tutorial.IsVisible);
+		Assert.False(Form<UIFormGame>().IsVisible);
+		RunUntil(() => Form<UIFormNarrator>().IsVisible, 5f);
+		Assert.Equal("Draw a line from Redbeard to throw your axe!", Text("GameUI/UIFormNarrator/pivotTransform/Neutral(Clone)/Text"));
+
+		// the hand draws the throw and the axe kills the Viking; the player's own finger does nothing meanwhile
+		RunUntil(() => Alive.Length == 1);
+		Assert.False(ThrowAlong(Alive[0].transform.position.y));
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Thrown);
+		RunUntil(() => Alive.Length == 0 && Hero.Weapon.State == EIWeapon.EState.Held, 10f);
+		Assert.False(Prefs.GetHasSeenTutorial(0, 0, 0));
+
+		// "GO!" ends it: remembered, the game's UI back, the player's throw counts
+		RunUntil(() => tutorial.IsInputEnabled, 5f);
+		Click("GameUI/UIFormTutorial/Continue");
+		Assert.True(Prefs.GetHasSeenTutorial(0, 0, 0));
+		RunUntil(() => !tutorial.IsVisible && Form<UIFormGame>().IsVisible, 5f);
+		RunUntil(() => Alive.Length > 0 && Alive[0].transform.position.x < 11f);
+		Assert.True(ThrowAlong(Alive[0].transform.position.y));
+		Assert.Equal(1, Game.Instance.Statistics.ThrowCount.Value);
+	}
+
+	[Fact]
+	public void J34_SecondLevelPlaysItsCutsceneThenTheWaves()
+	{
+		PlaySecondLevel();
+		var cutscene = CutsceneController.Instance;
+		RunUntil(() => cutscene.Current != null, 5f);
+		Assert.True(Form<UIFormTutorial>().IsVisible);
+		// Redbeard walks in from the left, a Viking from the right; input is off
+		RunUntil(() => Hero.transform.position.x < player::Scenes.HeroPosition.x - 1f, 3f);
+		float from = Hero.transform.position.x;
+		Assert.False(ThrowAlong(player::Scenes.HeroPosition.y));
+		Assert.True(Hero.transform.position.x > from);
+		Assert.Contains(Alive, u => Mathf.Abs(u.transform.position.y - player::Scenes.HeroPosition.y) < 0.01f);
+
+		RunUntil(() => cutscene.Current == null, 10f);
+		Assert.False(Form<UIFormTutorial>().IsVisible);
+		Assert.Equal(player::Scenes.HeroPosition.x, Hero.transform.position.x, 1);
+		RunUntil(() => Alive.Any(u => u.transform.position.x < 11f));
+		Assert.True(ThrowAlong(Alive.OrderBy(u => u.transform.position.x).First().transform.position.y));
+		Assert.Equal(1, Game.Instance.Statistics.ThrowCount.Value);
+	}
+
+	[Fact]
+	public void J20_KillsAndPointsInALevelAdvanceAchievementsAndACompletedOnePopsUp()
+	{
+		PlaySecondLevel(() => Prefs.SetAchievementValue(0, 9u));
+		RunUntil(() => CutsceneController.Instance.Current == null, 10f);
+		RunUntil(() => Alive.Any(u => u.transform.position.x < 11f));
+		Assert.True(ThrowAlong(Alive.OrderBy(u => u.transform.position.x).First().transform.position.y));
+		Assert.Equal(1, Game.Instance.Statistics.TotalKilled.Value);
+		Assert.Equal(10u, Prefs.GetAchievementValue(0, 0u));
+		Assert.Equal((uint)Game.Instance.Statistics.Points.Value, Prefs.GetAchievementValue(1, 0u));
+		Host.Frame();
+		Assert.Equal("Axe Master", Text("GameUI/UIFormAchievementNotification/Title"));
+		Assert.Equal("Kill 10 enemies (10/10)", Text("GameUI/UIFormAchievementNotification/Description"));
+	}
+
+	[Fact]
+	public void J35_AfterTheUnlockOnTheMapRateMyAppAsksAndRemembersTheAnswer()
+	{
+		PlaySecondLevel();
+		RunUntil(() => CutsceneController.Instance.Current == null, 10f);
+		WinLevel();
+		var endGame = Form<UIFormEndGame>();
+		RunUntil(() => endGame.IsVisible, 10f);
+		var claims = endGame.GetComponentsInChildren<UIObjectiveClaim>();
+		RunUntil(() => claims.All(c => !c.IsAnimating) && claims.Any(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked), 10f);
+		for (int i = 0; i < claims.Length; i++)
+			if (claims[i].CurrentState == UIObjectiveClaim.EState.Unlocked) Click("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim", 0.1f);
+		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && Form<UIFormRateMyApp>().IsVisible, 20f);
+		Assert.Equal("Enjoying Redbeard?", Text("UI/UIFormRateMyApp/Rate/Title"));
+
+		Click("UI/UIFormRateMyApp/Rate/Yes");
+		Assert.False(Form<UIFormRateMyApp>().IsVisible);
+		Assert.Contains(Prime31.EtceteraAndroid.Calls, c => c.EndsWith("askForReviewNow Enjoying Redbeard? / Please rate us in the store!"));
+		Assert.False(EtceteraHelper.AskForReviewAllowed);
+	}
+
+	#endregion
 }
