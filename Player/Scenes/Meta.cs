@@ -75,8 +75,12 @@ public static partial class Scenes
 		Set(settings, "sliderSfx", Slider("Sfx", t, "LABEL_SFX"));
 		Set(settings, "notificationToggle", Button<Toggle>("Notifications", t, "LABEL_NOTIFICATIONS"));
 		Label("Language", t, "", "LABEL_LANGUAGE");
-		Set(settings, "previousLanguageButton", Button<UIButtonBehaviour>("PreviousLanguage", t, null));
-		Set(settings, "nextLanguageButton", Button<UIButtonBehaviour>("NextLanguage", t, null));
+		var previous = Button<UIButtonBehaviour>("PreviousLanguage", t, null);
+		previous.GetComponentInChildren<Text>().text = "<";
+		Set(settings, "previousLanguageButton", previous);
+		var next = Button<UIButtonBehaviour>("NextLanguage", t, null);
+		next.GetComponentInChildren<Text>().text = ">";
+		Set(settings, "nextLanguageButton", next);
 		Set(settings, "buttonBack", Button<UIButton>("Back", t, "BTN_CLOSE"));
 	}
 
