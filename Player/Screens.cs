@@ -57,6 +57,8 @@ public static class Screens
 		sb.Append(' ', depth * 2).Append(t.name).Append(t.gameObject.activeSelf ? "" : " (inactive)").Append(" :");
 		foreach (var c in t.gameObject.GetComponents<Component>())
 			if (!(c is Transform)) sb.Append(' ').Append(c.GetType().Name);
+		if (!(t is RectTransform)) sb.Append(" @ ").Append(t.position.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))
+			.Append(',').Append(t.position.y.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		sb.Append('\n');
 		for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), sb, depth + 1);
 	}

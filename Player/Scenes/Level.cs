@@ -211,7 +211,8 @@ public static partial class Scenes
 		Form<UIFormNarrator>(root, false);
 		Form<UIFormTutorial>(root, false);
 		Form<UIFormGMTargets>(root, false);
-		Form<UIFormGMDragUnit>(root, false);
+		var dragUnit = Form<UIFormGMDragUnit>(root, false);
+		Set(dragUnit, "_buttons", new[] { DraggableUnit(dragUnit.transform, 1, "Viking", 80f), DraggableUnit(dragUnit.transform, 2, "Brute", 180f) });
 
 		var bar = Form<UIFormBase>(root, false);
 		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
@@ -302,6 +303,18 @@ public static partial class Scenes
 		return unit;
 	}
 
+	// A unit icon of the unit-drag mode, at the bottom left of the screen: its count, image and the group that greys it out.
+	private static UIDraggableUnit DraggableUnit(Transform parent, int unitId, string name, float x)
+	{
+		var icon = Make<UIDraggableUnit>(name, parent);
+		icon.transform.position = new Vector3(x, 80f, 0f);
+		Set(icon, "_unitId", unitId);
+		Set(icon, "labelCount", Label("Count", icon.transform, ""));
+		Set(icon, "image", icon.gameObject.AddComponent<Image>());
+		Set(icon, "group", icon.gameObject.AddComponent<CanvasGroup>());
+		return icon;
+	}
+
 	private static UIButtonEnergy EnergyButton(string name, Transform parent, string key)
 	{
 		var button = Button<UIButtonEnergy>(name, parent, key);
@@ -332,7 +345,7 @@ public static partial class Scenes
 			string n = name;
 			Host.RegisterPrefab("Powers/" + n, () => Make<PowerAsset>(n).gameObject);
 		}
-		Host.RegisterPrefab("Powers/Trap", () => Make<Trap>("Trap").gameObject);
+		Host.RegisterPrefab("Powers/Trap", BuildTrap);
 		Host.RegisterPrefab("Effects/Fire", () => Make<Effect>("Fire").gameObject);
 		Host.RegisterPrefab("Effects/Ice", () => Make<EffectIce>("Ice").gameObject);
 		Host.RegisterPrefab("Effects/Lightning", () => Make<Effect>("Lightning").gameObject);
@@ -344,6 +357,7 @@ public static partial class Scenes
 		Host.RegisterPrefab("Drops/IceRune", () => BuildDrop<DropItemCurrency>("IceRune", EDropType.IceRune));
 		Host.RegisterPrefab("Drops/DeathRune", () => BuildDrop<DropItemCurrency>("DeathRune", EDropType.DeathRune));
 		Host.RegisterPrefab("Modes/Targets", () => Make<GMCTargets>("Targets").gameObject);
+		Host.RegisterPrefab("Modes/UnitDrag", BuildUnitDrag);
 		Host.RegisterPrefab("UI/Logo", BuildLogo);
 		Host.RegisterPrefab("Props/GroundAtlas", BuildGroundAtlas);
 	}
@@ -400,6 +414,33 @@ public static partial class Scenes
 		axe.AddComponent<SpriteRenderer>();
 		axe.AddComponent<CircleCollider2D>().radius = 0.4f;
 		return axe;
+	}
+
+	// A trap: its required animator plays a Spine skeleton with the snap clip.
+	private static GameObject BuildTrap()
+	{
+		var trap = Make<Trap>("Trap").gameObject;
+		SkeletonWith(trap, "Trap", ("Snap", 0.4f));
+		var animator = trap.GetComponent<SpineAnimationController>();
+		Set(animator, "clips", new[] { Clip("Snap", false) });
+		Set(animator, "initialClipName", "Snap");
+		return trap;
+	}
+
+	// The unit-drag mode: the lane marker shown while a unit icon is dragged, and the fixed axe each dropped unit is
+	// sent through (its collider off, so units walking by are not hit by it).
+	private static GameObject BuildUnitDrag()
+	{
+		var mode = Make<GMCUnitDrag>("UnitDrag");
+		Set(mode, "areaTransform", Make<SpriteRenderer>("Area", mode.transform).transform);
+		var weapon = Make<EIThrowableWeapon>("Weapon", mode.transform);
+		weapon.tag = "Weapon";
+		var collider = weapon.gameObject.AddComponent<CircleCollider2D>();
+		collider.radius = 0.4f;
+		collider.enabled = false;
+		Set(mode, "weapon", weapon);
+		Set(mode, "weaponCollider", collider);
+		return mode.gameObject;
 	}
 
 	private static GameObject BuildDrop<T>(string name, EDropType type) where T : DropItem

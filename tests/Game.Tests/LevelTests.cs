@@ -248,4 +248,29 @@ public class LevelTests : IDisposable
 		Assert.Equal(0, mode.ThrowsRemaining);
 		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
 	}
+
+	[Fact]
+	public void J11_AUnitDragLevelSendsADraggedUnitDownTheLaneItIsDroppedOn()
+	{
+		Play(1, 0);
+		Assert.NotNull(LevelController.Instance.GetComponentInChildren<GMCUnitDrag>());
+		var form = UIManager.Instance.GetForm<UIFormGMDragUnit>();
+		Assert.True(form.IsVisible);
+		Assert.False(form.GetButton(1).gameObject.activeSelf);
+		var brute = form.GetButton(2);
+		Vector2 lane = Camera.main.WorldToScreenPoint(new Vector2(0f, LaneY(3) + 0.5f));
+		Assert.True(PointerInput.Drag(brute.gameObject, brute.transform.position, lane, 10, p => { Host.MousePosition = p; Host.Frame(); }));
+		Host.Run(2);
+		Assert.Equal(2, brute.Count);
+
+		// the dropped unit: snapped to the lane, sent through the mode's axe (a Brute keeps 1 of its 2 lives), walking left
+		var unit = Assert.Single(UnityEngine.Object.FindObjectsOfType<AiControls>(), a => !a.useCollisionEvents);
+		Assert.Equal(AiControls.EState.Alive, unit.State);
+		Assert.Equal(1f, unit.Controller.Stats.GetValue(EUnitStat.Life));
+		Vector3 at = unit.transform.position;
+		Assert.Equal(LaneY(3), at.y, 2);
+		Host.RunSeconds(2);
+		Assert.InRange(unit.transform.position.x, at.x - 1.5f, at.x - 1f);
+		Assert.Equal(at.y, unit.transform.position.y, 2);
+	}
 }
