@@ -40,7 +40,8 @@ public static class Program
 			case "help":
 				Console.WriteLine("frames N | run SECONDS | screen | tree [PATH] | click PATH | drag PATH X1 Y1 X2 Y2 [STEPS]\n" +
 					"tap X Y | swipe X1 Y1 X2 Y2 [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [STEPS] (w = world units)\n" +
-					"key escape|c|e | pause | resume | quit   (screen coordinates in pixels, 0,0 bottom left)");
+					"type PATH TEXT | key escape|c|e | pause | resume | quit   (screen coordinates in pixels, 0,0 bottom left;\n" +
+					"a path part NAME[i] is the i-th active child of that name, as 'screen' prints it)");
 				break;
 			case "frames": Host.Run(int.Parse(a[1])); break;
 			case "run": Host.RunSeconds(F(a[1])); break;
@@ -59,6 +60,10 @@ public static class Program
 			case "wtap": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[1]), F(a[2])), 0); break;
 			case "swipe": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
 			case "wswipe": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
+			case "type":
+				Find(a[1]).GetComponent<InputField>().text = line.Substring(line.IndexOf(a[1]) + a[1].Length).Trim();
+				Host.Frame();
+				break;
 			case "key":
 				Host.KeyPress((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true));
 				Host.Run(2);
@@ -101,9 +106,27 @@ public static class Program
 
 	private static GameObject Find(string path)
 	{
-		var go = GameObject.Find(path);
+		var go = path.Contains("[") ? FindIndexed(path) : GameObject.Find(path);
 		if (go == null) throw new ArgumentException("no active object at '" + path + "'");
 		return go;
+	}
+
+	// A path from a root where a part NAME[i] picks the i-th active object of that name among its siblings.
+	private static GameObject FindIndexed(string path)
+	{
+		Transform at = null;
+		foreach (string part in path.Trim('/').Split('/'))
+		{
+			int b = part.IndexOf('['), n = b < 0 ? 0 : int.Parse(part.Substring(b + 1, part.Length - b - 2));
+			string name = b < 0 ? part : part.Substring(0, b);
+			Transform next = null;
+			foreach (var go in Host.Roots)
+				if (at == null && go.name == name && go.activeInHierarchy && n-- == 0) { next = go.transform; break; }
+			for (int i = 0; at != null && i < at.childCount; i++)
+				if (at.GetChild(i).name == name && at.GetChild(i).gameObject.activeInHierarchy && n-- == 0) { next = at.GetChild(i); break; }
+			if ((at = next) == null) return null;
+		}
+		return at.gameObject;
 	}
 
 	private static float F(string s) { return float.Parse(s, Inv); }

@@ -16,7 +16,8 @@ public static class Screens
 
 	private static void Walk(Transform t, StringBuilder sb, int depth)
 	{
-		if (!t.gameObject.activeInHierarchy) return;
+		var canvas = t.GetComponent<Canvas>();
+		if (!t.gameObject.activeInHierarchy || canvas != null && !canvas.enabled) return;
 		var form = t.GetComponent<UIForm>();
 		if (form != null)
 		{
@@ -35,13 +36,29 @@ public static class Screens
 
 	private static string Label(Transform t)
 	{
+		var input = t.GetComponent<InputField>();
+		if (input != null) return " \"" + input.text.Replace("\n", " ") + "\"";
 		var text = t.GetComponentInChildren<Text>();
 		return text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text.Replace("\n", " ") + "\"" : "";
 	}
 
 	public static string Path(Transform t)
 	{
-		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name + Index(t);
+	}
+
+	// Active siblings of the same name each get their index, as 'click' finds them.
+	private static string Index(Transform t)
+	{
+		int index = 0, same = 0;
+		for (int i = 0; i < t.parent.childCount; i++)
+		{
+			var s = t.parent.GetChild(i);
+			if (s.name != t.name || !s.gameObject.activeInHierarchy) continue;
+			if (s == t) index = same;
+			same++;
+		}
+		return same > 1 ? "[" + index + "]" : "";
 	}
 
 	public static string Tree(GameObject start)

@@ -23,8 +23,11 @@ public sealed class World : IDisposable
 		Prime31.FacebookCombo.LocalAccessToken = "token-" + options.UserId;
 		Prime31.PlayGameServices.LocalPlayerId = options.UserId.ToString();
 		Prime31.PlayGameServices.LocalPlayerName = options.UserName;
-		Scenes.Register(world.Server.Url, options.Scene);
-		Host.LoadFirstScene("Start");
+		// A scene that is no EScene (the dev screens) is played directly, as from the editor; no SceneChanger then.
+		bool direct = !Enum.TryParse(options.Scene, true, out EScene _);
+		Scenes.EditorLevelId = options.Level;
+		Scenes.Register(world.Server.Url, direct ? "Start" : options.Scene);
+		Host.LoadFirstScene(direct ? options.Scene : "Start");
 		return world;
 	}
 

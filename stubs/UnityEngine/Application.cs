@@ -48,7 +48,7 @@ namespace UnityEngine
 			Host.Broadcast("OnApplicationQuit", null, false);
 		}
 
-		// No renderer: writes a blank PNG of the screen size times superSize.
+		// No renderer: writes a blank PNG of the screen size times superSize; on mobile a relative name goes to persistentDataPath.
 		public static void CaptureScreenshot(string f, int superSize)
 		{
 			int s = Math.Max(1, superSize), w = Screen.width * s, h = Screen.height * s;
@@ -62,7 +62,7 @@ namespace UnityEngine
 			BinaryPrimitives.WriteInt32BigEndian(header, w);
 			BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), h);
 			header[8] = 8; header[9] = 2;
-			using (var file = File.Create(Path.GetFullPath(f)))
+			using (var file = File.Create(Path.Combine(persistentDataPath, f)))
 			{
 				file.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 				Chunk(file, "IHDR", header);
