@@ -20,8 +20,7 @@ public static partial class Scenes
 	private static void BuildLevelEditor()
 	{
 		BuildGame();
-		// Started here, not from the Start scene: the leaderboard Starter would have made, for the pause form.
-		Make<Leaderboard>("Leaderboard");
+		StarterManagers();
 		for (int w = 0; w < DataStorage.Worlds.Count; w++)
 			for (int l = 0; l < DataStorage.Worlds.GetAt(w).Count; l++)
 				if (DataStorage.Worlds.GetAt(w).GetAt(l).LevelId == EditorLevelId)
@@ -48,6 +47,7 @@ public static partial class Scenes
 	// A world template (title, level container) and a level button template, cloned per world and level of the data.
 	private static void BuildDevLevelSelection()
 	{
+		StarterManagers();
 		var content = Make("Content", Canvas("DevLevelSelection").transform).transform;
 		var select = content.gameObject.AddComponent<DevLevelSelection>();
 		var world = Make("World", content);
@@ -150,6 +150,13 @@ public static partial class Scenes
 		Set(test, "rootTransform", hero.transform);
 		Set(test, "equipmentType", EEquipmentType.Outfit);
 		Set(test, "defaultOutfitId", 1);
+	}
+
+	// Scenes played without the Start scene hold the long-lived managers that Starter.Create would have made there.
+	private static void StarterManagers()
+	{
+		foreach (var path in new[] { "Player/Energy", "Player/Leaderboard", "Player/AchievementManager" })
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
 	}
 
 	private static Text DevText(string name, Transform parent, string text)

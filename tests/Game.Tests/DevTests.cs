@@ -77,11 +77,11 @@ public class DevTests : IDisposable
 		Assert.Equal(Enumerable.Range(0, worlds.Count).Sum(i => worlds.GetAt(i).Count), levels.Length);
 
 		Assert.True(PointerInput.Click(levels.Last().gameObject));
-		Host.Run(10);
+		Host.RunSeconds(5f);
 		var chosen = worlds.GetAt(worlds.Count - 1).GetAt(worlds.GetAt(worlds.Count - 1).Count - 1);
 		Assert.Equal(EScene.Game, MonoSingleton<SceneChanger>.Instance.Current);
-		Assert.Same(chosen, Scenes.Get<Data.LevelInfo>(MonoSingleton<SceneChanger>.Instance.GetScene(EScene.Game), "levelInfo"));
-		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Same(chosen, MonoSingleton<LevelController>.Instance.CurrentInfo);
+		Assert.Equal(EPlayState.Playing, MonoSingleton<LevelController>.Instance.PlayState);
 	}
 
 	[Fact]
@@ -156,20 +156,16 @@ public class DevTests : IDisposable
 	{
 		Host.Reset();
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "dev-tests-" + Guid.NewGuid().ToString("N"));
-		var ui = Scenes.Canvas("UI");
-		ui.SetActive(false);
-		ui.AddComponent<UIManager>();
-		var main = Scenes.Make<UIFormMain>("UIFormMain", ui.transform);
-		var unlock = Scenes.Make<UIButton>("DevUnlock", main.transform);
-		var clear = Scenes.Make<UIButton>("DevClear", main.transform);
-		Scenes.Set(main, "buttonTapToStart", Scenes.Make<UIButton>("TapToStart", main.transform));
-		Scenes.Set(main, "devButtonUnlock", unlock);
-		Scenes.Set(main, "devButtonClear", clear);
+		Prefs.SetLastPlayedLevel(0, 0);
 		Prefs.AddSoftCurrency(123 - Prefs.GetSoftCurrency());
-		ui.SetActive(true);
-		Host.Frame();
-
+		world = World.Start(new Options { Save = Host.PersistentDataPath });
+		Host.RunSeconds(6f);
+		var main = MonoSingleton<UIManager>.Instance.GetForm<UIFormMain>();
+		Assert.True(main.IsVisible);
+		var unlock = Scenes.Get<UIButton>(main, "devButtonUnlock");
+		var clear = Scenes.Get<UIButton>(main, "devButtonClear");
 		Assert.False(unlock.gameObject.activeSelf || clear.gameObject.activeSelf);
+
 		unlock.Click();
 		clear.Click();
 		Assert.False(Prefs.GetLevelUnlocked(1, 0, false));
