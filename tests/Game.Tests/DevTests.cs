@@ -50,6 +50,7 @@ public class DevTests : IDisposable
 		Start("Editor", 1);
 		Host.RunSeconds(2f);
 		var controller = MonoSingleton<LevelController>.Instance;
+		for (int i = 0; i < 600 && CutsceneController.Instance.Current != null; i++) Host.Frame(); // level 2 opens with its cutscene
 		Assert.Equal("LevelEditor", Application.loadedLevelName);
 		Assert.Equal(1, controller.CurrentLevel.Id);
 		Click("GameUI/UIFormGame/BackButton");
