@@ -9,6 +9,7 @@ public sealed class Options
 	public long UserId = 1001;
 	public string UserName = "Player";
 	public int BackendPort;
+	public string Patch;
 
 	public static Options Parse(string[] args)
 	{
@@ -22,7 +23,8 @@ public sealed class Options
 				case "--user": o.UserId = long.Parse(args[i + 1]); break;
 				case "--user-name": o.UserName = args[i + 1]; break;
 				case "--backend-port": o.BackendPort = int.Parse(args[i + 1]); break;
-				default: throw new ArgumentException("unknown option " + args[i] + " (--save DIR, --scene NAME, --user ID, --user-name NAME, --backend-port N)");
+				case "--patch": o.Patch = Path.GetFullPath(args[i + 1]); break;
+				default: throw new ArgumentException("unknown option " + args[i] + " (--save DIR, --scene NAME, --user ID, --user-name NAME, --backend-port N, --patch DIR)");
 			}
 		}
 		return o;

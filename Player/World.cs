@@ -17,7 +17,8 @@ public sealed class World : IDisposable
 		world.Ntp = new NtpServer();
 		NTPTimeCheck.ntpServers = new[] { "127.0.0.1" };
 		NTPTimeCheck.ntpPort = world.Ntp.Port;
-		world.Server.AddUser(options.UserId, options.UserName, string.Empty);
+		world.Server.AddUser(options.UserId, options.UserName, world.Server.ImageUrl(options.UserId));
+		Social.Seed(world.Server, options);
 		Prime31.FacebookCombo.LocalUserId = options.UserId.ToString();
 		Prime31.FacebookCombo.LocalUserName = options.UserName;
 		Prime31.FacebookCombo.LocalAccessToken = "token-" + options.UserId;

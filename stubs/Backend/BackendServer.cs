@@ -143,6 +143,12 @@ namespace Backend
 
         #region Store (seeding and reading, for the Player and tests)
 
+        // A profile picture URL on this server (the Facebook picture CDN's part): GET answers a 1x1 PNG.
+        public string ImageUrl(long userId)
+        {
+            return Url + "/Images/" + userId + ".png";
+        }
+
         public void SetSupportedVersion(string version)
         {
             lock (sync) supportedVersion = version;
@@ -268,6 +274,14 @@ namespace Backend
                 using (var reader = new StreamReader(context.Request.InputStream, Encoding.ASCII))
                     body = reader.ReadToEnd();
                 var form = HttpUtility.ParseQueryString(body);
+                if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.StartsWith("/Images/"))
+                {
+                    var png = Convert.FromBase64String(AvatarPng);
+                    context.Response.ContentType = "image/png";
+                    context.Response.OutputStream.Write(png, 0, png.Length);
+                    context.Response.Close();
+                    return;
+                }
                 var signature = string.IsNullOrEmpty(TokenKey) ? null : context.Request.Headers[TokenKey];
                 var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
 
@@ -294,6 +308,8 @@ namespace Backend
                 try { context.Response.Abort(); } catch (Exception) { }
             }
         }
+
+        private const string AvatarPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGM4kWIEAANWAV/oF4RSAAAAAElFTkSuQmCC";
 
         private static string Envelope(int type, object data, string message)
         {

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using Backend;
+
+// What the backend stand-in holds for a run: two friends of the local user with their progress and a gift from each,
+// and with --patch DIR the folder's .txt files as data files (version = the file's write time, so an edit is newer).
+public static class Social
+{
+	public static readonly long[] FriendIds = { 2001, 2002 };
+	private static readonly string[] FriendNames = { "Astrid", "Bjorn" };
+
+	public static void Seed(BackendServer server, Options options)
+	{
+		for (int i = 0; i < FriendIds.Length; i++)
+		{
+			long id = FriendIds[i];
+			server.AddUser(id, FriendNames[i], server.ImageUrl(id));
+			server.AddFriend(options.UserId, id);
+			for (int level = 0; level < 3 - i; level++)
+				server.SetPoints(id, 0, level, 1200 - 300 * level - 400 * i, 3 - i, false);
+			server.AddGift(id, options.UserId, 0, 1);
+		}
+		if (options.Patch == null) return;
+		foreach (string file in Directory.GetFiles(options.Patch, "*.txt"))
+		{
+			int version = (int)(File.GetLastWriteTimeUtc(file) - DateTime.UnixEpoch).TotalSeconds;
+			server.AddFile(Path.GetFileNameWithoutExtension(file), version, File.ReadAllText(file));
+		}
+	}
+}
