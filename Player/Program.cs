@@ -40,7 +40,7 @@ public static class Program
 			case "help":
 				Console.WriteLine("frames N | run SECONDS | screen | tree [PATH] | click PATH | drag PATH X1 Y1 X2 Y2 [STEPS]\n" +
 					"tap X Y | swipe X1 Y1 X2 Y2 [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [STEPS] (w = world units)\n" +
-					"key escape|c|e | pause | resume | quit   (screen coordinates in pixels, 0,0 bottom left)");
+					"key escape|c|e | pause | resume | expire-token (the backend drops your Facebook token) | quit   (screen coordinates in pixels, 0,0 bottom left)");
 				break;
 			case "frames": Host.Run(int.Parse(a[1])); break;
 			case "run": Host.RunSeconds(F(a[1])); break;
@@ -65,6 +65,7 @@ public static class Program
 				break;
 			case "pause": Host.Pause(true); Host.Frame(); break;
 			case "resume": Host.Pause(false); Host.Frame(); break;
+			case "expire-token": Social.ExpireToken(); Console.WriteLine("token expired on the backend"); break;
 			case "quit": Host.Quit(); break;
 			default: Console.WriteLine("unknown command '" + a[0] + "' (help lists them)"); break;
 		}

@@ -9,8 +9,13 @@ public static class Social
 	public static readonly long[] FriendIds = { 2001, 2002 };
 	private static readonly string[] FriendNames = { "Astrid", "Bjorn" };
 
+	private static BackendServer s_Server;
+	private static Options s_Options;
+
 	public static void Seed(BackendServer server, Options options)
 	{
+		s_Server = server;
+		s_Options = options;
 		for (int i = 0; i < FriendIds.Length; i++)
 		{
 			long id = FriendIds[i];
@@ -26,5 +31,11 @@ public static class Social
 			int version = (int)(File.GetLastWriteTimeUtc(file) - DateTime.UnixEpoch).TotalSeconds;
 			server.AddFile(Path.GetFileNameWithoutExtension(file), version, File.ReadAllText(file));
 		}
+	}
+
+	// The local user's Facebook session ends on the server: the game's next call is answered "Invalid access token".
+	public static void ExpireToken()
+	{
+		s_Server.AddUser(s_Options.UserId, s_Options.UserName, s_Server.ImageUrl(s_Options.UserId), string.Empty);
 	}
 }

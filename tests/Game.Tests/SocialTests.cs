@@ -157,4 +157,31 @@ public class SocialTests : IDisposable
 		IAPManager.Instance.BuyProduct("coins_small");
 		Assert.Equal("MeasureEvent purchase [coins_small,coins_small,$0.99,USD]", MATSDK.MATBinding.Calls[3]);
 	}
+
+	private static void Login()
+	{
+		bool? done = null;
+		FacebookLoginHandler.Instance.onLoginProcessCompleted += ok => done = ok;
+		FacebookLoginHandler.Instance.Login();
+		Until(() => done == true);
+	}
+
+	[Fact]
+	public void J25_J26_FriendsPointsAndPlacesComeFromTheBackend()
+	{
+		Start();
+		Started();
+		bool updated = false, fetched = false;
+		Friends.Instance.onUpdated += () => updated = true;
+		Leaderboard.Instance.onGetLeaderboardComplete += (w, l, ok) => fetched = ok;
+		Login();
+		Leaderboard.Instance.Fetch(0, 0);
+		Until(() => updated && fetched);
+		var board = Leaderboard.Instance.GetEntry(0, 0).Entries;
+		Assert.Equal(new[] { "Astrid", "Bjorn" }, Array.ConvertAll(board, e => e.Name));
+		Assert.Equal(new[] { 1200, 800 }, Array.ConvertAll(board, e => e.Points));
+		var astrid = Friends.Instance.List.GetFriend(2001);
+		Assert.Equal(2, astrid.LevelId);
+		Assert.True(astrid.ExistsImage());
+	}
 }
