@@ -17,7 +17,8 @@ public sealed class World : IDisposable
 		world.Ntp = new NtpServer();
 		NTPTimeCheck.ntpServers = new[] { "127.0.0.1" };
 		NTPTimeCheck.ntpPort = world.Ntp.Port;
-		world.Server.AddUser(options.UserId, options.UserName, world.Server.ImageUrl(options.UserId));
+		// The backend knows the user's Facebook token from earlier runs (a save that is signed in stays signed in).
+		world.Server.AddUser(options.UserId, options.UserName, world.Server.ImageUrl(options.UserId), "token-" + options.UserId);
 		Social.Seed(world.Server, options);
 		Prime31.FacebookCombo.LocalUserId = options.UserId.ToString();
 		Prime31.FacebookCombo.LocalUserName = options.UserName;

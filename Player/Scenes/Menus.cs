@@ -102,15 +102,14 @@ public static partial class Scenes
 		Set(shop, "character", character);
 		Set(shop, "tabs", new[] { Button<UIButtonTab>("WeaponsTab", shop.transform, "LABEL_WEAPONS"),
 			Button<UIButtonTab>("OutfitsTab", shop.transform, "LABEL_OUTFITS"), Button<UIButtonTab>("RunesTab", shop.transform, "LABEL_RUNES") });
-		var achievements = Form<UIFormAchievements>(root, false, true);
+		var achievements = Animated(Form<UIFormAchievements>(root, false, true));
 		Set(achievements, "achievementPrefab", Prefab<UIAchievement>("Player/Achievement"));
+		Set(achievements, "buttonGameService", GameServicesButton(achievements.transform));
 		Form<UIFormDailyReward>(root, false, true);
 		Form<UIFormGift>(root, false);
 		Form<UIFormShopEnergy>(root, false, true);
 		Form<UIFormShopIAP>(root, false, true);
-		Form<UIFormShopSocialGifts>(root, false, true);
-		Form<UIFormFriendsInviter>(root, false, true);
-		Form<UIFormLoginReward>(root, false);
+		BuildSocialForms(root);
 		Form<UIFormRateMyApp>(root, false);
 		var narrator = Form<UIFormNarrator>(root, false);
 		var characters = new UIFormNarrator.Character[6];
@@ -158,6 +157,7 @@ public static partial class Scenes
 		Set(play, "facebookButton", Button<UIButtonBehaviour>("FacebookButton", t, "BTN_CONNECT"));
 		Set(play, "inviteButton", Button<UIButtonBehaviour>("InviteButton", t, "BTN_INVITE"));
 		Set(play, "unitPrefab", Prefab<RectTransform>("Player/EnemyIcon"));
+		Set(play, "leaderboardContent", LeaderboardContent(t));
 	}
 
 	// Redbeard on the title screen and in the shop: a Spine skeleton with a weapon slot.
@@ -230,6 +230,7 @@ public static partial class Scenes
 		Set(root, "_animator", animator);
 		var icons = Make<MapPlayerIcons>("PlayerIcons", root.transform);
 		Set(icons, "root", root);
+		Set(icons, "iconPrefab", Prefab<MapPlayerIcon>("Player/FriendIcon"));
 		Set(root, "_playerIcons", icons);
 
 		for (int w = 0; w < worlds; w++)
