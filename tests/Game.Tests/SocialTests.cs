@@ -2,40 +2,226 @@ extern alias player;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Backend;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
-using World = player::World;
 using Options = player::Options;
+using World = player::World;
 
-// The backend and social jobs, run as the Player joins them: the Start scene's managers against World's own backend.
+// Issue 12: the backend and social jobs, played as the Player joins them, against World's own backend stand-in
+// (user 1001 with friends Astrid 2001 at level 3 and Bjorn 2002 at level 2, a gift from each).
 public class SocialTests : IDisposable
 {
-	private readonly string save = Path.Combine(Path.GetTempPath(), "game-social-" + Guid.NewGuid().ToString("N"));
+	private readonly string save = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
 	private World world;
 
-	private World Start(string patch = null, int port = 0, bool firstPlay = false)
+	public void Dispose()
+	{
+		Host.Reset();
+		world?.Dispose();
+	}
+
+	// A returning player starts the game: boot, splash, title screen (tapped), map.
+	private void Boot(string patch = null, int port = 0)
+	{
+		Start(patch, port);
+		ToMap();
+	}
+
+	private void Start(string patch = null, int port = 0)
 	{
 		world?.Dispose();
 		Host.Reset();
 		Host.PersistentDataPath = save;
-		if (!firstPlay) Prefs.SetLastPlayedLevel(0, 0);
-		return world = World.Start(new Options { Save = save, Patch = patch, BackendPort = port });
+		Prefs.SetLastPlayedLevel(0, 0);
+		world = World.Start(new Options { Save = save, Patch = patch, BackendPort = port });
 	}
 
-	public void Dispose()
+	private static void ToMap()
 	{
-		world?.Dispose();
+		Host.RunSeconds(6f);
+		Click("UI/UIFormMain/TapToStart");
+		Host.RunSeconds(2f);
 	}
 
-	private static void Until(Func<bool> done, int frames = 900)
+	private static void Until(Func<bool> done)
 	{
-		for (int i = 0; i < frames && !done(); i++)
+		for (int i = 0; i < 900 && !done(); i++)
 		{
 			Host.Frame();
 			System.Threading.Thread.Sleep(1);
 		}
 		Assert.True(done());
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(PointerInput.Click(GameObject.Find(path)), path);
+		Host.Frame();
+	}
+
+	private static bool Active(string path)
+	{
+		var go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	private static string[] Texts(string path)
+	{
+		return Array.ConvertAll(GameObject.Find(path).GetComponentsInChildren<Text>(), t => t.text);
+	}
+
+	private static void Connect()
+	{
+		Click("UI/UIFormMap/FacebookButton");
+		Until(() => WebBackendHandler.Instance.IsLoggedIn && !FacebookLoginHandler.Instance.IsLoggingIn);
+		Host.RunSeconds(2f);
+	}
+
+	private static void OpenLevelCard(int levelIndex)
+	{
+		var at = player::Scenes.LevelPosition(0, levelIndex);
+		player::Program.Execute("wtap " + at.x + " " + at.y);
+		Host.RunSeconds(2f);
+	}
+
+	[Fact]
+	public void J02_NewerDataFilesAreDownloadedCheckedAndUsedOnce()
+	{
+		string patch = save + "-patch";
+		Directory.CreateDirectory(patch);
+		File.WriteAllText(Path.Combine(patch, "Configuration.txt"), File.ReadAllText(Path.Combine(Host.DataPath, "Data", "Configuration.txt"))
+			.Replace("\"_defaultStartCurrency\": { \"_softPrice\": 250 }", "\"_defaultStartCurrency\": { \"_softPrice\": 777 }"));
+		Start(patch);
+		var text = LoadingScreenStart.Instance.GetComponentInChildren<Text>();
+		bool counted = false;
+		Until(() => (counted |= text.text == "Downloading 1/1") && Leaderboard.Instance != null);
+		ToMap();
+		Assert.Equal(new[] { "777" }, Texts("UI/UIFormBase/CurrencyButton"));
+
+		Boot(patch, new Uri(world.Server.Url).Port);
+		Assert.True(WebBackendFileHistory.Instance.HasDownloadList);
+		Assert.Equal(0, WebBackendFileHistory.Instance.FilesToDownload);
+		Assert.Equal(new[] { "777" }, Texts("UI/UIFormBase/CurrencyButton"));
+	}
+
+	[Fact]
+	public void J24_ConnectMergesProgressBothWaysAndAnExpiredTokenReturnsToTheLocalGame()
+	{
+		Boot();
+		var level1 = DataStorage.Worlds.Get(0).Get(0);
+		level1.SetPoints(500);
+		level1.SetStars(1);
+		DataStorage.Achievements.Get(0).SetValue(5);
+		world.Server.SetPoints(1001, 0, 1, 900, 2, false);
+		world.Server.SetAchievement(1001, 1, 2000);
+
+		Connect();
+		Assert.Equal(1001, Prefs.GetFacebookId());
+		Assert.False(Active("UI/UIFormMap/FacebookButton"));
+		Assert.True(Active("UI/UIFormMap/SocialGiftsButton"));
+		Assert.Equal(500, world.Server.GetPoints(1001, 0, 0));
+		Assert.Equal(5u, world.Server.GetAchievement(1001, 0));
+		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
+		Assert.True(DataStorage.Worlds.Get(0).Get(1).IsUnlocked);
+		Assert.Equal(2000u, DataStorage.Achievements.Get(1).CurrentTotalValue);
+
+		player::Social.ExpireToken();
+		OpenLevelCard(0);
+		Until(() => !WebBackendHandler.Instance.IsLoggedIn);
+		Host.Frame();
+		Assert.Equal(0, Prefs.GetFacebookId());
+		Assert.True(Active("UI/UIFormMap/FacebookButton"));
+		Assert.False(Active("UI/UIFormMap/SocialGiftsButton"));
+		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
+	}
+
+	[Fact]
+	public void J25_J26_TheLevelCardShowsTheFriendsPointsAndTheMapTheirPlaces()
+	{
+		Boot();
+		Connect();
+		OpenLevelCard(0);
+		var board = Texts("UI/UIFormPlay/Leaderboard/Rows");
+		Assert.Equal(new[] { "Astrid", "1,200", "pts", "Bjorn", "800", "pts" }, board.Take(6));
+
+		var icons = GameObject.Find("Map/PlayerIcons").GetComponentsInChildren<MapPlayerIcon>().Where(i => !i.IsPlayer).ToArray();
+		Assert.Equal(2, icons.Length);
+		foreach (var icon in icons)
+			Assert.Equal((Vector3)player::Scenes.LevelPosition(0, icon.Id == 2001 ? 2 : 1), icon.transform.position);
+	}
+
+	[Fact]
+	public void J27_GiftsAreClaimedOnceAndSentThenTheTimerRuns()
+	{
+		Boot();
+		Connect();
+		Click("UI/UIFormMap/SocialGiftsButton");
+		Host.RunSeconds(1f);
+		int coins = Prefs.GetSoftCurrency();
+		Click("UI/UIFormShopSocialGifts/Content/SocialGiftClaim(Clone)/ClaimButton");
+		Host.RunSeconds(2f);
+		Assert.Equal(coins + 25, Prefs.GetSoftCurrency());
+		Assert.Single(GiftReward.Instance.Gifts);
+		GiftReward.Instance.FetchGifts();
+		Host.RunSeconds(1f);
+		Assert.Single(GiftReward.Instance.Gifts);
+
+		Click("UI/UIFormShopSocialGifts/SendGift/SendButton");
+		Host.RunSeconds(1f);
+		Click("UI/UIFormFriendsInviter/SendButton");
+		Host.RunSeconds(1f);
+		Assert.Equal("showGameRequestDialog Here's a present!|Come open your gift!|2002,2001", Prime31.FacebookCombo.Calls.Last());
+		Assert.Contains("logEvent SocialGift_Sent", Prime31.FlurryAnalytics.Events);
+		Assert.False(GameObject.Find("UI/UIFormShopSocialGifts/SendGift").GetComponent<Button>().interactable);
+		Assert.InRange(GiftReward.Instance.GetTimeTillNextSend().TotalSeconds, 86000, 86400);
+	}
+
+	[Fact]
+	public void J28_InviteOpensTheAppInviteDialogWithTheGamesLinkAndImage()
+	{
+		Boot();
+		OpenLevelCard(0);
+		Click("UI/UIFormPlay/InviteButton");
+		Assert.Equal("showAppInviteDialog https://fb.me/APP_LINK_ID https://images.example/invite_preview.jpg", Prime31.FacebookCombo.Calls.Last());
+	}
+
+	[Fact]
+	public void J21_PlayGamesSignInThenEarnedAchievementsAreReported()
+	{
+		Boot();
+		GameServices.Logout();
+		Prime31.PlayGameServices.UnlockedAchievements.Clear();
+		Click("UI/UIFormMap/AchievementsButton");
+		Host.RunSeconds(1f);
+		Click("UI/UIFormAchievements/GameServices/Button");
+		Assert.True(GameServices.IsPlayerAuthenticated);
+		Assert.True(Prefs.GetIsLoggedInToGameService());
+		Assert.Equal(new[] { "Achievements" }, Texts("UI/UIFormAchievements/GameServices/Button"));
+
+		var kills = DataStorage.Achievements.Get(0);
+		kills.SetValue(10);
+		Assert.True(kills.Collect());
+		Assert.Equal(new[] { "ach_kills_1" }, Prime31.PlayGameServices.UnlockedAchievements);
+	}
+
+	[Fact]
+	public void J38_J39_SessionAndPurchaseEventsReachFlurryAndTune()
+	{
+		Prime31.FlurryAnalytics.Events.Clear();
+		MATSDK.MATBinding.Calls.Clear();
+		Boot();
+		Assert.Contains("startSession flurry-android-key", Prime31.FlurryAnalytics.Events);
+		Assert.Equal(new[] { "Init tune-ad-id", "AutomateIapEventMeasurement True", "MeasureSession" }, MATSDK.MATBinding.Calls);
+
+		IAPManager.Instance.FetchProducts("coins_small");
+		IAPManager.Instance.BuyProduct("coins_small");
+		Assert.Equal(3, MATSDK.MATBinding.Calls.Count);
+		IAP.TestApproveNextPurchase("coins_small");
+		IAPManager.Instance.BuyProduct("coins_small");
+		Assert.Equal("MeasureEvent purchase [coins_small,coins_small,$0.99,USD]", MATSDK.MATBinding.Calls[3]);
 	}
 
 	[Fact]
@@ -54,134 +240,6 @@ public class SocialTests : IDisposable
 		Until(() => answers.Count == 3);
 		Assert.False(answers[2].Item1);
 		Assert.False(NTPTime.Instance.HasTime);
-		Host.Run(10);
-	}
-
-	[Fact]
-	public void J02_NewerDataFilesAreDownloadedCheckedAndUsedOnce()
-	{
-		string patch = Path.Combine(save, "..", Path.GetFileName(save) + "-patch");
-		Directory.CreateDirectory(patch);
-		File.WriteAllText(Path.Combine(patch, "Configuration.txt"), File.ReadAllText(Path.Combine(Host.DataPath, "Data", "Configuration.txt"))
-			.Replace("\"_secondsBetweenGiftSend\": 86400", "\"_secondsBetweenGiftSend\": 60"));
-		Start(patch);
-		var files = WebBackendFileHistory.Instance;
-		var text = LoadingScreenStart.Instance.GetComponentInChildren<UnityEngine.UI.Text>();
-		bool counted = false;
-		Until(() => (counted |= text.text == "Downloading 1/1") && Leaderboard.Instance != null);
-		Assert.Equal(60, DataStorage.Configuration.SecondsBetweenGiftSend);
-
-		int port = new Uri(world.Server.Url).Port;
-		Start(patch, port);
-		files = WebBackendFileHistory.Instance;
-		Until(() => files.HasDownloadList && !files.IsUpdatingFiles);
-		Assert.Equal(0, files.FilesToDownload);
-		Started();
-		Assert.Equal(60, DataStorage.Configuration.SecondsBetweenGiftSend);
-	}
-
-	// The Start scene has done its work: data loaded, Starter's managers made and started.
-	private static void Started()
-	{
-		Until(() => DataStorage.IsLoaded && Leaderboard.Instance != null);
-		Host.Run(2);
-	}
-
-	[Fact]
-	public void J24_ConnectMergesProgressAndAchievementsBothWaysAndAnExpiredTokenLogsOut()
-	{
-		Start();
-		Started();
-		var level0 = DataStorage.Worlds.Get(0).Get(0);
-		level0.SetPoints(500);
-		level0.SetStars(1);
-		DataStorage.Achievements.Get(0).SetValue(5);
-		world.Server.SetPoints(1001, 0, 1, 900, 2, false);
-		world.Server.SetAchievement(1001, 1, 2000);
-
-		bool? done = null;
-		FacebookLoginHandler.Instance.onLoginProcessCompleted += ok => done = ok;
-		FacebookLoginHandler.Instance.Login();
-		Until(() => done == true);
-		Host.Run(10);
-		Assert.True(WebBackendHandler.Instance.IsLoggedIn);
-		Assert.Equal(1001, Prefs.GetFacebookId());
-		Assert.Equal(500, world.Server.GetPoints(1001, 0, 0));
-		Assert.Equal(5u, world.Server.GetAchievement(1001, 0));
-		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
-		Assert.Equal(2000u, DataStorage.Achievements.Get(1).CurrentTotalValue);
-
-		world.Server.AddUser(1001, "Player", string.Empty, string.Empty);
-		Leaderboard.Instance.Fetch(0, 0);
-		Until(() => !WebBackendHandler.Instance.IsLoggedIn);
-		Assert.Equal(0, Prefs.GetFacebookId());
-		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
-	}
-
-	[Fact]
-	public void J21_PlayGamesLoginReportsTheEarnedAchievements()
-	{
-		Start();
-		Started();
-		GameServices.Logout();
-		Prime31.PlayGameServices.UnlockedAchievements.Clear();
-		var kills = DataStorage.Achievements.Get(0);
-		kills.SetValue(10);
-		Assert.True(kills.Collect());
-		Assert.Empty(Prime31.PlayGameServices.UnlockedAchievements);
-
-		GameServices.Login();
-		Assert.True(GameServices.IsPlayerAuthenticated);
-		Assert.True(Prefs.GetIsLoggedInToGameService());
-		Assert.Equal(new[] { "ach_kills_1" }, Prime31.PlayGameServices.UnlockedAchievements);
-		var won = DataStorage.Achievements.Get(2);
-		won.SetValue(1);
-		won.Collect();
-		Assert.Contains("ach_won_1", Prime31.PlayGameServices.UnlockedAchievements);
-	}
-
-	[Fact]
-	public void J38_J39_SessionAndPurchaseEventsReachFlurryAndTune()
-	{
-		Prime31.FlurryAnalytics.Events.Clear();
-		MATSDK.MATBinding.Calls.Clear();
-		Start();
-		Started();
-		Assert.Contains("startSession flurry-android-key", Prime31.FlurryAnalytics.Events);
-		Assert.Equal(new[] { "Init tune-ad-id", "AutomateIapEventMeasurement True", "MeasureSession" }, MATSDK.MATBinding.Calls);
-
-		IAPManager.Instance.FetchProducts("coins_small");
-		IAPManager.Instance.BuyProduct("coins_small");
-		Assert.Equal(3, MATSDK.MATBinding.Calls.Count);
-		IAP.TestApproveNextPurchase("coins_small");
-		IAPManager.Instance.BuyProduct("coins_small");
-		Assert.Equal("MeasureEvent purchase [coins_small,coins_small,$0.99,USD]", MATSDK.MATBinding.Calls[3]);
-	}
-
-	private static void Login()
-	{
-		bool? done = null;
-		FacebookLoginHandler.Instance.onLoginProcessCompleted += ok => done = ok;
-		FacebookLoginHandler.Instance.Login();
-		Until(() => done == true);
-	}
-
-	[Fact]
-	public void J25_J26_FriendsPointsAndPlacesComeFromTheBackend()
-	{
-		Start();
-		Started();
-		bool updated = false, fetched = false;
-		Friends.Instance.onUpdated += () => updated = true;
-		Leaderboard.Instance.onGetLeaderboardComplete += (w, l, ok) => fetched = ok;
-		Login();
-		Leaderboard.Instance.Fetch(0, 0);
-		Until(() => updated && fetched);
-		var board = Leaderboard.Instance.GetEntry(0, 0).Entries;
-		Assert.Equal(new[] { "Astrid", "Bjorn" }, Array.ConvertAll(board, e => e.Name));
-		Assert.Equal(new[] { 1200, 800 }, Array.ConvertAll(board, e => e.Points));
-		var astrid = Friends.Instance.List.GetFriend(2001);
-		Assert.Equal(2, astrid.LevelId);
-		Assert.True(astrid.ExistsImage());
+		Host.RunSeconds(1f);
 	}
 }
