@@ -139,6 +139,7 @@ public static partial class Scenes
 		Set(pause, "pauseResumeButton", Button<UIButtonBehaviour>("Resume", pt, "BTN_RESUME"));
 		Set(pause, "currentObjectives", LargeObjectives(pt));
 		Set(pause, "unitPrefab", UnitIcon(pt));
+		SocialRow(pause, "leaderboardContent", "facebookButton", "inviteButton");
 
 		var endGame = Form<UIFormEndGame>(root, false, true);
 		var claim = Make<UISubClaimReward>("ClaimReward", endGame.transform);
@@ -171,6 +172,7 @@ public static partial class Scenes
 		Set(high, "buttonSuccesNext", Button<UIButtonBehaviour>("Next", won, "BTN_NEXT"));
 		Set(high, "buttonFailureHome", Button<UIButtonBehaviour>("Home", lost, "BTN_HOME"));
 		Set(high, "buttonFailureReplay", EnergyButton("Replay", lost, "BTN_REPLAY"));
+		SocialRow(high, "leaderboardContent", "facebookLoginButton", "facebookInviteButton");
 		Set(endGame, "subHighscore", high);
 		Set(endGame, "pageChangeDelay", 0.5f);
 

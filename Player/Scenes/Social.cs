@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -72,6 +70,14 @@ public static partial class Scenes
 		return content;
 	}
 
+	// The social row of the pause form and the results page: the leaderboard, Connect and Invite.
+	private static void SocialRow(Component form, string leaderboard, string connect, string invite)
+	{
+		Set(form, leaderboard, LeaderboardContent(form.transform));
+		Set(form, connect, Button<UIButtonBehaviour>("FacebookButton", form.transform, "BTN_CONNECT"));
+		Set(form, invite, Button<UIButtonBehaviour>("InviteButton", form.transform, "BTN_INVITE"));
+	}
+
 	private static GameObject BuildLeaderboardPlayer()
 	{
 		var row = new GameObject("LeaderboardPlayer", typeof(RectTransform)).AddComponent<UILeaderboardPlayer>();
@@ -91,15 +97,9 @@ public static partial class Scenes
 		Set(content, "contentInteraction", button);
 		Set(content, "gameServiceText", button.transform.GetChild(0).GetComponent<Text>());
 		Set(content, "authenticationErrorKey", "GS_AUTH_ERROR");
-		var uiType = typeof(UIGameServicesContent).GetNestedType("GameServiceUI", BindingFlags.NonPublic);
 		foreach (var name in new[] { "googlePlayGamesUI", "gameCenterUI" })
-		{
-			object ui = Activator.CreateInstance(uiType);
-			uiType.GetField("icon").SetValue(ui, Make<Image>(name, go.transform));
-			uiType.GetField("loginText").SetValue(ui, "GS_LOGIN");
-			uiType.GetField("achievementsText").SetValue(ui, "GS_ACHIEVEMENTS");
-			Set(content, name, ui);
-		}
+			Set(content, name, Nested(typeof(UIGameServicesContent), "GameServiceUI", ("icon", Make<Image>(name, go.transform)),
+				("loginText", "GS_LOGIN"), ("achievementsText", "GS_ACHIEVEMENTS")));
 		go.SetActive(true);
 		return content;
 	}
@@ -117,24 +117,6 @@ public static partial class Scenes
 		Set(claim, "widthAnimationCurve", new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f)));
 		Set(claim, "widthScaleDuration", 0.25f);
 		return claim.gameObject;
-	}
-
-	// A chest that opens to show its contents ("+25 Coins").
-	private static UIChest Chest(Transform parent)
-	{
-		var chest = Make<UIChest>("Chest", parent);
-		var texts = Make("Texts", chest.transform);
-		Set(chest, "textRootObj", texts);
-		Set(chest, "textModifiers", new UIModifier[0]);
-		foreach (var name in new[] { "contentSoft", "contentHard", "contentEnergy" })
-		{
-			object content = Get<object>(chest, name);
-			var label = Label(name, texts.transform, "");
-			content.GetType().GetField("text").SetValue(content, label);
-			content.GetType().GetField("outline").SetValue(content, label.gameObject.AddComponent<Outline>());
-			content.GetType().GetField("key").SetValue(content, name == "contentSoft" ? "COINS" : "");
-		}
-		return chest;
 	}
 
 	// A friend in the picker: picture, name and the toggle that selects them (on, as the picker opens with all).

@@ -87,6 +87,37 @@ public class SocialTests : IDisposable
 		Host.RunSeconds(2f);
 	}
 
+	// Level 1 from its card, won with three throws (a stroke from the hero to a lane, then down the lane).
+	private static void WinLevelOne()
+	{
+		OpenLevelCard(0);
+		Click("UI/UIFormPlay/PlayButton");
+		Until(() => UnityEngine.Object.FindObjectsOfType<AiControls>().Count(a => a.State == AiControls.EState.Alive) == 3);
+		Vector3 hero = player::Scenes.HeroPosition;
+		foreach (int lane in new[] { 3, 4, 1 })
+		{
+			float y = WaveUtility.GetLaneYPosition(lane);
+			var points = new[] { new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y) };
+			var phase = TouchPhase.Began;
+			for (int i = 0; i <= 40; i++, phase = TouchPhase.Moved)
+			{
+				Host.Touch(0, phase, Camera.main.WorldToScreenPoint(i <= 20 ? Vector2.Lerp(points[0], points[1], i / 20f) : Vector2.Lerp(points[1], points[2], (i - 20) / 20f)));
+				Host.Frame();
+			}
+			Host.Touch(0, TouchPhase.Stationary, Camera.main.WorldToScreenPoint(points[2]));
+			Host.Frame();
+			Host.Touch(0, TouchPhase.Ended, Camera.main.WorldToScreenPoint(points[2]));
+			Host.Frame();
+			Until(() => ((PlayerControls)Game.Instance.GetPlayer(0).Controls).Weapon.State == EIWeapon.EState.Held);
+		}
+		Until(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible);
+		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
+		Until(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating));
+		for (int i = 0; i < 3; i++) PointerInput.Click(GameObject.Find("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim"));
+		Until(() => Active("GameUI/UIFormEndGame/Highscore/Won"));
+		Host.RunSeconds(2f);
+	}
+
 	[Fact]
 	public void J02_NewerDataFilesAreDownloadedCheckedAndUsedOnce()
 	{
@@ -127,6 +158,9 @@ public class SocialTests : IDisposable
 		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
 		Assert.True(DataStorage.Worlds.Get(0).Get(1).IsUnlocked);
 		Assert.Equal(2000u, DataStorage.Achievements.Get(1).CurrentTotalValue);
+		Click("UI/UIFormLoginReward/ClaimButton");
+		Assert.True(DataStorage.Equipment.Get(DataStorage.Configuration.LoginRewardEquipmentId).IsUnlocked);
+		Assert.False(Active("UI/UIFormLoginReward"));
 
 		player::Social.ExpireToken();
 		OpenLevelCard(0);
@@ -136,6 +170,9 @@ public class SocialTests : IDisposable
 		Assert.True(Active("UI/UIFormMap/FacebookButton"));
 		Assert.False(Active("UI/UIFormMap/SocialGiftsButton"));
 		Assert.Equal(900, DataStorage.Worlds.Get(0).Get(1).Points);
+		Click("UI/UIFormPlay/BackButton");
+		Connect();
+		Assert.False(Active("UI/UIFormLoginReward"));
 	}
 
 	[Fact]
@@ -151,6 +188,16 @@ public class SocialTests : IDisposable
 		Assert.Equal(2, icons.Length);
 		foreach (var icon in icons)
 			Assert.Equal((Vector3)player::Scenes.LevelPosition(0, icon.Id == 2001 ? 2 : 1), icon.transform.position);
+
+		WinLevelOne();
+		int points = DataStorage.Worlds.Get(0).Get(0).Points;
+		Assert.True(points > 0);
+		Assert.Equal(points, world.Server.GetPoints(1001, 0, 0));
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		Host.RunSeconds(4f);
+		OpenLevelCard(0);
+		Assert.Equal(new[] { "Astrid", "1,200", "pts", "You", points.ToString("#,##0"), "pts", "Bjorn", "800", "pts" },
+			Texts("UI/UIFormPlay/Leaderboard/Rows"));
 	}
 
 	[Fact]
@@ -222,6 +269,11 @@ public class SocialTests : IDisposable
 		IAP.TestApproveNextPurchase("coins_small");
 		IAPManager.Instance.BuyProduct("coins_small");
 		Assert.Equal("MeasureEvent purchase [coins_small,coins_small,$0.99,USD]", MATSDK.MATBinding.Calls[3]);
+
+		WinLevelOne();
+		var events = Prime31.FlurryAnalytics.Events;
+		Assert.True(events.IndexOf("logEvent Level_Started {Level=0000}") < events.IndexOf("logEvent Level_Completed {Level=0000}"));
+		Assert.Contains("logEvent Level_Started {Level=0000}", events);
 	}
 
 	[Fact]
