@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using Backend;
 
-// What the backend stand-in holds for a run: two friends of the local user with their progress and a gift from each,
+// What the backend stand-in holds for a run: two friends of the local user with their progress and a gift from each
+// (or, as --user 2001, Astrid's progress as the user's own and Bjorn as her friend),
 // and with --patch DIR the folder's .txt files as data files (version = the file's write time, so an edit is newer).
 public static class Social
 {
@@ -19,10 +20,12 @@ public static class Social
 		for (int i = 0; i < FriendIds.Length; i++)
 		{
 			long id = FriendIds[i];
-			server.AddUser(id, FriendNames[i], server.ImageUrl(id));
-			server.AddFriend(options.UserId, id);
 			for (int level = 0; level < 3 - i; level++)
 				server.SetPoints(id, 0, level, 1200 - 300 * level - 400 * i, 3 - i, false);
+			if (id == options.UserId)
+				continue; // --user 2001: the user is Astrid, whose progress is then the user's cloud progress
+			server.AddUser(id, FriendNames[i], server.ImageUrl(id));
+			server.AddFriend(options.UserId, id);
 			server.AddGift(id, options.UserId, 0, 1);
 		}
 		if (options.Patch == null) return;
