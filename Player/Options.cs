@@ -10,6 +10,7 @@ public sealed class Options
 	public string UserName = "Player";
 	public int BackendPort;
 	public string Patch;
+	public int Level;
 
 	public static Options Parse(string[] args)
 	{
@@ -24,7 +25,8 @@ public sealed class Options
 				case "--user-name": o.UserName = args[i + 1]; break;
 				case "--backend-port": o.BackendPort = int.Parse(args[i + 1]); break;
 				case "--patch": o.Patch = Path.GetFullPath(args[i + 1]); break;
-				default: throw new ArgumentException("unknown option " + args[i] + " (--save DIR, --scene NAME, --user ID, --user-name NAME, --backend-port N, --patch DIR)");
+				case "--level": o.Level = int.Parse(args[i + 1]); break;
+				default: throw new ArgumentException("unknown option " + args[i] + " (--save DIR, --scene NAME, --user ID, --user-name NAME, --backend-port N, --patch DIR, --level ID)");
 			}
 		}
 		return o;
