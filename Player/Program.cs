@@ -40,8 +40,8 @@ public static class Program
 			case "help":
 				Console.WriteLine("frames N | run SECONDS | screen | tree [PATH] | click PATH | drag PATH X1 Y1 X2 Y2 [STEPS]\n" +
 					"tap X Y | swipe X1 Y1 X2 Y2 [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [STEPS] (w = world units)\n" +
-					"type PATH TEXT | key escape|c|e | pause | resume | quit   (screen coordinates in pixels, 0,0 bottom left;\n" +
-					"a path part NAME[i] is the i-th active child of that name, as 'screen' prints it)");
+					"type PATH TEXT | key escape|c|e | pause | resume | expire-token (the backend drops your Facebook token) | quit\n" +
+					"(screen coordinates in pixels, 0,0 bottom left; a path part NAME[i] is the i-th active child of that name, as 'screen' prints it)");
 				break;
 			case "frames": Host.Run(int.Parse(a[1])); break;
 			case "run": Host.RunSeconds(F(a[1])); break;
@@ -70,6 +70,7 @@ public static class Program
 				break;
 			case "pause": Host.Pause(true); Host.Frame(); break;
 			case "resume": Host.Pause(false); Host.Frame(); break;
+			case "expire-token": Social.ExpireToken(); Console.WriteLine("token expired on the backend"); break;
 			case "quit": Host.Quit(); break;
 			default: Console.WriteLine("unknown command '" + a[0] + "' (help lists them)"); break;
 		}
