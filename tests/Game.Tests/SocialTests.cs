@@ -92,6 +92,9 @@ public class SocialTests : IDisposable
 	{
 		OpenLevelCard(0);
 		Click("UI/UIFormPlay/PlayButton");
+		// level 1's tutorial throws once, then "GO!" hands the level over
+		for (int i = 0; i < 3600 && !(Game.Instance != null && !Game.Instance.Statistics.isEnabled && UIManager.Instance.GetForm<UIFormTutorial>().IsInputEnabled); i++) Host.Frame();
+		PointerInput.Click(GameObject.Find("GameUI/UIFormTutorial/Continue"));
 		Until(() => UnityEngine.Object.FindObjectsOfType<AiControls>().Count(a => a.State == AiControls.EState.Alive) == 3);
 		Vector3 hero = player::Scenes.HeroPosition;
 		foreach (int lane in new[] { 3, 4, 1 })
