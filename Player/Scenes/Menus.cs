@@ -98,16 +98,13 @@ public static partial class Scenes
 		Set(bar, "repositionRect", energyBar.transform);
 
 		Form<UIFormSettings>(root, false, true);
-		var shop = Form<UIFormCharacter>(root, false, true);
-		Set(shop, "character", character);
-		Set(shop, "tabs", new[] { Button<UIButtonTab>("WeaponsTab", shop.transform, "LABEL_WEAPONS"),
-			Button<UIButtonTab>("OutfitsTab", shop.transform, "LABEL_OUTFITS"), Button<UIButtonTab>("RunesTab", shop.transform, "LABEL_RUNES") });
+		BuildCharacterShop(root, character);
 		var achievements = Form<UIFormAchievements>(root, false, true);
 		Set(achievements, "achievementPrefab", Prefab<UIAchievement>("Player/Achievement"));
 		Form<UIFormDailyReward>(root, false, true);
 		Form<UIFormGift>(root, false);
-		Form<UIFormShopEnergy>(root, false, true);
-		Form<UIFormShopIAP>(root, false, true);
+		BuildShopEnergy(root);
+		BuildShopIAP(root);
 		Form<UIFormShopSocialGifts>(root, false, true);
 		Form<UIFormFriendsInviter>(root, false, true);
 		Form<UIFormLoginReward>(root, false);
@@ -116,9 +113,9 @@ public static partial class Scenes
 		var characters = new UIFormNarrator.Character[6];
 		for (int i = 0; i < characters.Length; i++) characters[i] = new UIFormNarrator.Character { key = (ENarrator)i, assetId = 90 + i };
 		Set(narrator, "characters", characters);
-		Form<UIFormBuyConfirmation>(root, false, true);
+		BuildBuyConfirmation(root);
 		Form<UIFormConfirmation>(root, false, true);
-		Form<UIFormPleaseWait>(root, false);
+		BuildPleaseWait(root);
 
 		var quit = Form<UIFormQuitConfirmation>(root, false, true);
 		Set(quit, "label", Label("Label", quit.transform, "", "LABEL_QUIT_CONFIRM"));

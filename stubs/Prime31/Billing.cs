@@ -61,7 +61,7 @@ public static class IAP
 		foreach (string sku in androidSkus) {
 			products.Add(new IAPProduct { productId = sku, title = sku, description = string.Empty, price = ProductPrice, currencyCode = CurrencyCode });
 		}
-		completionHandler(products);
+		IAPCallbacks.Later(() => completionHandler(products));
 	}
 
 	public static void purchaseConsumableProduct(string productId, Action<bool, string> completionHandler)
@@ -81,5 +81,29 @@ public static class IAP
 		Debug.Log("IAP purchase of " + productId + " approved by test");
 		GoogleIABManager.RaisePurchase(purchase, null);
 		completionHandler(true, string.Empty);
+	}
+}
+
+// The store's answers reach the game on a later frame, as the plug-in's UnitySendMessage calls do.
+public class IAPCallbacks : MonoBehaviour
+{
+	static IAPCallbacks s_Runner;
+	readonly List<Action> pending = new List<Action>();
+
+	internal static void Later(Action answer)
+	{
+		if (s_Runner == null) {
+			var go = new GameObject("IAPCallbacks");
+			DontDestroyOnLoad(go);
+			s_Runner = go.AddComponent<IAPCallbacks>();
+		}
+		s_Runner.pending.Add(answer);
+	}
+
+	void Update()
+	{
+		Action[] answers = pending.ToArray();
+		pending.Clear();
+		foreach (Action answer in answers) answer();
 	}
 }

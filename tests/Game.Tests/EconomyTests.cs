@@ -1,0 +1,175 @@
+extern alias player;
+using System;
+using System.IO;
+using Heyzap;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Options = player::Options;
+using Scenes = player::Scenes;
+using World = player::World;
+
+// Issue 10: energy, store, ads, runes and the character shop, booted through the Player's scene builders.
+public class EconomyTests : IDisposable
+{
+	World world;
+	string save;
+
+	// A returning player (level 1 played) starts the game; 'before' sets saved values first.
+	void Boot(Action before = null)
+	{
+		Host.Reset();
+		if (world != null) world.Dispose();
+		Host.PersistentDataPath = save = save ?? Path.Combine(Path.GetTempPath(), "economy-tests-" + Guid.NewGuid().ToString("N"));
+		Prefs.SetLastPlayedLevel(0, 0);
+		if (before != null) before();
+		world = World.Start(new Options { Save = save });
+		Host.RunSeconds(6f);
+		Click("UI/UIFormMain/TapToStart");
+		Host.RunSeconds(1f);
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		if (world != null) world.Dispose();
+	}
+
+	static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }
+
+	static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	static bool Click(string path)
+	{
+		var go = GameObject.Find(path);
+		Assert.True(go != null, path);
+		bool taken = PointerInput.Click(go);
+		Host.RunSeconds(1f);
+		return taken;
+	}
+
+	static void Tap(Vector2 world)
+	{
+		Vector2 p = Camera.main.WorldToScreenPoint(world);
+		Host.Touch(0, TouchPhase.Began, p);
+		Host.Frame();
+		Host.Touch(0, TouchPhase.Ended, p);
+		Host.Run(30);
+	}
+
+	[Fact]
+	public void J13_EnergyAtZeroOpensTheShop_FreeRefillOnce_ThenForCoins_AndRegenerates()
+	{
+		Boot(() => { Prefs.SetEnergyCount(0); Prefs.SetDateTime("Energy_Time", DateTime.UtcNow, CPlayerPrefs.EPriority.Important); });
+		Tap(Scenes.LevelPosition(0, 0));
+		Click("UI/UIFormPlay/PlayButton");
+		Assert.Equal(0, Energy.Instance.Value);
+		Assert.True(Form<UIFormShopEnergy>().IsVisible);
+		Assert.True(GameObject.Find("UI/UIFormShopEnergy/Refill/Free") != null);
+
+		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Assert.Equal((5, 250, 1), (Energy.Instance.Value, Prefs.GetSoftCurrency(), Prefs.GetFreeEnergyCount()));
+		Assert.False(Form<UIFormShopEnergy>().IsVisible);
+
+		// Two levels played (the Play button spends with UseEnergy), then a refill for coins.
+		Energy.Instance.UseEnergy();
+		Energy.Instance.UseEnergy();
+		Click("UI/EnergyBar/EnergyButton");
+		Assert.Equal("100", Text("UI/UIFormShopEnergy/Refill/Price"));
+		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Assert.Equal("100", Text("UI/UIFormBuyConfirmation/Price"));
+		Click("UI/UIFormBuyConfirmation/Yes");
+		Assert.Equal((5, 150), (Energy.Instance.Value, Prefs.GetSoftCurrency()));
+
+		// Too few coins: refused, the coin shop opens instead.
+		Energy.Instance.UseEnergy();
+		Prefs.RemoveSoftCurrency(100);
+		Click("UI/EnergyBar/EnergyButton");
+		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Assert.True(Form<UIFormShopIAP>().IsVisible);
+		Assert.False(Form<UIFormBuyConfirmation>().IsVisible);
+		Assert.Equal((4, 50), (Energy.Instance.Value, Prefs.GetSoftCurrency()));
+
+		// Back five minutes later: one energy has come back.
+		Boot(() => Prefs.SetDateTime("Energy_Time", DateTime.UtcNow.AddSeconds(-DataStorage.Configuration.EnergyRegenerationTime - 10), CPlayerPrefs.EPriority.Important));
+		Assert.Equal(5, Energy.Instance.Value);
+	}
+
+	[Fact]
+	public void J14_StoreListsProducts_PurchaseUnpaidFails_ApprovedOneCreditsOnce()
+	{
+		Boot();
+		Assert.NotNull(IAPManager.Instance.GetComponentInChildren<IAPAndroid>());
+		Click("UI/UIFormBase/CurrencyButton");
+		Assert.Equal("Bag of Coins", Text("UI/UIFormShopIAP/Products/coins_small/Title"));
+		Assert.Equal("Starter Pack", Text("UI/UIFormShopIAP/Products/starter_pack/Title"));
+		Assert.Equal("$0.99 USD", Text("UI/UIFormShopIAP/Products/energy_pack/Price"));
+
+		Click("UI/UIFormShopIAP/Products/coins_small/Buy");
+		Assert.Equal(250, Prefs.GetSoftCurrency());
+		Assert.Equal("The purchase failed.", Text("UI/UIFormPleaseWait/TextOnly/Text"));
+		Click("UI/UIFormPleaseWait/Close");
+
+		IAP.TestApproveNextPurchase("starter_pack");
+		Click("UI/UIFormShopIAP/Products/starter_pack/Buy");
+		Assert.Equal((1250, 3, 7), (Prefs.GetSoftCurrency(), Prefs.GetInventoryItem(1), Energy.Instance.Maximum));
+		Assert.True(Prefs.GetHasBoughtProduct("starter_pack"));
+		Assert.False(Form<UIFormShopIAP>().IsVisible);
+		Click("UI/UIFormBase/CurrencyButton");
+		Assert.Null(GameObject.Find("UI/UIFormShopIAP/Products/starter_pack"));
+		Click("UI/UIFormShopIAP/Products/coins_small/Buy");
+		Assert.Equal(1250, Prefs.GetSoftCurrency());
+	}
+
+	[Fact]
+	public void J15_J16_RewardVideoGivesEnergyThenCoolsDown_StartupInterstitialShows()
+	{
+		HeyzapAds.Calls.Clear();
+		Boot(() => Prefs.SetFirstOpened(DateTime.UtcNow.AddHours(-1)));
+		Assert.Contains("HZInterstitialAd.Show", HeyzapAds.Calls);
+
+		Click("UI/EnergyBar/EnergyButton");
+		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Host.RunSeconds(2f);
+		Assert.Equal(6, Energy.Instance.Value);
+		Click("UI/EnergyBar/EnergyButton");
+		Assert.False(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Assert.Matches(@"^0:(10:00|09:\d\d)$", Text("UI/UIFormShopEnergy/Video/Cooldown"));
+
+		Prefs.SetLastRewardVideoTime("energy", DateTime.UtcNow.AddMinutes(-11));
+		Host.Run(2);
+		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Host.RunSeconds(2f);
+		Assert.Equal(7, Energy.Instance.Value);
+	}
+
+	[Fact]
+	public void J19_CharacterShopSellsAndEquips_RefusesWithoutCoins_UpgradesRunes()
+	{
+		Boot(() => Prefs.AddSoftCurrency(200));
+		Click("UI/UIFormMap/ShopButton");
+		Assert.Equal("Old Axe", Text("UI/UIFormCharacter/Title"));
+		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
+		Host.RunSeconds(1f);
+		Assert.Equal(("Golden Axe", "300"), (Text("UI/UIFormCharacter/Title"), Text("UI/UIFormCharacter/BuyContent/Price")));
+		Click("UI/UIFormCharacter/BuyContent/Buy");
+		Click("UI/UIFormBuyConfirmation/Yes");
+		Assert.Equal((150, 2), (Prefs.GetSoftCurrency(), Prefs.GetPlayerEquipment(0, EEquipmentType.Weapon)));
+		Assert.True(DataStorage.Equipment.Get(2).IsUnlocked);
+
+		Click("UI/UIFormCharacter/OutfitsTab");
+		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
+		Host.RunSeconds(1f);
+		Assert.Equal("200", Text("UI/UIFormCharacter/BuyContent/Price"));
+		Click("UI/UIFormCharacter/BuyContent/Buy");
+		Assert.True(Form<UIFormShopIAP>().IsVisible);
+		Assert.False(DataStorage.Equipment.Get(3).IsUnlocked);
+		Click("UI/UIFormShopIAP/Close");
+
+		Click("UI/UIFormCharacter/RunesTab");
+		Click("UI/UIFormCharacter/BuyContent/Buy");
+		Click("UI/UIFormBuyConfirmation/Yes");
+		Assert.Equal((0, 1), (Prefs.GetSoftCurrency(), Prefs.GetSkillPoint(0)));
+	}
+}
