@@ -28,6 +28,7 @@ public static partial class Scenes
 		var camera = cameraObject.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = CameraSize;
+		BuildPowerParts(camera);
 
 		var level = Make<LevelController>("Level");
 		var lt = level.transform;
@@ -129,6 +130,7 @@ public static partial class Scenes
 			("showModifier", extra.gameObject.AddComponent<UITextColorModifier>()), ("addPointsModifier", extra.gameObject.AddComponent<UIScaleModifier>())));
 		Set(game, "objectiveHandler", Nested(typeof(UIFormGame), "UIObjectiveHandler", ("prefab", ObjectiveSign(game.transform)), ("rootObject", game.transform),
 			("cogRotationModifier", Make<UIRotationModifier>("Cog", game.transform))));
+		BuildOrbs(game);
 
 		var pause = Form<UIFormPause>(root, false, true);
 		var pt = pause.transform;
@@ -207,7 +209,7 @@ public static partial class Scenes
 		var notify = Form<UIFormObjectiveNotify>(root, true);
 		Set(notify, "pointPrefab", Notification("PointNotification", notify.transform, true));
 		Set(notify, "questPrefab", Notification("QuestNotification", notify.transform, false));
-		Set(Form<UIFormConsumables>(root, false, true), "contentSizes", new[] { 400f });
+		BuildRuneShop(root);
 		Form<UIFormNarrator>(root, false);
 		Form<UIFormTutorial>(root, false);
 		Form<UIFormGMTargets>(root, false);
@@ -224,10 +226,10 @@ public static partial class Scenes
 		Set(energyBar, "_isVisible", false);
 		Set(bar, "repositionForm", energyBar);
 		Set(bar, "repositionRect", energyBar.transform);
-		Form<UIFormShopEnergy>(root, false, true);
-		Form<UIFormShopIAP>(root, false, true);
-		Form<UIFormBuyConfirmation>(root, false, true);
-		Form<UIFormPleaseWait>(root, false);
+		BuildShopEnergy(root);
+		BuildShopIAP(root);
+		BuildBuyConfirmation(root);
+		BuildPleaseWait(root);
 	}
 
 	// The in-level objective sign: one axe decoration per objective index, each with the three modifiers it plays.
@@ -327,16 +329,8 @@ public static partial class Scenes
 		}
 		Host.RegisterPrefab("Equipment/OutfitSailor", () => Make<EIOutfit>("OutfitSailor").gameObject);
 		Host.RegisterPrefab("Equipment/OutfitViking", () => Make<EIOutfit>("OutfitViking").gameObject);
-		foreach (var name in new[] { "LightningStrike", "IceStorm", "DeathAxe" })
-		{
-			string n = name;
-			Host.RegisterPrefab("Powers/" + n, () => Make<PowerAsset>(n).gameObject);
-		}
-		Host.RegisterPrefab("Powers/Trap", () => Make<Trap>("Trap").gameObject);
+		RegisterPowers();
 		Host.RegisterPrefab("Effects/Fire", () => Make<Effect>("Fire").gameObject);
-		Host.RegisterPrefab("Effects/Ice", () => Make<EffectIce>("Ice").gameObject);
-		Host.RegisterPrefab("Effects/Lightning", () => Make<Effect>("Lightning").gameObject);
-		Host.RegisterPrefab("Effects/DeathAxe", () => Make<Effect>("DeathAxe").gameObject);
 		Host.RegisterPrefab("Effects/UnitPoof", () => Make<EffectUnitPoof>("UnitPoof").gameObject);
 		Host.RegisterPrefab("Drops/Coin", () => BuildDrop<DropItemSoftCurrency>("Coin", EDropType.SoftCurrency));
 		Host.RegisterPrefab("Drops/Energy", () => BuildDrop<DropItemEnergy>("Energy", EDropType.Energy));

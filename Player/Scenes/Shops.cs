@@ -183,4 +183,179 @@ public static partial class Scenes
 	}
 
 	#endregion
+
+	#region Runes
+
+	// The rune orbs of the level HUD: one per rune of the data, named after it; UIFormGame shows the available ones.
+	private static void BuildOrbs(UIFormGame game)
+	{
+		var root = Make("Orbs", game.transform);
+		var background = Make<UIOrbBackground>("Background", root.transform);
+		Set(game, "orbRootTransform", root.transform);
+		Set(game, "orbBackground", background);
+		Set(game, "defaultOrb", Orb("Orb", background.transform, -1));
+		var runes = DataStorage.Consumables;
+		var orbs = new UIOrb[runes.Count];
+		var positions = new Vector2[runes.Count];
+		for (int i = 0; i < orbs.Length; i++)
+		{
+			orbs[i] = Orb(runes.GetAt(i).AnalyticsName, background.transform, runes.GetAt(i).Id);
+			positions[i] = new Vector2(-540f + 90f * i, -300f);
+		}
+		Set(game, "orbs", orbs);
+		Set(game, "orbPositions", positions);
+	}
+
+	private static UIOrb Orb(string name, Transform parent, int id)
+	{
+		var button = Make<UIButtonBehaviour>(name, parent);
+		var orb = button.gameObject.AddComponent<UIOrb>();
+		Set(orb, "_consumableId", id);
+		Set(orb, "button", button);
+		Set(orb, "textNumber", Label("Count", button.transform, ""));
+		Set(orb, "runeBase", RuneGlow(button.transform));
+		button.gameObject.SetActive(false);
+		return orb;
+	}
+
+	private static UIRuneBase RuneGlow(Transform parent)
+	{
+		var glow = Make<UIRuneBase>("Glow", parent);
+		Set(glow, "_root", Make("Root", glow.transform));
+		return glow;
+	}
+
+	// The rune shop a level opens on an empty orb: one button per unlocked rune, its price in coins.
+	private static void BuildRuneShop(Transform root)
+	{
+		var shop = Form<UIFormConsumables>(root, false, true);
+		var t = shop.transform;
+		Label("Title", t, "", "LABEL_RUNES");
+		Set(shop, "backButton", Button<UIButton>("Close", t, "BTN_CLOSE"));
+		var content = Make("Content", t);
+		Set(shop, "contentTransform", content.transform);
+		Set(shop, "contentSizes", new[] { 200f, 400f, 600f });
+		var runes = DataStorage.Consumables;
+		var items = new UILockableConsumable[runes.Count];
+		for (int i = 0; i < items.Length; i++)
+		{
+			var rune = runes.GetAt(i);
+			var button = Make<Button>(rune.AnalyticsName, content.transform);
+			var price = Label("Price", button.transform, "");
+			Label("Title", button.transform, "", rune.Name);
+			var number = Make<UIConsumableStoreNumber>("Bought", button.transform);
+			Set(number, "text", Label("Text", number.transform, ""));
+			Set(number, "prefix", "+");
+			Set(number, "modifiers", new UIModifier[] { number.gameObject.AddComponent<UIScaleModifier>() });
+			number.gameObject.SetActive(false);
+			items[i] = button.gameObject.AddComponent<UILockableConsumable>();
+			Set(items[i], "consumableId", rune.Id);
+			Set(items[i], "textPrice", price);
+			Set(items[i], "runeBase", RuneGlow(button.transform));
+			Set(items[i], "textFeedback", number);
+		}
+		Set(shop, "items", items);
+	}
+
+	#endregion
+
+	#region Powers
+
+	// The rune powers' prefabs (AssetList "Powers/..."): a PowerAsset with the power objects it fires, and the trap.
+	private static void RegisterPowers()
+	{
+		Host.RegisterPrefab("Powers/LightningStrike", () => Power<PAOLightningStrike>("LightningStrike").transform.parent.gameObject);
+		Host.RegisterPrefab("Powers/IceStorm", () =>
+		{
+			var ice = Power<PAOIceStorm>("IceStorm");
+			Set(ice, "stormParticles", Make<ParticleSystem>("Storm", ice.transform));
+			return ice.transform.parent.gameObject;
+		});
+		Host.RegisterPrefab("Powers/DeathAxe", () =>
+		{
+			var axe = Power<PAODeathAxe>("DeathAxe");
+			var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			sprite.name = "DeathAxe";
+			Set(axe, "weaponSprite", sprite);
+			return axe.transform.parent.gameObject;
+		});
+		Host.RegisterPrefab("Powers/Trap", BuildTrap);
+		Host.RegisterPrefab("Effects/Lightning", () => PowerEffect<Effect>("Lightning", 1f));
+		Host.RegisterPrefab("Effects/DeathAxe", () => PowerEffect<Effect>("DeathAxe", 1f));
+		// The ice block holds its unit until an axe breaks it ("Break") or its time is up.
+		Host.RegisterPrefab("Effects/Ice", () => PowerEffect<EffectIce>("Ice", 5f, ("Break", "IceblockBreak")));
+	}
+
+	// An effect on a unit: its Spine animation on a child shown while it plays, back to the pool after its time.
+	private static GameObject PowerEffect<T>(string name, float time, params (string key, string clip)[] more) where T : Effect
+	{
+		var root = Make(name);
+		var visual = Make("Visual", root.transform);
+		var data = SkeletonWith(visual, name, ("animation", time));
+		var clips = new AnimationController.DynamicClip[more.Length + 1];
+		clips[0] = Clip("animation", false);
+		for (int i = 0; i < more.Length; i++)
+		{
+			data.AddAnimation(more[i].clip, 0.5f);
+			clips[i + 1] = Clip(more[i].clip, false);
+			clips[i + 1].key = more[i].key;
+		}
+		var animator = visual.AddComponent<SpineAnimationController>();
+		Set(animator, "clips", clips);
+		Set(animator, "initialClipName", "animation");
+		if (typeof(T) == typeof(EffectIce)) root.AddComponent<BoxCollider2D>().isTrigger = true;
+		var effect = root.AddComponent<T>();
+		Set(effect, "effectObj", visual);
+		Set(effect, "animator", animator);
+		Set(effect, "time", time);
+		return root;
+	}
+
+	private static T Power<T>(string name) where T : PowerAssetObject
+	{
+		var asset = Make<PowerAsset>(name);
+		var power = Make<T>("Power", asset.transform);
+		Set(asset, "objects", new PowerAssetObject[] { power });
+		return power;
+	}
+
+	// A bear trap: it waits in a lane, snaps the first unit that walks over it and goes back to its pool.
+	private static GameObject BuildTrap()
+	{
+		var trap = Make("Trap");
+		SkeletonWith(trap, "Trap", ("Snap", 0.5f));
+		var animator = trap.AddComponent<SpineAnimationController>();
+		Set(animator, "clips", new[] { Clip("Snap", false) });
+		Set(animator, "initialClipName", "Snap");
+		var box = trap.AddComponent<BoxCollider2D>();
+		box.isTrigger = true;
+		box.size = new Vector2(1f, 1f);
+		trap.AddComponent<Rigidbody2D>().isKinematic = true;
+		trap.AddComponent<Trap>();
+		return trap;
+	}
+
+	// Screen shakes of the powers: CameraShake on the level camera, within the bounds of a CameraController that keeps
+	// the camera where the level put it (the view is the whole area, anchored in its middle).
+	private static void BuildPowerParts(Camera camera)
+	{
+		var controller = camera.gameObject.AddComponent<CameraController>();
+		float height = camera.orthographicSize * 2f, width = height * Screen.width / Screen.height;
+		var bounds = new Bounds((Vector2)camera.transform.position, new Vector2(width, height));
+		Set(controller, "bounds", bounds);
+		Set(controller, "cameraShakeBounds", new Bounds(bounds.center, bounds.size + new Vector3(0.5f, 0.5f, 0f)));
+		SetEnum(controller, "anchor", "MiddleCenter");
+		SetEnum(controller, "fixedDimension", "Height");
+		var shake = camera.gameObject.AddComponent<CameraShake>();
+		Set(shake, "controller", controller);
+		Set(shake, "curve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
+	}
+
+	private static void SetEnum(object target, string field, string value)
+	{
+		var f = target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		f.SetValue(target, System.Enum.Parse(f.FieldType, value));
+	}
+
+	#endregion
 }

@@ -49,6 +49,12 @@ public class EconomyTests : IDisposable
 		return taken;
 	}
 
+	static void RunUntil(Func<bool> done, float seconds = 30f)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
+		Assert.True(done());
+	}
+
 	static void Tap(Vector2 world)
 	{
 		Vector2 p = Camera.main.WorldToScreenPoint(world);
@@ -144,6 +150,55 @@ public class EconomyTests : IDisposable
 		Assert.Equal(7, Energy.Instance.Value);
 	}
 
+	static AiControls[] Units(Func<AiControls, bool> which)
+	{
+		return Array.FindAll(UnityEngine.Object.FindObjectsOfType<AiControls>(), a => which(a));
+	}
+
+	[Fact]
+	public void J18_OrbsFireTheirRunes_AnEmptyOrbOpensTheRuneShop()
+	{
+		Boot(() => { Prefs.SetConsumableUnlocked(1); Prefs.SetInventoryItems(1, 1); });
+		Tap(Scenes.LevelPosition(0, 0));
+		Click("UI/UIFormPlay/PlayButton");
+		RunUntil(() => Units(a => a.State == AiControls.EState.Alive && a.Controller.Animator.IsOnScreen).Length == 3);
+
+		// Ice: the three units are frozen in their blocks until the ice melts.
+		Click("GameUI/UIFormGame/Orbs/Background/Ice");
+		Assert.Equal(0, Prefs.GetInventoryItem(1));
+		Assert.Equal(3, Units(a => a.IsAffectedByPower).Length);
+		RunUntil(() => Units(a => a.IsAffectedByPower).Length == 0, 6f);
+
+		// Lightning: none left, so the rune shop opens (the level waits); one bought for 50 coins.
+		Click("GameUI/UIFormGame/Orbs/Background/Lightning");
+		Assert.True(Form<UIFormConsumables>().IsVisible);
+		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
+		Click("GameUI/UIFormConsumables/Content/Lightning");
+		Assert.Equal((200, 1), (Prefs.GetSoftCurrency(), Prefs.GetInventoryItem(0)));
+		Click("GameUI/UIFormConsumables/Close");
+		RunUntil(() => LevelController.Instance.PlayState == EPlayState.Playing, 5f);
+
+		var stats = Game.Instance.Statistics;
+		Click("GameUI/UIFormGame/Orbs/Background/Lightning");
+		Assert.Equal(0, Prefs.GetInventoryItem(0));
+		RunUntil(() => stats.TotalKilled.Value == 3, 5f);
+		Assert.Equal(3, stats.PowerLightningKills.Value);
+		Assert.True(stats.Points.Value > 0);
+
+		// J16: the way back to the map after a win shows the post-level interstitial (past the first-launch delay).
+		Prefs.SetFirstOpened(DateTime.UtcNow.AddHours(-1));
+		HeyzapAds.Calls.Clear();
+		RunUntil(() => Form<UIFormEndGame>().IsVisible, 10f);
+		var claims = Form<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
+		RunUntil(() => Array.TrueForAll(claims, c => !c.IsAnimating), 10f);
+		Click("GameUI/UIFormEndGame/ClaimReward/Objective1/Claim");
+		Click("GameUI/UIFormEndGame/ClaimReward/Objective2/Claim");
+		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
+		Assert.Contains("HZInterstitialAd.Show", HeyzapAds.Calls);
+	}
+
 	[Fact]
 	public void J19_CharacterShopSellsAndEquips_RefusesWithoutCoins_UpgradesRunes()
 	{
@@ -171,5 +226,12 @@ public class EconomyTests : IDisposable
 		Click("UI/UIFormCharacter/BuyContent/Buy");
 		Click("UI/UIFormBuyConfirmation/Yes");
 		Assert.Equal((0, 1), (Prefs.GetSoftCurrency(), Prefs.GetSkillPoint(0)));
+
+		// The next level: Redbeard throws the Golden Axe (damage 2).
+		Click("UI/UIFormCharacter/Back");
+		Tap(Scenes.LevelPosition(0, 0));
+		Click("UI/UIFormPlay/PlayButton");
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+		Assert.Equal(2, ((PlayerControls)Game.Instance.GetPlayer(0).Controls).Weapon.Damage);
 	}
 }
