@@ -1,11 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// The shops of the Main scene: energy refill and reward video, coin packs from the store, the character shop (weapons,
-// outfits, rune upgrades), and the buy-confirmation and please-wait forms they open.
+// The economy's parts of the scenes: the shops (energy refill and reward video, coin packs from the store, the
+// character shop with weapons, outfits and rune upgrades, the buy-confirmation and please-wait forms they open), and
+// in a level the rune orbs, the rune shop, the powers' prefabs and the camera shake they use.
 public static partial class Scenes
 {
-	public static readonly string[] ProductIds = { "coins_small", "coins_large", "starter_pack", "energy_pack" };
+	private static readonly string[] ProductIds = { "coins_small", "coins_large", "starter_pack", "energy_pack" };
 	private static readonly string[] ProductKeys = { "IAP_COINS_SMALL", "IAP_COINS_LARGE", "IAP_STARTER", "IAP_ENERGY" };
 
 	#region Energy and coin shops
