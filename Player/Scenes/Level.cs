@@ -28,6 +28,7 @@ public static partial class Scenes
 		var camera = cameraObject.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = CameraSize;
+		BuildPowerParts(camera);
 
 		var level = Make<LevelController>("Level");
 		var lt = level.transform;
@@ -130,6 +131,7 @@ public static partial class Scenes
 			("showModifier", extra.gameObject.AddComponent<UITextColorModifier>()), ("addPointsModifier", extra.gameObject.AddComponent<UIScaleModifier>())));
 		Set(game, "objectiveHandler", Nested(typeof(UIFormGame), "UIObjectiveHandler", ("prefab", ObjectiveSign(game.transform)), ("rootObject", game.transform),
 			("cogRotationModifier", Make<UIRotationModifier>("Cog", game.transform))));
+		BuildOrbs(game);
 
 		var pause = Form<UIFormPause>(root, false, true);
 		var pt = pause.transform;
@@ -210,7 +212,7 @@ public static partial class Scenes
 		var notify = Form<UIFormObjectiveNotify>(root, true);
 		Set(notify, "pointPrefab", Notification("PointNotification", notify.transform, true));
 		Set(notify, "questPrefab", Notification("QuestNotification", notify.transform, false));
-		Set(Form<UIFormConsumables>(root, false, true), "contentSizes", new[] { 400f });
+		BuildRuneShop(root);
 		Form<UIFormNarrator>(root, false);
 		Form<UIFormTutorial>(root, false);
 		Form<UIFormGMTargets>(root, false);
@@ -228,10 +230,10 @@ public static partial class Scenes
 		Set(energyBar, "_isVisible", false);
 		Set(bar, "repositionForm", energyBar);
 		Set(bar, "repositionRect", energyBar.transform);
-		Form<UIFormShopEnergy>(root, false, true);
-		Form<UIFormShopIAP>(root, false, true);
-		Form<UIFormBuyConfirmation>(root, false, true);
-		Form<UIFormPleaseWait>(root, false);
+		BuildShopEnergy(root);
+		BuildShopIAP(root);
+		BuildBuyConfirmation(root);
+		BuildPleaseWait(root);
 		MetaGameUI(root);
 	}
 
@@ -344,16 +346,8 @@ public static partial class Scenes
 		}
 		Host.RegisterPrefab("Equipment/OutfitSailor", () => Make<EIOutfit>("OutfitSailor").gameObject);
 		Host.RegisterPrefab("Equipment/OutfitViking", () => Make<EIOutfit>("OutfitViking").gameObject);
-		foreach (var name in new[] { "LightningStrike", "IceStorm", "DeathAxe" })
-		{
-			string n = name;
-			Host.RegisterPrefab("Powers/" + n, () => Make<PowerAsset>(n).gameObject);
-		}
-		Host.RegisterPrefab("Powers/Trap", BuildTrap);
+		RegisterPowers();
 		Host.RegisterPrefab("Effects/Fire", () => Make<Effect>("Fire").gameObject);
-		Host.RegisterPrefab("Effects/Ice", () => Make<EffectIce>("Ice").gameObject);
-		Host.RegisterPrefab("Effects/Lightning", () => Make<Effect>("Lightning").gameObject);
-		Host.RegisterPrefab("Effects/DeathAxe", () => Make<Effect>("DeathAxe").gameObject);
 		Host.RegisterPrefab("Effects/UnitPoof", () => Make<EffectUnitPoof>("UnitPoof").gameObject);
 		Host.RegisterPrefab("Drops/Coin", () => BuildDrop<DropItemSoftCurrency>("Coin", EDropType.SoftCurrency));
 		Host.RegisterPrefab("Drops/Energy", () => BuildDrop<DropItemEnergy>("Energy", EDropType.Energy));
@@ -421,16 +415,6 @@ public static partial class Scenes
 	}
 
 	// A trap: its required animator plays a Spine skeleton with the snap clip.
-	private static GameObject BuildTrap()
-	{
-		var trap = Make<Trap>("Trap").gameObject;
-		SkeletonWith(trap, "Trap", ("Snap", 0.4f));
-		var animator = trap.GetComponent<SpineAnimationController>();
-		Set(animator, "clips", new[] { Clip("Snap", false) });
-		Set(animator, "initialClipName", "Snap");
-		return trap;
-	}
-
 	// The unit-drag mode: the lane marker shown while a unit icon is dragged, and the fixed axe each dropped unit is
 	// sent through (its collider off, so units walking by are not hit by it).
 	private static GameObject BuildUnitDrag()

@@ -267,6 +267,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(new[] { "Init tune-ad-id", "AutomateIapEventMeasurement True", "MeasureSession" }, MATSDK.MATBinding.Calls);
 
 		IAPManager.Instance.FetchProducts("coins_small");
+		Host.Run(2);
 		IAPManager.Instance.BuyProduct("coins_small");
 		Assert.Equal(3, MATSDK.MATBinding.Calls.Count);
 		IAP.TestApproveNextPurchase("coins_small");
