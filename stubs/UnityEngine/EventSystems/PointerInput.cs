@@ -15,10 +15,15 @@ namespace UnityEngine.EventSystems
 		{
 			if (!Reaches(target, true)) return false;
 			var data = Begin(target, ScreenPoint(target));
+			// Handled: a press/click handler took it (a Selectable one only when interactable when pressed), or a drag handler.
+			bool handled = data.pointerPress == null ? data.pointerDrag != null : Interactable(data.pointerPress);
 			End(target, data);
-			// Handled: a press/click handler took it (a Selectable one only when interactable), or a drag handler.
-			if (data.pointerPress == null) return data.pointerDrag != null;
-			var selectables = data.pointerPress.GetComponents<Selectable>();
+			return handled;
+		}
+
+		static bool Interactable(GameObject pressed)
+		{
+			var selectables = pressed.GetComponents<Selectable>();
 			foreach (var s in selectables) if (s.IsInteractable()) return true;
 			return selectables.Length == 0;
 		}
