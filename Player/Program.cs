@@ -39,7 +39,7 @@ public static class Program
 		{
 			case "help":
 				Console.WriteLine("frames N | run SECONDS | screen | tree [PATH] | click PATH | drag PATH X1 Y1 X2 Y2 [STEPS]\n" +
-					"tap X Y | swipe X1 Y1 X2 Y2 [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [STEPS] (w = world units)\n" +
+					"tap X Y | swipe X1 Y1 X2 Y2 [X3 Y3 ...] [STEPS] | wtap X Y | wswipe X1 Y1 X2 Y2 [...] [STEPS] (w = world units)\n" +
 					"type PATH TEXT | key escape|c|e | pause | resume | expire-token (the backend drops your Facebook token) | quit\n" +
 					"(screen coordinates in pixels, 0,0 bottom left; a path part NAME[i] is the i-th active child of that name, as 'screen' prints it)");
 				break;
@@ -56,10 +56,10 @@ public static class Program
 					p => { Host.MousePosition = p; Host.Frame(); });
 				Host.Frame();
 				break;
-			case "tap": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 0); break;
-			case "wtap": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[1]), F(a[2])), 0); break;
-			case "swipe": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
-			case "wswipe": Swipe(ToScreen(F(a[1]), F(a[2])), ToScreen(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 20); break;
+			case "tap": Swipe(Points(a, false), 0); break;
+			case "wtap": Swipe(Points(a, true), 0); break;
+			case "swipe": Swipe(Points(a, false), a.Length % 2 == 0 ? int.Parse(a[a.Length - 1]) : 20); break;
+			case "wswipe": Swipe(Points(a, true), a.Length % 2 == 0 ? int.Parse(a[a.Length - 1]) : 20); break;
 			case "type":
 				Find(a[1]).GetComponent<InputField>().text = line.Substring(line.IndexOf(a[1]) + a[1].Length).Trim();
 				Host.Frame();
@@ -76,24 +76,35 @@ public static class Program
 		}
 	}
 
-	// A finger put down at 'from', moved to 'to' over 'steps' frames, held still, then lifted.
-	private static void Swipe(Vector2 from, Vector2 to, int steps)
+	// The points X1 Y1 X2 Y2 ... of a command (a trailing odd number is its STEPS), in screen pixels.
+	private static Vector2[] Points(string[] a, bool world)
 	{
-		Host.Touch(0, TouchPhase.Began, from);
-		Host.MousePosition = from;
+		var points = new Vector2[(a.Length - 1) / 2];
+		for (int i = 0; i < points.Length; i++)
+			points[i] = world ? ToScreen(F(a[1 + 2 * i]), F(a[2 + 2 * i])) : new Vector2(F(a[1 + 2 * i]), F(a[2 + 2 * i]));
+		return points;
+	}
+
+	// A finger put down on the first point, moved through the others over 'steps' frames each, held still, then lifted.
+	private static void Swipe(Vector2[] points, int steps)
+	{
+		Vector2 last = points[points.Length - 1];
+		Host.Touch(0, TouchPhase.Began, points[0]);
+		Host.MousePosition = points[0];
 		Host.Frame();
-		for (int i = 1; i <= steps; i++)
-		{
-			Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
-			Host.Touch(0, TouchPhase.Moved, p);
-			Host.MousePosition = p;
-			Host.Frame();
-		}
-		Host.Touch(0, steps > 0 ? TouchPhase.Stationary : TouchPhase.Ended, to);
+		for (int k = 1; k < points.Length; k++)
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector2 p = Vector2.Lerp(points[k - 1], points[k], (float)i / steps);
+				Host.Touch(0, TouchPhase.Moved, p);
+				Host.MousePosition = p;
+				Host.Frame();
+			}
+		Host.Touch(0, steps > 0 ? TouchPhase.Stationary : TouchPhase.Ended, last);
 		Host.Frame();
 		if (steps > 0)
 		{
-			Host.Touch(0, TouchPhase.Ended, to);
+			Host.Touch(0, TouchPhase.Ended, last);
 			Host.Frame();
 		}
 	}
