@@ -6,8 +6,9 @@ using Heyzap;
 using UnityEngine;
 
 /// <summary>
-/// Interstitials (through Heyzap) and reward videos (Configuration.RewardVideos, cooldown per ad tag kept in
-/// Prefs). An ad shows and closes after _adDuration seconds; a reward video then reports its completion.
+/// Plain stand-in for the game's ads manager (its ad network cannot be had): interstitials go through the Heyzap
+/// stand-in, reward videos come from Configuration.RewardVideos with their cooldown per ad tag kept in Prefs. An ad
+/// shows and closes after _adDuration seconds; a reward video then reports its completion.
 /// </summary>
 public class AdsManager : MonoSingleton<AdsManager>
 {
