@@ -13,9 +13,8 @@ using Scenes = player::Scenes;
 using World = player::World;
 
 // Issue 13: the developer scenes and tools, started through the Player's scene builders as `--scene NAME` does.
-public class DevTests : IDisposable
+public class DevTests : GameSession
 {
-	World world;
 
 	void Start(string scene, int level = 0)
 	{
@@ -23,12 +22,6 @@ public class DevTests : IDisposable
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "dev-tests-" + Guid.NewGuid().ToString("N"));
 		world = World.Start(new Options { Save = Host.PersistentDataPath, Scene = scene, Level = level });
 		Host.RunSeconds(1f);
-	}
-
-	public void Dispose()
-	{
-		Host.Reset();
-		if (world != null) world.Dispose();
 	}
 
 	static GameObject Find(string path) { return GameObject.Find(path); }

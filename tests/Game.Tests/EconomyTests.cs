@@ -11,9 +11,8 @@ using Scenes = player::Scenes;
 using World = player::World;
 
 // Issue 10: energy, store, ads, runes and the character shop, booted through the Player's scene builders.
-public class EconomyTests : IDisposable
+public class EconomyTests : GameSession
 {
-	World world;
 	string save;
 
 	// A returning player (level 1 played) starts the game; 'before' sets saved values first.
@@ -30,16 +29,6 @@ public class EconomyTests : IDisposable
 		Host.RunSeconds(1f);
 	}
 
-	public void Dispose()
-	{
-		Host.Reset();
-		if (world != null) world.Dispose();
-	}
-
-	static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }
-
-	static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
 	static bool Click(string path)
 	{
 		var go = GameObject.Find(path);
@@ -47,21 +36,6 @@ public class EconomyTests : IDisposable
 		bool taken = PointerInput.Click(go);
 		Host.RunSeconds(1f);
 		return taken;
-	}
-
-	static void RunUntil(Func<bool> done, float seconds = 30f)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
-		Assert.True(done());
-	}
-
-	static void Tap(Vector2 world)
-	{
-		Vector2 p = Camera.main.WorldToScreenPoint(world);
-		Host.Touch(0, TouchPhase.Began, p);
-		Host.Frame();
-		Host.Touch(0, TouchPhase.Ended, p);
-		Host.Run(30);
 	}
 
 	[Fact]

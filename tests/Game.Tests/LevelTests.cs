@@ -8,10 +8,9 @@ using Xunit;
 
 // Issue 9: levels played through the Player's scenes (Start -> Game + GameUI), with touches as the Player feeds them.
 [Collection("Host")]
-public class LevelTests : IDisposable
+public class LevelTests : GameSession
 {
 	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
-	player::World world;
 
 	// A first run: the Start scene sends a new player straight into world 1, level 1. A returning player gets the map.
 	void Boot(bool returning = false)
@@ -26,23 +25,11 @@ public class LevelTests : IDisposable
 		Click("GameUI/UIFormTutorial/Continue");
 	}
 
-	public void Dispose()
-	{
-		Host.Reset();
-		if (world != null) world.Dispose();
-	}
-
 	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
 
 	static AiControls[] Units(AiControls.EState state)
 	{
 		return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == state).ToArray();
-	}
-
-	static void RunUntil(Func<bool> done, float seconds = 30f)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
-		Assert.True(done());
 	}
 
 	static void Click(string path)

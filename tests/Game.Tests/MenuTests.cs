@@ -10,9 +10,8 @@ using Scenes = player::Scenes;
 using World = player::World;
 
 // Issue 8: the title screen and the map, booted through the Player's scene builders as a returning player.
-public class MenuTests : IDisposable
+public class MenuTests : GameSession
 {
-	World world;
 
 	// A player who has played level 1 starts the game: boot, splash, then the title screen.
 	void Boot(bool level2Unlocked = false)
@@ -25,16 +24,6 @@ public class MenuTests : IDisposable
 		Host.RunSeconds(6f);
 	}
 
-	public void Dispose()
-	{
-		Host.Reset();
-		if (world != null) world.Dispose();
-	}
-
-	static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }
-
-	static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
 	static void Click(string path)
 	{
 		Assert.True(PointerInput.Click(GameObject.Find(path)), path);
@@ -45,16 +34,6 @@ public class MenuTests : IDisposable
 	{
 		Click("UI/UIFormMain/TapToStart");
 		Host.RunSeconds(1f);
-	}
-
-	// A finger down and up on a world point of the map, as the Player's wtap does.
-	static void Tap(Vector2 world)
-	{
-		Vector2 p = Camera.main.WorldToScreenPoint(world);
-		Host.Touch(0, TouchPhase.Began, p);
-		Host.Frame();
-		Host.Touch(0, TouchPhase.Ended, p);
-		Host.Run(30);
 	}
 
 	[Fact]

@@ -12,9 +12,8 @@ using World = player::World;
 
 // Issue 11: the meta game (achievements, daily reward, treasure, settings, tutorials, cutscene, rate-my-app,
 // notifications), booted through the Player's scene builders.
-public class MetaTests : IDisposable
+public class MetaTests : GameSession
 {
-	World world;
 
 	// A returning player who has unlocked level 2 (the daily reward and treasure open then); prefs set before the boot.
 	void Boot(Action prefs = null)
@@ -28,16 +27,6 @@ public class MetaTests : IDisposable
 		world = World.Start(new Options { Save = Host.PersistentDataPath });
 		Host.RunSeconds(6f);
 	}
-
-	public void Dispose()
-	{
-		Host.Reset();
-		if (world != null) world.Dispose();
-	}
-
-	static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }
-
-	static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	static void Click(string path, float seconds = 1f)
 	{
@@ -206,12 +195,6 @@ public class MetaTests : IDisposable
 	}
 
 	#region Levels
-
-	static void RunUntil(Func<bool> done, float seconds = 30f)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();
-		Assert.True(done());
-	}
 
 	// A new player: the first run goes straight into level 1.
 	void BootFirstRun(Action prefs = null)

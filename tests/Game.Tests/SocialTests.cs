@@ -12,16 +12,9 @@ using World = player::World;
 
 // Issue 12: the backend and social jobs, played as the Player joins them, against World's own backend stand-in
 // (user 1001 with friends Astrid 2001 at level 3 and Bjorn 2002 at level 2, a gift from each).
-public class SocialTests : IDisposable
+public class SocialTests : GameSession
 {
 	private readonly string save = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
-	private World world;
-
-	public void Dispose()
-	{
-		Host.Reset();
-		world?.Dispose();
-	}
 
 	// A returning player starts the game: boot, splash, title screen (tapped), map.
 	private void Boot(string patch = null, int port = 0)
