@@ -219,17 +219,7 @@ public static partial class Scenes
 		var dragUnit = Form<UIFormGMDragUnit>(root, false);
 		Set(dragUnit, "_buttons", new[] { DraggableUnit(dragUnit.transform, 1, "Viking", 80f), DraggableUnit(dragUnit.transform, 2, "Brute", 180f) });
 
-		var bar = Form<UIFormBase>(root, false);
-		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
-		Set(bar, "currencyButton", currency);
-		Set(bar, "currencySoftText", currency.GetComponentInChildren<Text>());
-		var energy = Button<UIButtonBehaviour>("EnergyButton", bar.transform, null);
-		Set(bar, "energyButton", energy);
-		Set(bar, "energyAmountText", energy.GetComponentInChildren<Text>());
-		var energyBar = Make<UIForm>("EnergyBar", root);
-		Set(energyBar, "_isVisible", false);
-		Set(bar, "repositionForm", energyBar);
-		Set(bar, "repositionRect", energyBar.transform);
+		EnergyBar(CurrencyBar(root), root);
 		BuildShopEnergy(root);
 		BuildShopIAP(root);
 		BuildBuyConfirmation(root);

@@ -73,24 +73,15 @@ public static partial class Scenes
 
 		Form<UIFormMainOverlay>(root, false);
 
-		var bar = Form<UIFormBase>(root, false);
-		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
-		Set(bar, "currencyButton", currency);
-		Set(bar, "currencySoftText", currency.GetComponentInChildren<Text>());
-		var energy = Button<UIButtonBehaviour>("EnergyButton", bar.transform, null);
-		Set(bar, "energyButton", energy);
-		Set(bar, "energyAmountText", energy.GetComponentInChildren<Text>());
+		var bar = CurrencyBar(root);
+		var energy = Get<UIButtonBehaviour>(bar, "energyButton");
 		var time = Label("Time", energy.transform, "");
 		Set(bar, "energyTimeText", time.gameObject.AddComponent<UILocalizedText>());
 		Set(bar, "energyFullKey", "ENERGY_FULL");
 		Set(bar, "energyImage", Make<Image>("Icon", energy.transform));
 
 		BuildPlay(root);
-		// The bar's energy button moves onto this form (UIFormBase.Start), which shows and hides with the bar.
-		var energyBar = Make<UIForm>("EnergyBar", root);
-		Set(energyBar, "_isVisible", false);
-		Set(bar, "repositionForm", energyBar);
-		Set(bar, "repositionRect", energyBar.transform);
+		EnergyBar(bar, root);
 
 		Form<UIFormSettings>(root, false, true);
 		BuildCharacterShop(root, character);
@@ -301,4 +292,26 @@ public static partial class Scenes
 	}
 
 	#endregion
+
+	// The currency and energy bar (UIFormBase) with its two buttons and their counters.
+	private static UIFormBase CurrencyBar(Transform root)
+	{
+		var bar = Form<UIFormBase>(root, false);
+		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
+		Set(bar, "currencyButton", currency);
+		Set(bar, "currencySoftText", currency.GetComponentInChildren<Text>());
+		var energy = Button<UIButtonBehaviour>("EnergyButton", bar.transform, null);
+		Set(bar, "energyButton", energy);
+		Set(bar, "energyAmountText", energy.GetComponentInChildren<Text>());
+		return bar;
+	}
+
+	// The bar's energy button moves onto this form (UIFormBase.Start), which shows and hides with the bar.
+	private static void EnergyBar(UIFormBase bar, Transform root)
+	{
+		var energyBar = Make<UIForm>("EnergyBar", root);
+		Set(energyBar, "_isVisible", false);
+		Set(bar, "repositionForm", energyBar);
+		Set(bar, "repositionRect", energyBar.transform);
+	}
 }
