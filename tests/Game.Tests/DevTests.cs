@@ -26,12 +26,6 @@ public class DevTests : GameSession
 
 	static GameObject Find(string path) { return GameObject.Find(path); }
 
-	static void Click(string path)
-	{
-		Assert.True(PointerInput.Click(Find(path)), path);
-		Host.Frame();
-	}
-
 	static string[] Texts(string root, string name)
 	{
 		return Find(root).GetComponentsInChildren<Text>().Where(t => t.name == name).Select(t => t.text).ToArray();

@@ -25,17 +25,8 @@ public class EconomyTests : GameSession
 		if (before != null) before();
 		world = World.Start(new Options { Save = save });
 		Host.RunSeconds(6f);
-		Click("UI/UIFormMain/TapToStart");
+		Click("UI/UIFormMain/TapToStart", 1f);
 		Host.RunSeconds(1f);
-	}
-
-	static bool Click(string path)
-	{
-		var go = GameObject.Find(path);
-		Assert.True(go != null, path);
-		bool taken = PointerInput.Click(go);
-		Host.RunSeconds(1f);
-		return taken;
 	}
 
 	[Fact]
@@ -43,30 +34,30 @@ public class EconomyTests : GameSession
 	{
 		Boot(() => { Prefs.SetEnergyCount(0); Prefs.SetDateTime("Energy_Time", DateTime.UtcNow, CPlayerPrefs.EPriority.Important); });
 		Tap(Scenes.LevelPosition(0, 0));
-		Click("UI/UIFormPlay/PlayButton");
+		Click("UI/UIFormPlay/PlayButton", 1f);
 		Assert.Equal(0, Energy.Instance.Value);
 		Assert.True(Form<UIFormShopEnergy>().IsVisible);
 		Assert.True(GameObject.Find("UI/UIFormShopEnergy/Refill/Free") != null);
 
-		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Click("UI/UIFormShopEnergy/Refill/Buy", 1f);
 		Assert.Equal((5, 250, 1), (Energy.Instance.Value, Prefs.GetSoftCurrency(), Prefs.GetFreeEnergyCount()));
 		Assert.False(Form<UIFormShopEnergy>().IsVisible);
 
 		// Two levels played (the Play button spends with UseEnergy), then a refill for coins.
 		Energy.Instance.UseEnergy();
 		Energy.Instance.UseEnergy();
-		Click("UI/EnergyBar/EnergyButton");
+		Click("UI/EnergyBar/EnergyButton", 1f);
 		Assert.Equal("100", Text("UI/UIFormShopEnergy/Refill/Price"));
-		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Click("UI/UIFormShopEnergy/Refill/Buy", 1f);
 		Assert.Equal("100", Text("UI/UIFormBuyConfirmation/Price"));
-		Click("UI/UIFormBuyConfirmation/Yes");
+		Click("UI/UIFormBuyConfirmation/Yes", 1f);
 		Assert.Equal((5, 150), (Energy.Instance.Value, Prefs.GetSoftCurrency()));
 
 		// Too few coins: refused, the coin shop opens instead.
 		Energy.Instance.UseEnergy();
 		Prefs.RemoveSoftCurrency(100);
-		Click("UI/EnergyBar/EnergyButton");
-		Click("UI/UIFormShopEnergy/Refill/Buy");
+		Click("UI/EnergyBar/EnergyButton", 1f);
+		Click("UI/UIFormShopEnergy/Refill/Buy", 1f);
 		Assert.True(Form<UIFormShopIAP>().IsVisible);
 		Assert.False(Form<UIFormBuyConfirmation>().IsVisible);
 		Assert.Equal((4, 50), (Energy.Instance.Value, Prefs.GetSoftCurrency()));
@@ -81,24 +72,24 @@ public class EconomyTests : GameSession
 	{
 		Boot();
 		Assert.NotNull(IAPManager.Instance.GetComponentInChildren<IAPAndroid>());
-		Click("UI/UIFormBase/CurrencyButton");
+		Click("UI/UIFormBase/CurrencyButton", 1f);
 		Assert.Equal("Bag of Coins", Text("UI/UIFormShopIAP/Products/coins_small/Title"));
 		Assert.Equal("Starter Pack", Text("UI/UIFormShopIAP/Products/starter_pack/Title"));
 		Assert.Equal("$0.99 USD", Text("UI/UIFormShopIAP/Products/energy_pack/Price"));
 
-		Click("UI/UIFormShopIAP/Products/coins_small/Buy");
+		Click("UI/UIFormShopIAP/Products/coins_small/Buy", 1f);
 		Assert.Equal(250, Prefs.GetSoftCurrency());
 		Assert.Equal("The purchase failed.", Text("UI/UIFormPleaseWait/TextOnly/Text"));
-		Click("UI/UIFormPleaseWait/Close");
+		Click("UI/UIFormPleaseWait/Close", 1f);
 
 		IAP.TestApproveNextPurchase("starter_pack");
-		Click("UI/UIFormShopIAP/Products/starter_pack/Buy");
+		Click("UI/UIFormShopIAP/Products/starter_pack/Buy", 1f);
 		Assert.Equal((1250, 3, 7), (Prefs.GetSoftCurrency(), Prefs.GetInventoryItem(1), Energy.Instance.Maximum));
 		Assert.True(Prefs.GetHasBoughtProduct("starter_pack"));
 		Assert.False(Form<UIFormShopIAP>().IsVisible);
-		Click("UI/UIFormBase/CurrencyButton");
+		Click("UI/UIFormBase/CurrencyButton", 1f);
 		Assert.Null(GameObject.Find("UI/UIFormShopIAP/Products/starter_pack"));
-		Click("UI/UIFormShopIAP/Products/coins_small/Buy");
+		Click("UI/UIFormShopIAP/Products/coins_small/Buy", 1f);
 		Assert.Equal(1250, Prefs.GetSoftCurrency());
 	}
 
@@ -109,17 +100,17 @@ public class EconomyTests : GameSession
 		Boot(() => Prefs.SetFirstOpened(DateTime.UtcNow.AddHours(-1)));
 		Assert.Contains("HZInterstitialAd.Show", HeyzapAds.Calls);
 
-		Click("UI/EnergyBar/EnergyButton");
-		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Click("UI/EnergyBar/EnergyButton", 1f);
+		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch", 1f));
 		Host.RunSeconds(2f);
 		Assert.Equal(6, Energy.Instance.Value);
-		Click("UI/EnergyBar/EnergyButton");
-		Assert.False(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Click("UI/EnergyBar/EnergyButton", 1f);
+		Assert.False(Click("UI/UIFormShopEnergy/Video/Watch", 1f));
 		Assert.Matches(@"^0:(10:00|09:\d\d)$", Text("UI/UIFormShopEnergy/Video/Cooldown"));
 
 		Prefs.SetLastRewardVideoTime("energy", DateTime.UtcNow.AddMinutes(-11));
 		Host.Run(2);
-		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch"));
+		Assert.True(Click("UI/UIFormShopEnergy/Video/Watch", 1f));
 		Host.RunSeconds(2f);
 		Assert.Equal(7, Energy.Instance.Value);
 	}
@@ -134,29 +125,28 @@ public class EconomyTests : GameSession
 	{
 		Boot(() => { Prefs.SetConsumableUnlocked(1); Prefs.SetInventoryItems(1, 1); });
 		Tap(Scenes.LevelPosition(0, 0));
-		Click("UI/UIFormPlay/PlayButton");
-		// level 1's tutorial throws once, then "GO!" hands the level over to its wave of three
-		RunUntil(() => Game.Instance != null && !Game.Instance.Statistics.isEnabled && Form<UIFormTutorial>().IsInputEnabled, 60f);
-		Click("GameUI/UIFormTutorial/Continue");
+		Click("UI/UIFormPlay/PlayButton", 1f);
+		PassTutorial();
+		Host.RunSeconds(1f);
 		RunUntil(() => Units(a => a.State == AiControls.EState.Alive && a.Controller.Animator.IsOnScreen).Length == 3);
 
 		// Ice: the three units are frozen in their blocks until the ice melts.
-		Click("GameUI/UIFormGame/Orbs/Background/Ice");
+		Click("GameUI/UIFormGame/Orbs/Background/Ice", 1f);
 		Assert.Equal(0, Prefs.GetInventoryItem(1));
 		Assert.Equal(3, Units(a => a.IsAffectedByPower).Length);
 		RunUntil(() => Units(a => a.IsAffectedByPower).Length == 0, 6f);
 
 		// Lightning: none left, so the rune shop opens (the level waits); one bought for 50 coins.
-		Click("GameUI/UIFormGame/Orbs/Background/Lightning");
+		Click("GameUI/UIFormGame/Orbs/Background/Lightning", 1f);
 		Assert.True(Form<UIFormConsumables>().IsVisible);
 		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
-		Click("GameUI/UIFormConsumables/Content/Lightning");
+		Click("GameUI/UIFormConsumables/Content/Lightning", 1f);
 		Assert.Equal((200, 1), (Prefs.GetSoftCurrency(), Prefs.GetInventoryItem(0)));
-		Click("GameUI/UIFormConsumables/Close");
+		Click("GameUI/UIFormConsumables/Close", 1f);
 		RunUntil(() => LevelController.Instance.PlayState == EPlayState.Playing, 5f);
 
 		var stats = Game.Instance.Statistics;
-		Click("GameUI/UIFormGame/Orbs/Background/Lightning");
+		Click("GameUI/UIFormGame/Orbs/Background/Lightning", 1f);
 		Assert.Equal(0, Prefs.GetInventoryItem(0));
 		RunUntil(() => stats.TotalKilled.Value == 3, 5f);
 		Assert.Equal(3, stats.PowerLightningKills.Value);
@@ -165,13 +155,8 @@ public class EconomyTests : GameSession
 		// J16: the way back to the map after a win shows the post-level interstitial (past the first-launch delay).
 		Prefs.SetFirstOpened(DateTime.UtcNow.AddHours(-1));
 		HeyzapAds.Calls.Clear();
-		RunUntil(() => Form<UIFormEndGame>().IsVisible, 10f);
-		var claims = Form<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
-		RunUntil(() => Array.TrueForAll(claims, c => !c.IsAnimating), 10f);
-		Click("GameUI/UIFormEndGame/ClaimReward/Objective1/Claim");
-		Click("GameUI/UIFormEndGame/ClaimReward/Objective2/Claim");
-		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
-		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		ClaimRewards();
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next", 1f);
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
 		Assert.Contains("HZInterstitialAd.Show", HeyzapAds.Calls);
 	}
@@ -180,34 +165,34 @@ public class EconomyTests : GameSession
 	public void J19_CharacterShopSellsAndEquips_RefusesWithoutCoins_UpgradesRunes()
 	{
 		Boot(() => Prefs.AddSoftCurrency(200));
-		Click("UI/UIFormMap/ShopButton");
+		Click("UI/UIFormMap/ShopButton", 1f);
 		Assert.Equal("Old Axe", Text("UI/UIFormCharacter/Title"));
 		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
 		Host.RunSeconds(1f);
 		Assert.Equal(("Golden Axe", "300"), (Text("UI/UIFormCharacter/Title"), Text("UI/UIFormCharacter/BuyContent/Price")));
-		Click("UI/UIFormCharacter/BuyContent/Buy");
-		Click("UI/UIFormBuyConfirmation/Yes");
+		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
+		Click("UI/UIFormBuyConfirmation/Yes", 1f);
 		Assert.Equal((150, 2), (Prefs.GetSoftCurrency(), Prefs.GetPlayerEquipment(0, EEquipmentType.Weapon)));
 		Assert.True(DataStorage.Equipment.Get(2).IsUnlocked);
 
-		Click("UI/UIFormCharacter/OutfitsTab");
+		Click("UI/UIFormCharacter/OutfitsTab", 1f);
 		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
 		Host.RunSeconds(1f);
 		Assert.Equal("200", Text("UI/UIFormCharacter/BuyContent/Price"));
-		Click("UI/UIFormCharacter/BuyContent/Buy");
+		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
 		Assert.True(Form<UIFormShopIAP>().IsVisible);
 		Assert.False(DataStorage.Equipment.Get(3).IsUnlocked);
-		Click("UI/UIFormShopIAP/Close");
+		Click("UI/UIFormShopIAP/Close", 1f);
 
-		Click("UI/UIFormCharacter/RunesTab");
-		Click("UI/UIFormCharacter/BuyContent/Buy");
-		Click("UI/UIFormBuyConfirmation/Yes");
+		Click("UI/UIFormCharacter/RunesTab", 1f);
+		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
+		Click("UI/UIFormBuyConfirmation/Yes", 1f);
 		Assert.Equal((0, 1), (Prefs.GetSoftCurrency(), Prefs.GetSkillPoint(0)));
 
 		// The next level: Redbeard throws the Golden Axe (damage 2).
-		Click("UI/UIFormCharacter/Back");
+		Click("UI/UIFormCharacter/Back", 1f);
 		Tap(Scenes.LevelPosition(0, 0));
-		Click("UI/UIFormPlay/PlayButton");
+		Click("UI/UIFormPlay/PlayButton", 1f);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
 		Assert.Equal(2, ((PlayerControls)Game.Instance.GetPlayer(0).Controls).Weapon.Damage);
 	}

@@ -19,23 +19,7 @@ public class LevelTests : GameSession
 		Host.PersistentDataPath = save;
 		if (returning) Prefs.SetLastPlayedLevel(0, 0);
 		world = player::World.Start(new player::Options { Save = save });
-		if (returning) return;
-		// level 1's tutorial (statistics off while it runs): its hand throws once, then "GO!" hands the level over
-		RunUntil(() => Game.Instance != null && !Game.Instance.Statistics.isEnabled && UIManager.Instance.GetForm<UIFormTutorial>().IsInputEnabled, 60f);
-		Click("GameUI/UIFormTutorial/Continue");
-	}
-
-	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
-
-	static AiControls[] Units(AiControls.EState state)
-	{
-		return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == state).ToArray();
-	}
-
-	static void Click(string path)
-	{
-		PointerInput.Click(GameObject.Find(path));
-		Host.Frame();
+		if (!returning) PassTutorial();
 	}
 
 	// A level started from the map, the way the level card does it (GameScene.Set, SceneChanger.ChangeTo).
@@ -50,39 +34,11 @@ public class LevelTests : GameSession
 		RunUntil(() => CutsceneController.Instance.Current == null, 10f); // level 2 opens with its cutscene
 	}
 
-	// A finger put down on the first world point, moved through the others a little each frame, held still, lifted.
-	static void Stroke(params Vector2[] points)
-	{
-		Vector2 Screen(Vector2 p) { return Camera.main.WorldToScreenPoint(p); }
-		Host.Touch(0, TouchPhase.Began, Screen(points[0]));
-		Host.Frame();
-		for (int i = 1; i < points.Length; i++)
-			for (int s = 1; s <= 20; s++)
-			{
-				Host.Touch(0, TouchPhase.Moved, Screen(Vector2.Lerp(points[i - 1], points[i], s / 20f)));
-				Host.Frame();
-			}
-		Host.Touch(0, TouchPhase.Stationary, Screen(points[points.Length - 1]));
-		Host.Frame();
-		Host.Touch(0, TouchPhase.Ended, Screen(points[points.Length - 1]));
-		Host.Frame();
-	}
-
-	// A stroke from the hero down the lane at height y, then the axe's flight and return.
-	static void ThrowAlong(float y)
-	{
-		Vector3 hero = player::Scenes.HeroPosition;
-		Stroke(new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y));
-		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
-	}
-
-	static float LaneY(int lane) { return WaveUtility.GetLaneYPosition(lane); }
-
 	[Fact]
-	public void J07_AStrokeFromTheHeroThrowsTheAxeKillsTheWaveAndTheWinIsSaved()
+	public void J07_J10_AStrokeFromTheHeroThrowsTheAxeKillsTheWave_TheRewardsAreClaimedAndTheWinIsSaved()
 	{
 		Boot();
-		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		RunUntil(() => Alive.Length == 3);
 		var stats = Game.Instance.Statistics;
 
 		Stroke(new Vector2(0f, LaneY(3)), new Vector2(12f, LaneY(3)));
@@ -98,8 +54,19 @@ public class LevelTests : GameSession
 		ThrowAlong(LaneY(1));
 
 		RunUntil(() => Game.Instance.Current == Game.EState.Won);
-		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
 		int points = stats.Points.Value;
+
+		// J10: the results page, each objective's reward credited when claimed, then Next to the map
+		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
+		int coins = Prefs.GetSoftCurrency(), energy = Energy.Instance.Value;
+		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
+		RunUntil(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating), 10f);
+		ClaimRewards();
+		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
+		Assert.Equal(energy + 1, Energy.Instance.Value);
+		Assert.True(DataStorage.Worlds.Get(0).Get(0).Objectives.All(o => o.IsCollected));
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
 		Host.Quit();
 		Host.Frame();
 		world.Dispose();
@@ -120,7 +87,7 @@ public class LevelTests : GameSession
 	public void J09_J10_AUnitAtTheFlowersOpensReviveThenTheLossIsShownAndHomeGoesToTheMap()
 	{
 		Boot();
-		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		RunUntil(() => Alive.Length == 3);
 		var revive = UIManager.Instance.GetForm<UIFormRevive>();
 		RunUntil(() => revive.IsVisible, 60f);
 		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
@@ -146,29 +113,6 @@ public class LevelTests : GameSession
 	}
 
 	[Fact]
-	public void J10_AWinOpensTheRewardsWhichAreCreditedWhenClaimed()
-	{
-		Boot();
-		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
-		ThrowAlong(LaneY(3));
-		ThrowAlong(LaneY(4));
-		ThrowAlong(LaneY(1));
-		RunUntil(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible, 10f);
-		int coins = Prefs.GetSoftCurrency(), energy = Energy.Instance.Value;
-		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
-		RunUntil(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating), 10f);
-
-		for (int i = 0; i < 3; i++) Click("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim");
-		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
-		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
-		Assert.Equal(energy + 1, Energy.Instance.Value);
-		Assert.True(DataStorage.Worlds.Get(0).Get(0).Objectives.All(o => o.IsCollected));
-
-		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
-		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
-	}
-
-	[Fact]
 	public void J08_BackPausesResumeCountsDownReplaySpendsEnergyHomeLeaves()
 	{
 		Play(0, 1);
@@ -184,16 +128,16 @@ public class LevelTests : GameSession
 		Assert.Equal(EPlayState.Paused, LevelController.Instance.PlayState);
 		RunUntil(() => LevelController.Instance.PlayState == EPlayState.Playing, 5f);
 
-		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+		RunUntil(() => Alive.Length > 0);
 		Click("GameUI/UIFormGame/BackButton");
 		Assert.True(pause.IsVisible);
 		int energy = Energy.Instance.Value;
 		Click("GameUI/UIFormPause/Replay");
 		RunUntil(() => !pause.IsVisible, 5f);
 		Assert.Equal(energy - 1, Energy.Instance.Value);
-		Assert.Empty(Units(AiControls.EState.Alive));
+		Assert.Empty(Alive);
 		Assert.Equal(EPlayState.Playing, LevelController.Instance.PlayState);
-		RunUntil(() => Units(AiControls.EState.Alive).Length > 0);
+		RunUntil(() => Alive.Length > 0);
 
 		Host.KeyPress(KeyCode.Escape);
 		Host.Run(2);
@@ -205,10 +149,9 @@ public class LevelTests : GameSession
 	public void J12_AKillLeavesADropWhichATapCollects()
 	{
 		Play(0, 1);
-		RunUntil(() => Units(AiControls.EState.Alive).Length == 2);
+		RunUntil(() => Alive.Length == 2);
 		int coins = Prefs.GetSoftCurrency();
-		Vector3 hero = player::Scenes.HeroPosition;
-		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(12f, LaneY(2)));
+		Stroke(new Vector2(player::Scenes.HeroPosition.x, LaneY(2)), new Vector2(12f, LaneY(2)));
 		RunUntil(() => UnityEngine.Object.FindObjectsOfType<DropItem>().Length > 0, 5f);
 		Host.RunSeconds(0.5f);
 		var drop = UnityEngine.Object.FindObjectsOfType<DropItem>()[0];
@@ -229,7 +172,7 @@ public class LevelTests : GameSession
 		var mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
 		Assert.NotNull(mode);
 		Assert.True(UIManager.Instance.GetForm<UIFormGMTargets>().IsVisible);
-		RunUntil(() => Units(AiControls.EState.Alive).Length == 3);
+		RunUntil(() => Alive.Length == 3);
 		Host.RunSeconds(2.5f);
 
 		ThrowAlong(LaneY(1));

@@ -24,15 +24,9 @@ public class MenuTests : GameSession
 		Host.RunSeconds(6f);
 	}
 
-	static void Click(string path)
-	{
-		Assert.True(PointerInput.Click(GameObject.Find(path)), path);
-		Host.RunSeconds(1f);
-	}
-
 	static void OpenMap()
 	{
-		Click("UI/UIFormMain/TapToStart");
+		Click("UI/UIFormMain/TapToStart", 1f);
 		Host.RunSeconds(1f);
 	}
 
@@ -59,7 +53,7 @@ public class MenuTests : GameSession
 		Assert.Equal("1", Text("UI/UIFormPlay/LevelNumber"));
 		Assert.Equal("Kill 3 enemies", Text("UI/UIFormPlay/Objective0/Text"));
 		Assert.True(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
-		Click("UI/UIFormPlay/BackButton");
+		Click("UI/UIFormPlay/BackButton", 1f);
 		Assert.False(Form<UIFormPlay>().IsVisible);
 
 		// Locked levels are hidden on the map (MapLevel.SetState); a click on one shows the message.
@@ -80,7 +74,7 @@ public class MenuTests : GameSession
 		Assert.Equal("2", Text("UI/UIFormPlay/LevelNumber"));
 		Assert.True(Form<UIFormPlay>().transform.Find("EnergyCost").gameObject.activeSelf);
 		Assert.Equal(5, Energy.Instance.Value);
-		Click("UI/UIFormPlay/PlayButton");
+		Click("UI/UIFormPlay/PlayButton", 1f);
 		Assert.Equal(4, Energy.Instance.Value);
 		Host.RunSeconds(3f);
 		int worldId, levelId;
@@ -112,7 +106,7 @@ public class MenuTests : GameSession
 		Assert.True(Form<UIFormQuitConfirmation>().IsVisible);
 		Assert.Equal("Do you want to quit?", Text("UI/UIFormQuitConfirmation/Label"));
 		Assert.False(Host.QuitRequested);
-		Click("UI/UIFormQuitConfirmation/Yes");
+		Click("UI/UIFormQuitConfirmation/Yes", 1f);
 		Assert.True(Host.QuitRequested);
 	}
 }

@@ -28,12 +28,6 @@ public class MetaTests : GameSession
 		Host.RunSeconds(6f);
 	}
 
-	static void Click(string path, float seconds = 1f)
-	{
-		PointerInput.Click(GameObject.Find(path));
-		Host.RunSeconds(seconds);
-	}
-
 	static void OpenMap() { Click("UI/UIFormMain/TapToStart", 2f); }
 
 	// Today's daily reward already taken and the treasure just opened: nothing pops up over the map.
@@ -56,7 +50,7 @@ public class MetaTests : GameSession
 		});
 		OpenMap();
 		Assert.True(Form<UIFormNarrator>().IsVisible);
-		Click("UI/UIFormNarrator/Tap");
+		Click("UI/UIFormNarrator/Tap", 1f);
 		Assert.True(Form<UIFormDailyReward>().IsVisible);
 		Assert.Equal(2, DailyReward.Day);
 		int coins = Prefs.GetSoftCurrency();
@@ -65,11 +59,11 @@ public class MetaTests : GameSession
 		Assert.True(DailyReward.Collected);
 		Assert.Equal(DateTime.Now.Date, DailyReward.LastOpenTime.Date);
 
-		Click("UI/UIFormDailyReward/Close");
-		Click("UI/UIFormMap/DailyChestButton");
+		Click("UI/UIFormDailyReward/Close", 1f);
+		Click("UI/UIFormMap/DailyChestButton", 1f);
 		Assert.True(Form<UIFormDailyReward>().IsVisible);
 		Assert.False(GameObject.Find("UI/UIFormDailyReward/Claim").GetComponent<Selectable>().IsInteractable());
-		Click("UI/UIFormDailyReward/Claim");
+		Click("UI/UIFormDailyReward/Claim", 1f);
 		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
 	}
 
@@ -84,7 +78,6 @@ public class MetaTests : GameSession
 		OpenMap();
 		var chest = GameObject.Find("Map/DailyTreasure/Chest");
 		Assert.NotNull(chest);
-		Click("UI/UIFormNarrator/Tap");
 		int coins = Prefs.GetSoftCurrency(), runes = 0;
 		for (int i = 0; i < DataStorage.Consumables.Count; i++) runes += Prefs.GetInventoryItem(DataStorage.Consumables.GetAt(i).Id);
 		Vector2 p = Camera.main.WorldToScreenPoint(chest.transform.position);
@@ -94,7 +87,7 @@ public class MetaTests : GameSession
 		Host.RunSeconds(1f);
 		Assert.True(Form<UIFormGift>().IsVisible);
 		Assert.True((DateTime.UtcNow - Prefs.GetDateTime("DailyTreasureTime")).TotalMinutes < 1);
-		Click("UI/UIFormGift/Chest");
+		Click("UI/UIFormGift/Chest", 1f);
 		int runesNow = 0;
 		for (int i = 0; i < DataStorage.Consumables.Count; i++) runesNow += Prefs.GetInventoryItem(DataStorage.Consumables.GetAt(i).Id);
 		Assert.True(Prefs.GetSoftCurrency() == coins + 100 || runesNow == runes + 1);
@@ -108,7 +101,7 @@ public class MetaTests : GameSession
 	{
 		Boot(NothingDue);
 		OpenMap();
-		Click("UI/UIFormMap/SettingsButton");
+		Click("UI/UIFormMap/SettingsButton", 1f);
 		Assert.Equal(1f, Prefs.GetVolume(EAudioType.Music));
 		PointerInput.Drag(GameObject.Find("UI/UIFormSettings/Music"), Vector2.zero, new Vector2(-100f, 0f), 5);
 		PointerInput.Drag(GameObject.Find("UI/UIFormSettings/Sfx"), Vector2.zero, new Vector2(-200f, 0f), 5);
@@ -117,10 +110,10 @@ public class MetaTests : GameSession
 		Assert.Equal(0f, Prefs.GetVolume(EAudioType.SFX), 3);
 		Assert.Equal(0.5f, GameObject.Find("Game/UIAudioController/Music/_musicSource").GetComponent<AudioSource>().volume, 3);
 
-		Click("UI/UIFormSettings/Notifications");
+		Click("UI/UIFormSettings/Notifications", 1f);
 		Assert.False(Prefs.GetNotificationsEnabled());
 
-		Click("UI/UIFormSettings/NextLanguage");
+		Click("UI/UIFormSettings/NextLanguage", 1f);
 		Assert.Equal(ELanguage.German, Prefs.GetLanguage());
 		Assert.Equal("Einstellungen", Text("UI/UIFormSettings/Title"));
 		Assert.Equal("Musik", Text("UI/UIFormSettings/Music/Text"));
@@ -131,7 +124,7 @@ public class MetaTests : GameSession
 	{
 		Boot(() => { NothingDue(); Prefs.SetAchievementValue(0, 10u); });
 		OpenMap();
-		Click("UI/UIFormMap/AchievementsButton");
+		Click("UI/UIFormMap/AchievementsButton", 1f);
 		Assert.True(Form<UIFormAchievements>().IsVisible);
 		var entries = GameObject.Find("UI/UIFormAchievements/Scroll/Content").GetComponentsInChildren<UIAchievement>();
 		Assert.Equal(4, entries.Length);
@@ -188,7 +181,7 @@ public class MetaTests : GameSession
 			Prefs.SetDateTime("Energy_Time", DateTime.UtcNow, CPlayerPrefs.EPriority.Important);
 		});
 		OpenMap();
-		Click("UI/EnergyBar/EnergyButton");
+		Click("UI/EnergyBar/EnergyButton", 1f);
 		Assert.True(Form<UIFormShopEnergy>().IsVisible);
 		Assert.True(Form<UIFormNarrator>().IsVisible);
 		Assert.Equal("Out of energy? Have this refill on me!", Text("UI/UIFormNarrator/pivotTransform/Tutorial(Clone)/Text"));
@@ -211,39 +204,9 @@ public class MetaTests : GameSession
 	{
 		Boot(() => { NothingDue(); if (prefs != null) prefs(); });
 		OpenMap();
-		Vector2 p = Camera.main.WorldToScreenPoint(Scenes.LevelPosition(0, 1));
-		Host.Touch(0, TouchPhase.Began, p);
-		Host.Frame();
-		Host.Touch(0, TouchPhase.Ended, p);
-		Host.RunSeconds(1f);
-		Click("UI/UIFormPlay/PlayButton");
+		Tap(Scenes.LevelPosition(0, 1));
+		Click("UI/UIFormPlay/PlayButton", 1f);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
-	}
-
-	static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
-
-	static AiControls[] Alive { get { return UnityEngine.Object.FindObjectsOfType<AiControls>().Where(a => a.State == AiControls.EState.Alive).ToArray(); } }
-
-	// A finger drawn from Redbeard along height y to the right edge; false when the axe was not thrown.
-	static bool ThrowAlong(float y)
-	{
-		Vector3 hero = player::Scenes.HeroPosition;
-		var points = new[] { new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y) };
-		Host.Touch(0, TouchPhase.Began, Camera.main.WorldToScreenPoint(points[0]));
-		Host.Frame();
-		for (int i = 1; i < points.Length; i++)
-			for (int s = 1; s <= 20; s++)
-			{
-				Host.Touch(0, TouchPhase.Moved, Camera.main.WorldToScreenPoint(Vector2.Lerp(points[i - 1], points[i], s / 20f)));
-				Host.Frame();
-			}
-		Host.Touch(0, TouchPhase.Stationary, Camera.main.WorldToScreenPoint(points[2]));
-		Host.Frame();
-		Host.Touch(0, TouchPhase.Ended, Camera.main.WorldToScreenPoint(points[2]));
-		Host.Frame();
-		if (Hero.Weapon.State == EIWeapon.EState.Held) return false;
-		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
-		return true;
 	}
 
 	// Throws at the units on screen until the level is won.
@@ -276,7 +239,7 @@ public class MetaTests : GameSession
 
 		// "GO!" ends it: remembered, the game's UI back, the player's throw counts
 		RunUntil(() => tutorial.IsInputEnabled, 5f);
-		Click("GameUI/UIFormTutorial/Continue");
+		Click("GameUI/UIFormTutorial/Continue", 1f);
 		Assert.True(Prefs.GetHasSeenTutorial(0, 0, 0));
 		RunUntil(() => !tutorial.IsVisible && Form<UIFormGame>().IsVisible, 5f);
 		RunUntil(() => Alive.Length > 0 && Alive[0].transform.position.x < 11f);
@@ -285,9 +248,9 @@ public class MetaTests : GameSession
 	}
 
 	[Fact]
-	public void J34_SecondLevelPlaysItsCutsceneThenTheWaves()
+	public void J34_J20_SecondLevelPlaysItsCutsceneThenTheWaves_AKillAdvancesAchievementsAndACompletedOnePopsUp()
 	{
-		PlaySecondLevel();
+		PlaySecondLevel(() => Prefs.SetAchievementValue(0, 9u));
 		var cutscene = CutsceneController.Instance;
 		RunUntil(() => cutscene.Current != null, 5f);
 		Assert.True(Form<UIFormTutorial>().IsVisible);
@@ -304,15 +267,6 @@ public class MetaTests : GameSession
 		RunUntil(() => Alive.Any(u => u.transform.position.x < 11f));
 		Assert.True(ThrowAlong(Alive.OrderBy(u => u.transform.position.x).First().transform.position.y));
 		Assert.Equal(1, Game.Instance.Statistics.ThrowCount.Value);
-	}
-
-	[Fact]
-	public void J20_KillsAndPointsInALevelAdvanceAchievementsAndACompletedOnePopsUp()
-	{
-		PlaySecondLevel(() => Prefs.SetAchievementValue(0, 9u));
-		RunUntil(() => CutsceneController.Instance.Current == null, 10f);
-		RunUntil(() => Alive.Any(u => u.transform.position.x < 11f));
-		Assert.True(ThrowAlong(Alive.OrderBy(u => u.transform.position.x).First().transform.position.y));
 		Assert.Equal(1, Game.Instance.Statistics.TotalKilled.Value);
 		Assert.Equal(10u, Prefs.GetAchievementValue(0, 0u));
 		Assert.Equal((uint)Game.Instance.Statistics.Points.Value, Prefs.GetAchievementValue(1, 0u));
@@ -327,18 +281,12 @@ public class MetaTests : GameSession
 		PlaySecondLevel();
 		RunUntil(() => CutsceneController.Instance.Current == null, 10f);
 		WinLevel();
-		var endGame = Form<UIFormEndGame>();
-		RunUntil(() => endGame.IsVisible, 10f);
-		var claims = endGame.GetComponentsInChildren<UIObjectiveClaim>();
-		RunUntil(() => claims.All(c => !c.IsAnimating) && claims.Any(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked), 10f);
-		for (int i = 0; i < claims.Length; i++)
-			if (claims[i].CurrentState == UIObjectiveClaim.EState.Unlocked) Click("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim", 0.1f);
-		RunUntil(() => GameObject.Find("GameUI/UIFormEndGame/Highscore/Won/Next") != null, 10f);
-		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		ClaimRewards();
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next", 1f);
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && Form<UIFormRateMyApp>().IsVisible, 20f);
 		Assert.Equal("Enjoying Redbeard?", Text("UI/UIFormRateMyApp/Rate/Title"));
 
-		Click("UI/UIFormRateMyApp/Rate/Yes");
+		Click("UI/UIFormRateMyApp/Rate/Yes", 1f);
 		Assert.False(Form<UIFormRateMyApp>().IsVisible);
 		Assert.Contains(Prime31.EtceteraAndroid.Calls, c => c.EndsWith("askForReviewNow Enjoying Redbeard? / Please rate us in the store!"));
 		Assert.False(EtceteraHelper.AskForReviewAllowed);

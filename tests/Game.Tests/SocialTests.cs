@@ -39,22 +39,6 @@ public class SocialTests : GameSession
 		Host.RunSeconds(2f);
 	}
 
-	private static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 900 && !done(); i++)
-		{
-			Host.Frame();
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.True(done());
-	}
-
-	private static void Click(string path)
-	{
-		Assert.True(PointerInput.Click(GameObject.Find(path)), path);
-		Host.Frame();
-	}
-
 	private static bool Active(string path)
 	{
 		var go = GameObject.Find(path);
@@ -69,7 +53,7 @@ public class SocialTests : GameSession
 	private static void Connect()
 	{
 		Click("UI/UIFormMap/FacebookButton");
-		Until(() => WebBackendHandler.Instance.IsLoggedIn && !FacebookLoginHandler.Instance.IsLoggingIn);
+		RunUntil(() => WebBackendHandler.Instance.IsLoggedIn && !FacebookLoginHandler.Instance.IsLoggingIn);
 		Host.RunSeconds(2f);
 	}
 
@@ -80,37 +64,15 @@ public class SocialTests : GameSession
 		Host.RunSeconds(2f);
 	}
 
-	// Level 1 from its card, won with three throws (a stroke from the hero to a lane, then down the lane).
+	// Level 1 from its card, won with three throws, its rewards claimed.
 	private static void WinLevelOne()
 	{
 		OpenLevelCard(0);
 		Click("UI/UIFormPlay/PlayButton");
-		// level 1's tutorial throws once, then "GO!" hands the level over
-		for (int i = 0; i < 3600 && !(Game.Instance != null && !Game.Instance.Statistics.isEnabled && UIManager.Instance.GetForm<UIFormTutorial>().IsInputEnabled); i++) Host.Frame();
-		PointerInput.Click(GameObject.Find("GameUI/UIFormTutorial/Continue"));
-		Until(() => UnityEngine.Object.FindObjectsOfType<AiControls>().Count(a => a.State == AiControls.EState.Alive) == 3);
-		Vector3 hero = player::Scenes.HeroPosition;
-		foreach (int lane in new[] { 3, 4, 1 })
-		{
-			float y = WaveUtility.GetLaneYPosition(lane);
-			var points = new[] { new Vector2(hero.x, Mathf.Clamp(y, hero.y - 1.9f, hero.y + 1.9f)), new Vector2(hero.x + 1.8f, y), new Vector2(12f, y) };
-			var phase = TouchPhase.Began;
-			for (int i = 0; i <= 40; i++, phase = TouchPhase.Moved)
-			{
-				Host.Touch(0, phase, Camera.main.WorldToScreenPoint(i <= 20 ? Vector2.Lerp(points[0], points[1], i / 20f) : Vector2.Lerp(points[1], points[2], (i - 20) / 20f)));
-				Host.Frame();
-			}
-			Host.Touch(0, TouchPhase.Stationary, Camera.main.WorldToScreenPoint(points[2]));
-			Host.Frame();
-			Host.Touch(0, TouchPhase.Ended, Camera.main.WorldToScreenPoint(points[2]));
-			Host.Frame();
-			Until(() => ((PlayerControls)Game.Instance.GetPlayer(0).Controls).Weapon.State == EIWeapon.EState.Held);
-		}
-		Until(() => UIManager.Instance.GetForm<UIFormEndGame>().IsVisible);
-		var claims = UIManager.Instance.GetForm<UIFormEndGame>().GetComponentsInChildren<UIObjectiveClaim>();
-		Until(() => claims.All(c => c.CurrentState == UIObjectiveClaim.EState.Unlocked && !c.IsAnimating));
-		for (int i = 0; i < 3; i++) PointerInput.Click(GameObject.Find("GameUI/UIFormEndGame/ClaimReward/Objective" + i + "/Claim"));
-		Until(() => Active("GameUI/UIFormEndGame/Highscore/Won"));
+		PassTutorial();
+		RunUntil(() => Alive.Length == 3);
+		foreach (int lane in new[] { 3, 4, 1 }) ThrowAlong(LaneY(lane));
+		ClaimRewards();
 		Host.RunSeconds(2f);
 	}
 
@@ -124,7 +86,7 @@ public class SocialTests : GameSession
 		Start(patch);
 		var text = LoadingScreenStart.Instance.GetComponentInChildren<Text>();
 		bool counted = false;
-		Until(() => (counted |= text.text == "Downloading 1/1") && Leaderboard.Instance != null);
+		RunUntil(() => (counted |= text.text == "Downloading 1/1") && Leaderboard.Instance != null);
 		ToMap();
 		Assert.Equal(new[] { "777" }, Texts("UI/UIFormBase/CurrencyButton"));
 
@@ -160,7 +122,7 @@ public class SocialTests : GameSession
 
 		player::Social.ExpireToken();
 		OpenLevelCard(0);
-		Until(() => !WebBackendHandler.Instance.IsLoggedIn);
+		RunUntil(() => !WebBackendHandler.Instance.IsLoggedIn);
 		Host.Frame();
 		Assert.Equal(0, Prefs.GetFacebookId());
 		Assert.True(Active("UI/UIFormMap/FacebookButton"));
@@ -279,14 +241,14 @@ public class SocialTests : GameSession
 		Start();
 		var answers = new List<(bool, DateTime)>();
 		NTPTime.Instance.onUpdate += (ok, time) => { lock (answers) answers.Add((ok, time)); };
-		Until(() => answers.Count == 1);
+		RunUntil(() => answers.Count == 1);
 		Assert.True(answers[0].Item1);
 		Assert.InRange((answers[0].Item2 - DateTime.UtcNow).TotalSeconds, -5, 5);
 
 		world.Ntp.Dispose();
 		Host.Pause(true);
 		Host.Pause(false);
-		Until(() => answers.Count == 3);
+		RunUntil(() => answers.Count == 3);
 		Assert.False(answers[2].Item1);
 		Assert.False(NTPTime.Instance.HasTime);
 		Host.RunSeconds(1f);
