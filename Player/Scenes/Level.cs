@@ -164,8 +164,8 @@ public static partial class Scenes
 		Set(endGame, "subClaimReward", claim);
 		var high = Make<UISubHighscore>("Highscore", endGame.transform);
 		Set(high, "textPoints", Label("Points", high.transform, ""));
-		var starImages = new Image[4];
-		for (int i = 0; i < starImages.Length; i++) Label(i + " stars", (starImages[i] = Make<Image>("Stars" + i, high.transform)).transform, new string('*', i));
+		var starImages = new Image[3];
+		for (int i = 0; i < starImages.Length; i++) Label(i + 1 + " stars", (starImages[i] = Make<Image>("Stars" + (i + 1), high.transform)).transform, new string('*', i + 1));
 		Set(high, "stars", starImages);
 		var won = Make("Won", high.transform).transform;
 		var lost = Make("Lost", high.transform).transform;

@@ -16,6 +16,7 @@ public class LevelTests : GameSession
 	void Boot(bool returning = false)
 	{
 		Host.Reset();
+		if (world != null) world.Dispose();
 		Host.PersistentDataPath = save;
 		if (returning) Prefs.SetLastPlayedLevel(0, 0);
 		world = player::World.Start(new player::Options { Save = save });
@@ -65,6 +66,8 @@ public class LevelTests : GameSession
 		Assert.Equal(coins + 75, Prefs.GetSoftCurrency());
 		Assert.Equal(energy + 1, Energy.Instance.Value);
 		Assert.True(DataStorage.Worlds.Get(0).Get(0).Objectives.All(o => o.IsCollected));
+		// the highscore page shows the image of the stars earned
+		Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(n => GameObject.Find("GameUI/UIFormEndGame/Highscore/Stars" + n) != null));
 		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main);
 		Host.Quit();
@@ -166,7 +169,7 @@ public class LevelTests : GameSession
 	}
 
 	[Fact]
-	public void J11_ATargetsLevelCountsThrowsAndEndsWhenTheyRunOut()
+	public void J11_ATargetsLevelCountsThrowsAndEndsWhenTheyRunOut_TheLastThrowThatClearsItWins()
 	{
 		Play(0, 2);
 		var mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
@@ -182,6 +185,26 @@ public class LevelTests : GameSession
 		ThrowAlong(LaneY(5));
 		Assert.Equal(0, mode.ThrowsRemaining);
 		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
+
+		// Once more: the first wave in one throw (back over the Brute), the second wave's Brute in lane 0, the rest
+		// with the last throw (back over the other Brute). The win's own reset of the axe is no lost throw.
+		Play(0, 2);
+		mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
+		Prime31.FlurryAnalytics.Events.Clear();
+		RunUntil(() => Alive.Length == 3);
+		Host.RunSeconds(2.5f);
+		Vector2 hero = player::Scenes.HeroPosition;
+		Stroke(hero, new Vector2(-11f, -4f), new Vector2(4f, -6.2f), new Vector2(7.6f, LaneY(2)), new Vector2(8.85f, LaneY(4)), new Vector2(12f, -4.1f));
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held && Alive.Length == 4, 5f);
+		Host.RunSeconds(2.5f);
+		ThrowAlong(LaneY(0));
+		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(7.59f, LaneY(2)), new Vector2(8.85f, LaneY(3)), new Vector2(10.11f, LaneY(5)), new Vector2(12f, -1.47f));
+		RunUntil(() => Game.Instance.Current != Game.EState.Running, 5f);
+		Assert.Equal(0, mode.ThrowsRemaining);
+		Assert.Equal(Game.EState.Won, Game.Instance.Current);
+		ClaimRewards();
+		Assert.DoesNotContain("logEvent Level_Failed {Level=0002}", Prime31.FlurryAnalytics.Events);
+		Assert.Contains("logEvent Level_Completed {Level=0002}", Prime31.FlurryAnalytics.Events);
 	}
 
 	[Fact]

@@ -132,6 +132,13 @@ public class UISubHighscore : MonoBehaviour
         StopAllCoroutines();
 
         int completedObjectiveCount = -1;
+        for (int i = 0; i < Mathf.Min(3, objectives.Length); ++i)
+        {
+            if (objectives[i].IsFulfilled())
+            {
+                ++completedObjectiveCount;
+            }
+        }
 
         leaderboardContent.RefreshLeaderboard(LevelController.Instance.CurrentInfo, true);
         starsObj.SetActive(success);

@@ -73,7 +73,7 @@ public class GMCTargets : GameModeController
         if(state == EIWeapon.EState.Held)
         {
             _throwsRemaining--;
-            if(_throwsRemaining <= 0 && Game.Instance.Current == Game.EState.Running)
+            if(_throwsRemaining <= 0 && Game.Instance.Current == Game.EState.Running && waveLoader.GetUnitsRemaining() > 0)
             {
                 Debug.Log("Failed");
                 player.EnableInput(false);
