@@ -148,24 +148,26 @@ public class MetaTests : GameSession
 		Boot(NothingDue);
 		OpenMap();
 		var notifications = Prime31.EtceteraAndroid.Notifications;
-		// Energy full: the daily reward reminder, at noon after the next midnight.
-		Host.Pause(true);
-		Host.Frame();
-		var daily = Assert.Single(notifications);
-		Assert.Equal(2, daily.id);
-		Assert.Equal("Daily reward", daily.title);
-		Assert.Equal(DateTime.Today.AddDays(1).AddHours(12), daily.fireTime, TimeSpan.FromSeconds(5));
-		Host.Pause(false);
-		Host.Frame();
-		Assert.Empty(notifications);
-
-		// One energy spent: also "energy full" when it has grown back.
+		// One energy spent: "energy full" when it has grown back, and the daily reward reminder at noon after the next
+		// midnight, both computed on this pause.
 		Energy.Instance.UseEnergy();
 		Host.Pause(true);
 		Host.Frame();
 		var energy = notifications.Find(n => n.id == 1);
 		Assert.Equal("Energy is full", energy.title);
 		Assert.Equal(DateTime.Now.AddSeconds(DataStorage.Configuration.EnergyRegenerationTime), energy.fireTime, TimeSpan.FromSeconds(5));
+		var daily = notifications.Find(n => n.id == 2);
+		Assert.Equal("Daily reward", daily.title);
+		Assert.Equal(DateTime.Today.AddDays(1).AddHours(12), daily.fireTime, TimeSpan.FromSeconds(5));
+		Host.Pause(false);
+		Host.Frame();
+		Assert.Empty(notifications);
+
+		// Energy full: the daily reward reminder only.
+		Energy.Instance.FillEnergy();
+		Host.Pause(true);
+		Host.Frame();
+		Assert.Equal(2, Assert.Single(notifications).id);
 		Host.Pause(false);
 		Host.Frame();
 		Assert.Empty(notifications);

@@ -156,6 +156,16 @@ public class SocialTests : GameSession
 		OpenLevelCard(0);
 		Assert.Equal(new[] { "Astrid", "1,200", "pts", "You", points.ToString("#,##0"), "pts", "Bjorn", "800", "pts" },
 			Texts("UI/UIFormPlay/Leaderboard/Rows"));
+
+		// The next start of this signed-in save, as a new process (no game data loaded yet) with the backend on another
+		// port: the friends come from this run's backend once the data is loaded, and stand on the map.
+		typeof(DataStorage).GetProperty("IsLoaded").SetValue(null, false);
+		typeof(DataStorage).GetField("_worlds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Start();
+		string images = world.Server.Url + "/Images/";
+		RunUntil(() => Friends.Instance != null && Friends.Instance.Count == 2 && Friends.Instance.List.Entries.All(f => f.Image.StartsWith(images)));
+		ToMap();
+		RunUntil(() => GameObject.Find("Map/PlayerIcons").GetComponentsInChildren<MapPlayerIcon>().Count(i => !i.IsPlayer) == 2, 15f);
 	}
 
 	[Fact]

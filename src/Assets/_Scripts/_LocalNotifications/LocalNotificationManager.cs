@@ -125,7 +125,7 @@ public class LocalNotificationManager : MonoSingleton<LocalNotificationManager>
     {
         var notificationSet = false;
 
-        if (energyNotification.PrepareNotification() || _dailyRewardNotification.PrepareNotification())
+        if (energyNotification.PrepareNotification() | _dailyRewardNotification.PrepareNotification())
         {
             notificationSet = true;
         }

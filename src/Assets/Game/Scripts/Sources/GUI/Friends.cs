@@ -371,8 +371,11 @@ public class Friends : MonoSingleton<Friends>
 		_you = You.Load();
 	}
 	
-	private void Start()
+	private IEnumerator Start()
 	{
+		// The friends' levels are looked up in the game data
+		while(!DataStorage.IsLoaded) yield return null;
+
 		// Mark as dirty
 		MarkYourDataAsDirty();
 		MarkFriendListAsDirty();
