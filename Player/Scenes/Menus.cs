@@ -138,10 +138,11 @@ public static partial class Scenes
 		Set(button, "animateRefill", new UIModifier[0]);
 		Set(play, "playButton", button);
 		Set(play, "backButton", Button<UIButton>("BackButton", t, "BTN_CLOSE"));
-		Set(play, "facebookButton", Button<UIButtonBehaviour>("FacebookButton", t, "BTN_CONNECT"));
+		var connect = Button<UIButtonBehaviour>("FacebookButton", t, "BTN_CONNECT");
+		Set(play, "facebookButton", connect);
 		Set(play, "inviteButton", Button<UIButtonBehaviour>("InviteButton", t, "BTN_INVITE"));
 		Set(play, "unitPrefab", Prefab<RectTransform>("Player/EnemyIcon"));
-		Set(play, "leaderboardContent", LeaderboardContent(t));
+		Set(play, "leaderboardContent", LeaderboardContent(t, connect));
 	}
 
 	// Redbeard on the title screen and in the shop: a Spine skeleton with a weapon slot.

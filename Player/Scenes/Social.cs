@@ -61,20 +61,25 @@ public static partial class Scenes
 		return form;
 	}
 
-	// A level's leaderboard (level card, pause, results): a row per entry, filled from Leaderboard's entries.
-	public static UILeaderboardContent LeaderboardContent(Transform parent)
+	// A level's leaderboard (level card, pause, results): a row per entry, filled from Leaderboard's entries; its
+	// Connect button is shown while signed out.
+	public static UILeaderboardContent LeaderboardContent(Transform parent, UIButtonBehaviour connect)
 	{
 		var content = Make<UILeaderboardContent>("Leaderboard", parent);
 		Set(content, "contentTransform", Make<RectTransform>("Rows", content.transform));
 		Set(content, "leaderboardPrefab", Prefab<UILeaderboardPlayer>("Player/LeaderboardPlayer"));
+		var loggedIn = content.gameObject.AddComponent<UILockable>();
+		Set(loggedIn, "lockedContent", connect.gameObject);
+		Set(content, "loggedInLockable", loggedIn);
 		return content;
 	}
 
 	// The social row of the pause form and the results page: the leaderboard, Connect and Invite.
 	private static void SocialRow(Component form, string leaderboard, string connect, string invite)
 	{
-		Set(form, leaderboard, LeaderboardContent(form.transform));
-		Set(form, connect, Button<UIButtonBehaviour>("FacebookButton", form.transform, "BTN_CONNECT"));
+		var button = Button<UIButtonBehaviour>("FacebookButton", form.transform, "BTN_CONNECT");
+		Set(form, connect, button);
+		Set(form, leaderboard, LeaderboardContent(form.transform, button));
 		Set(form, invite, Button<UIButtonBehaviour>("InviteButton", form.transform, "BTN_INVITE"));
 	}
 

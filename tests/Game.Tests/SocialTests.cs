@@ -134,11 +134,15 @@ public class SocialTests : GameSession
 	}
 
 	[Fact]
-	public void J25_J26_TheLevelCardShowsTheFriendsPointsAndTheMapTheirPlaces()
+	public void J25_J26_TheLevelCardShowsConnectWhileSignedOutThenTheFriendsPoints_TheMapTheirPlaces()
 	{
 		Boot();
+		OpenLevelCard(0);
+		Assert.True(Active("UI/UIFormPlay/FacebookButton"));
+		Click("UI/UIFormPlay/BackButton");
 		Connect();
 		OpenLevelCard(0);
+		Assert.False(Active("UI/UIFormPlay/FacebookButton"));
 		var board = Texts("UI/UIFormPlay/Leaderboard/Rows");
 		Assert.Equal(new[] { "Astrid", "1,200", "pts", "Bjorn", "800", "pts" }, board.Take(6));
 
@@ -148,6 +152,7 @@ public class SocialTests : GameSession
 			Assert.Equal((Vector3)player::Scenes.LevelPosition(0, icon.Id == 2001 ? 2 : 1), icon.transform.position);
 
 		WinLevelOne();
+		Assert.False(Active("GameUI/UIFormEndGame/Highscore/FacebookButton"));
 		int points = DataStorage.Worlds.Get(0).Get(0).Points;
 		Assert.True(points > 0);
 		Assert.Equal(points, world.Server.GetPoints(1001, 0, 0));
