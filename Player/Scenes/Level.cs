@@ -341,9 +341,9 @@ public static partial class Scenes
 		Host.RegisterPrefab("Effects/UnitPoof", () => Make<EffectUnitPoof>("UnitPoof").gameObject);
 		Host.RegisterPrefab("Drops/Coin", () => BuildDrop<DropItemSoftCurrency>("Coin", EDropType.SoftCurrency));
 		Host.RegisterPrefab("Drops/Energy", () => BuildDrop<DropItemEnergy>("Energy", EDropType.Energy));
-		Host.RegisterPrefab("Drops/LightningRune", () => BuildDrop<DropItemCurrency>("LightningRune", EDropType.LightningRune));
-		Host.RegisterPrefab("Drops/IceRune", () => BuildDrop<DropItemCurrency>("IceRune", EDropType.IceRune));
-		Host.RegisterPrefab("Drops/DeathRune", () => BuildDrop<DropItemCurrency>("DeathRune", EDropType.DeathRune));
+		Host.RegisterPrefab("Drops/LightningRune", () => BuildDrop<DropItemCurrency>("LightningRune", EDropType.LightningRune, 0));
+		Host.RegisterPrefab("Drops/IceRune", () => BuildDrop<DropItemCurrency>("IceRune", EDropType.IceRune, 1));
+		Host.RegisterPrefab("Drops/DeathRune", () => BuildDrop<DropItemCurrency>("DeathRune", EDropType.DeathRune, 2));
 		Host.RegisterPrefab("Modes/Targets", () => Make<GMCTargets>("Targets").gameObject);
 		Host.RegisterPrefab("Modes/UnitDrag", BuildUnitDrag);
 		Host.RegisterPrefab("UI/Logo", BuildLogo);
@@ -421,7 +421,7 @@ public static partial class Scenes
 		return mode.gameObject;
 	}
 
-	private static GameObject BuildDrop<T>(string name, EDropType type) where T : DropItem
+	private static GameObject BuildDrop<T>(string name, EDropType type, int consumableId = -1) where T : DropItem
 	{
 		var drop = Make(name);
 		drop.layer = LayerMask.NameToLayer("InteractiveDrop");
@@ -436,6 +436,7 @@ public static partial class Scenes
 		Set(item, "shadowSpriteRenderer", shadow);
 		Set(item, "myCollider", collider);
 		Set(item, "type", type);
+		if (item is DropItemCurrency) Set(item, "consumableId", consumableId);
 		Set(item, "useDisappear", true);
 		Set(item, "disappearLifeTime", 6f);
 		if (item is DropItemAnimated) Set(item, "scaleCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.5f)));

@@ -301,6 +301,29 @@ public static partial class Scenes
 		Set(draw, "handPostRemoveTime", 0.5f);
 		// from Redbeard along lane 3 (0.9 above his feet); the stroke's samples pass the axe's 30-unit throw distance on its last frame, so it flies then
 		Set(draw, "drawPositions", new[] { new Vector3(0f, 0.9f, 0f), new Vector3(1.8f, 0.9f, 0f), new Vector3(28.7f, 0.9f, 0f) });
+		// level 3: the Death rune's tutorial (the rune that opens there): a rune drops, the tap points at it, then at its orb;
+		// once the orb is used a second rune drops, and picking it up ends the tutorial
+		var runes = Make<TutorialRunes>("Runes", tutorials);
+		Set(runes, "_id", 1);
+		Set(runes, "_hideContinue", true);
+		Set(runes, "runeType", EDropType.DeathRune);
+		Set(runes, "orbIdToPointTo", 2);
+		Set(runes, "runeSpawnDelay", 0.5f);
+		Set(runes, "tapShowDelay", 0.5f);
+		Set(runes, "timeAfterRunePickUp", 0.5f);
+		Set(runes, "secondRuneDelay", 1f);
+		Set(runes, "slowTimeDelay", 0.5f);
+		Set(runes, "originPosition", new Vector3(-2f, 2f, 0f));
+		Set(runes, "targetPosition", new Vector3(-6f, -3f, 0f));
+		Set(runes, "firstRunePickupOffset", new Vector3(0f, 1f, 0f));
+		var tap = Make<TutorialTap>("Tap", tutorials);
+		Set(tap, "tapText", Make<SpriteRenderer>("Text", tap.transform).transform);
+		Set(tap, "tapArrow", Make<SpriteRenderer>("Arrow", tap.transform).transform);
+		Set(tap, "duration", 0.5f);
+		Set(tap, "endpos", new Vector3(0f, 0.3f, 0f));
+		Set(tap, "arrowScaleDown", Vector3.one);
+		Set(tap, "arrowScaleUp", Vector3.one);
+		Set(controller, "tap", tap);
 
 		var cutscenes = Make<CutsceneController>("Cutscene", level);
 		var cutscene = Make<Cutscene>("Intro", cutscenes.transform);
@@ -354,6 +377,9 @@ public static partial class Scenes
 		var text = Make<TutorialText>("Draw", t);
 		Set(text, "_id", 0);
 		Set(text, "_narratorText", "NPC_TUTORIAL_DRAW");
+		var runesText = Make<TutorialText>("Runes", t);
+		Set(runesText, "_id", 1);
+		Set(runesText, "_narratorText", "NPC_TUTORIAL_RUNES");
 		// The game form slides out rather than vanishing at once: a cutscene hides it just before it sets up its objective signs.
 		var game = root.Find("UIFormGame").GetComponent<UIForm>();
 		var slide = game.gameObject.AddComponent<UIScaleModifier>();

@@ -13,20 +13,22 @@ public class LevelTests : GameSession
 	readonly string save = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
 
 	// A first run: the Start scene sends a new player straight into world 1, level 1. A returning player gets the map.
-	void Boot(bool returning = false)
+	void Boot(bool returning = false, Action prefs = null)
 	{
 		Host.Reset();
 		if (world != null) world.Dispose();
 		Host.PersistentDataPath = save;
 		if (returning) Prefs.SetLastPlayedLevel(0, 0);
+		if (prefs != null) prefs();
 		world = player::World.Start(new player::Options { Save = save });
 		if (!returning) PassTutorial();
 	}
 
-	// A level started from the map, the way the level card does it (GameScene.Set, SceneChanger.ChangeTo).
+	// A level unlocked on the map started the way its card does it (GameScene.Set, SceneChanger.ChangeTo); level 3's
+	// rune tutorial seen (MetaTests J32 plays it).
 	void Play(int worldIndex, int levelIndex)
 	{
-		Boot(true);
+		Boot(true, () => { Prefs.SetLevelUnlocked(worldIndex, levelIndex, true); Prefs.SetHasSeenPowerTutorial(true, 2); });
 		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && !SceneChanger.Instance.IsLoading);
 		var info = DataStorage.Worlds.Get(worldIndex).Get(levelIndex);
 		((GameScene)SceneChanger.Instance.GetScene(EScene.Game)).Set(info, false);

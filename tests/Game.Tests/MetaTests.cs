@@ -19,6 +19,7 @@ public class MetaTests : GameSession
 	void Boot(Action prefs = null)
 	{
 		Host.Reset();
+		if (world != null) world.Dispose();
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "meta-tests-" + Guid.NewGuid().ToString("N"));
 		Prefs.SetLastPlayedLevel(0, 0);
 		Prefs.SetLevelUnlocked(0, 1, true);
@@ -223,7 +224,7 @@ public class MetaTests : GameSession
 	}
 
 	[Fact]
-	public void J32_FirstLevelTutorialShowsTheThrowThenHandsOver()
+	public void J32_FirstLevelTutorialShowsTheThrowThenHandsOver_TheThirdTheDeathRune()
 	{
 		BootFirstRun();
 		var tutorial = Form<UIFormTutorial>();
@@ -247,6 +248,32 @@ public class MetaTests : GameSession
 		RunUntil(() => Alive.Length > 0 && Alive[0].transform.position.x < 11f);
 		Assert.True(ThrowAlong(Alive[0].transform.position.y));
 		Assert.Equal(1, Game.Instance.Statistics.ThrowCount.Value);
+
+		// Level 3, the one where the Death rune opens: a rune drops and the tap points at it; picked up, the tap points
+		// at its orb; the orb used, a second rune drops, and picking that up ends the tutorial.
+		Boot(() => { NothingDue(); Prefs.SetLevelUnlocked(0, 2, true); });
+		OpenMap();
+		Tap(Scenes.LevelPosition(0, 2));
+		Click("UI/UIFormPlay/PlayButton", 1f);
+		RunUntil(() => LevelController.Instance != null && UIManager.Instance != null && Form<UIFormNarrator>().IsVisible
+			&& Form<UIFormNarrator>().GetComponentsInChildren<Text>().Any(t => t.text == "Pick up the rune and tap it to unleash its power!"), 10f);
+		RunUntil(() => GameObject.Find("Level/Tutorial/Tap") != null, 10f);
+		var tap = GameObject.Find("Level/Tutorial/Tap");
+		DropItem Rune() { return UnityEngine.Object.FindObjectsOfType<DropItemCurrency>().Single(d => !d.IsCollected); }
+		Assert.InRange(Vector2.Distance(tap.transform.position, Rune().transform.position), 0f, 1.5f);
+		Tap(Rune().transform.position);
+		var orb = Form<UIFormGame>().GetOrb(2);
+		RunUntil(() => tap.activeSelf && Vector2.Distance(tap.transform.position, orb.transform.position) < 1f, 5f);
+		Click("GameUI/UIFormTutorial/DeathAxe", 5f);
+		Tap(Rune().transform.position);
+		RunUntil(() => Prefs.GetHasSeenTutorial(0, 2, 1), 5f);
+		RunUntil(() => Form<UIFormGame>().IsVisible && Form<UIFormGame>().IsInputEnabled, 5f);
+
+		// the next play of level 3 goes straight to its waves
+		Click("GameUI/UIFormGame/BackButton", 1f);
+		Click("GameUI/UIFormPause/Replay", 3f);
+		Assert.True(Form<UIFormGame>().IsVisible && Form<UIFormGame>().IsInputEnabled);
+		Assert.False(Form<UIFormTutorial>().IsVisible);
 	}
 
 	[Fact]
