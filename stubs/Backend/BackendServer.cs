@@ -78,10 +78,6 @@ namespace Backend
         // "http://127.0.0.1:<port>", without a trailing slash (WebBackend appends "/V{version}/{method}").
         public string Url { get; private set; }
 
-        // When set, every user call must carry the header <TokenKey>: MD5(token + body + token) made with the token the
-        // user registered through User/Create or User/SetToken (what WebAPI sends when WebBackend._useToken is on).
-        public string TokenKey { get; set; }
-
         #region Life cycle
 
         public void Start()
@@ -147,11 +143,6 @@ namespace Backend
         public string ImageUrl(long userId)
         {
             return Url + "/Images/" + userId + ".png";
-        }
-
-        public void SetSupportedVersion(string version)
-        {
-            lock (sync) supportedVersion = version;
         }
 
         // A known Facebook user; a token makes the user signed in already (else User/Create sets it).
@@ -221,11 +212,6 @@ namespace Backend
                 return users.TryGetValue(userId, out var u) && u.Achievements.TryGetValue(achievementId, out var v) ? v : 0u;
         }
 
-        public bool IsGiftCollected(long giftId)
-        {
-            lock (sync) return gifts.Any(g => g.Id == giftId && g.Collected);
-        }
-
         // The hash the game's CryptographyHelper.CalculateMd5Hash gives: MD5 of the UTF-8 bytes, lowercase hex.
         public static string Md5(string text)
         {
@@ -282,11 +268,10 @@ namespace Backend
                     context.Response.Close();
                     return;
                 }
-                var signature = string.IsNullOrEmpty(TokenKey) ? null : context.Request.Headers[TokenKey];
                 var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
 
                 string json;
-                lock (sync) json = Answer(segments, form, body, signature);
+                lock (sync) json = Answer(segments, form);
 
                 var response = context.Response;
                 if (json == null)
@@ -337,19 +322,16 @@ namespace Backend
             return (int) Long(form, key);
         }
 
-        // The calling user, or null for an unknown user, one that never signed in, or a bad request signature.
-        private User Caller(NameValueCollection form, string key, string body, string signature)
+        // The calling user, or null for an unknown user or one that never signed in.
+        private User Caller(NameValueCollection form, string key)
         {
             if (!users.TryGetValue(Long(form, key), out var user) || string.IsNullOrEmpty(user.Token))
-                return null;
-            if (!string.IsNullOrEmpty(TokenKey) &&
-                !string.Equals(signature, Md5(user.Token + body + user.Token), StringComparison.OrdinalIgnoreCase))
                 return null;
             return user;
         }
 
         // Returns the JSON answer, or null for an unknown route (404).
-        private string Answer(string[] segments, NameValueCollection form, string body, string signature)
+        private string Answer(string[] segments, NameValueCollection form)
         {
             if (segments.Length < 2 || segments.Length > 3)
                 return null;
@@ -386,7 +368,7 @@ namespace Backend
             string idKey;
             if (!CallerKeys.TryGetValue(route, out idKey))
                 return null;
-            var caller = Caller(form, idKey, body, signature);
+            var caller = Caller(form, idKey);
             if (caller == null)
                 return Fail(InvalidToken);
 
