@@ -39,7 +39,6 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
-		public float time { get { Advance(); return _time; } }
 
 		void Advance()
 		{
@@ -70,7 +69,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { Advance(); return _playing && !_paused; } }
 		public bool isPaused { get { Advance(); return _paused; } }
-		public bool isStopped { get { Advance(); return !_playing && !_paused && _particles.Count == 0; } }
 		public int particleCount { get { Advance(); return _particles.Count; } }
 		public bool IsAlive() { Advance(); return _playing || _particles.Count > 0; }
 
@@ -113,29 +111,22 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public float length { get; internal set; }
-		public int shortNameHash { get; internal set; }
-		public bool IsName(string name) { return shortNameHash == Animator.StringToHash(name); }
 	}
 
 	// No controller asset exists: layers are known by the names asked for (index 0 is the base layer), and the current
-	// state is named after the last trigger set, one second long.
+	// state is one second long.
 	public class Animator : Behaviour
 	{
 		[NonSerialized] readonly List<string> _layers = new List<string> { "Base Layer" };
-		[NonSerialized] readonly List<float> _weights = new List<float> { 1f };
-		[NonSerialized] string _state = "Entry";
-		public float speed { get; set; } = 1f;
-		public static int StringToHash(string name) { return Shader.PropertyToID("Animator/" + name); }
-		public void SetTrigger(string name) { _state = name; }
+		public void SetTrigger(string name) { }
 		public int GetLayerIndex(string layerName)
 		{
 			int i = _layers.IndexOf(layerName);
-			if (i < 0) { _layers.Add(layerName); _weights.Add(0f); i = _layers.Count - 1; }
+			if (i < 0) { _layers.Add(layerName); i = _layers.Count - 1; }
 			return i;
 		}
-		public void SetLayerWeight(int layerIndex, float weight) { if (layerIndex >= 0 && layerIndex < _weights.Count) _weights[layerIndex] = weight; }
-		public float GetLayerWeight(int layerIndex) { return layerIndex >= 0 && layerIndex < _weights.Count ? _weights[layerIndex] : 0f; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { length = 1f, shortNameHash = StringToHash(_state) }; }
+		public void SetLayerWeight(int layerIndex, float weight) { }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { length = 1f }; }
 		public void StopPlayback() { }
 	}
 
@@ -196,16 +187,16 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public abstract class PropertyAttribute : Attribute { public int order { get; set; } }
+	public abstract class PropertyAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
+	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class SerializeField : Attribute { }
@@ -213,14 +204,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class HideInInspector : Attribute { }
 
-	// AddComponent adds the required types first (engine-core reads m_Type0..2).
+	// AddComponent adds the required types first (engine-core reads m_Type0..1).
 	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0, m_Type1;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]

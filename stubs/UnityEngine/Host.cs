@@ -46,7 +46,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
 		public static void RegisterPrefab(string resourcesPath, Func<GameObject> build) { s_Prefabs[resourcesPath] = build; }
-		public static void ClearRegistrations() { s_Scenes.Clear(); s_Prefabs.Clear(); }
 
 		public static void LoadFirstScene(string name) { Application.LoadLevel(name); }
 		public static void Touch(int fingerId, TouchPhase phase, Vector2 screenPosition) { Input.Queue(fingerId, phase, screenPosition); }

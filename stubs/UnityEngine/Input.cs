@@ -13,7 +13,6 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 	}
@@ -50,17 +49,16 @@ namespace UnityEngine
 				var t = s_Queue[i];
 				if (!seen.Add(t.fingerId)) { i++; continue; }
 				s_Queue.RemoveAt(i);
-				bool held = s_Held.TryGetValue(t.fingerId, out var last);
-				s_Touches.Add(Make(t.fingerId, t.phase, t.position, held && t.phase != TouchPhase.Began ? t.position - last : Vector2.zero));
+				s_Touches.Add(Make(t.fingerId, t.phase, t.position));
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) s_Held.Remove(t.fingerId);
 				else s_Held[t.fingerId] = t.position;
 			}
-			foreach (var h in s_Held) if (!seen.Contains(h.Key)) s_Touches.Add(Make(h.Key, TouchPhase.Stationary, h.Value, Vector2.zero));
+			foreach (var h in s_Held) if (!seen.Contains(h.Key)) s_Touches.Add(Make(h.Key, TouchPhase.Stationary, h.Value));
 		}
 
-		static Touch Make(int id, TouchPhase phase, Vector2 position, Vector2 delta)
+		static Touch Make(int id, TouchPhase phase, Vector2 position)
 		{
-			return new Touch { fingerId = id, phase = phase, position = position, rawPosition = position, deltaPosition = delta, deltaTime = Time.unscaledDeltaTime, tapCount = 1 };
+			return new Touch { fingerId = id, phase = phase, position = position, rawPosition = position, deltaTime = Time.unscaledDeltaTime, tapCount = 1 };
 		}
 	}
 }

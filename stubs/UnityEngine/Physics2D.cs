@@ -8,31 +8,14 @@ namespace UnityEngine
 	{
 		// Unity's built-in layers and the project's own (fixed numbers from 8).
 		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Player", "Unit", "InteractiveDrop", "Tutorial", "Weapon" };
-		int _mask;
-		public int value { get { return _mask; } set { _mask = value; } }
-		public static implicit operator int(LayerMask m) { return m._mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { _mask = i }; }
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] ?? "" : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; set; }
-		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
-		public float distance { get; set; }
-		public float fraction { get; set; }
 		// Unity answers the attached body's transform when the collider has one.
 		public Transform transform { get { return collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public class Collider2D : Behaviour
@@ -72,7 +55,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool _hasMove; [NonSerialized] internal Vector2 _moveTarget;
 		[field: NonSerialized] public Vector2 velocity { get; set; }
-		[field: NonSerialized] public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
 		public bool isKinematic { get; set; }
 		public Vector2 position
@@ -102,29 +84,28 @@ namespace UnityEngine
 				return (q - cir.c).sqrMagnitude <= cir.r * cir.r;
 			}
 			// Entry distance along a unit direction from o, or -1; 0 when o starts inside.
-			public float Cast(Vector2 o, Vector2 d, out Vector2 normal)
+			public float Cast(Vector2 o, Vector2 d)
 			{
-				normal = -d;
 				if (Contains(o)) return 0f;
 				if (circle)
 				{
 					Vector2 m = o - c; float b = Vector2.Dot(m, d), cc = m.sqrMagnitude - r * r, disc = b * b - cc;
 					if (b > 0 || disc < 0) return -1f;
 					float t = -b - (float)Math.Sqrt(disc);
-					normal = (o + d * t - c).normalized; return t;
+					return t;
 				}
-				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; Vector2 n = Vector2.zero;
+				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 				for (int i = 0; i < 2; i++)
 				{
 					float oi = i == 0 ? o.x : o.y, di = i == 0 ? d.x : d.y, lo = (i == 0 ? c.x - h.x : c.y - h.y), hi = (i == 0 ? c.x + h.x : c.y + h.y);
 					if (Math.Abs(di) < 1e-9f) { if (oi < lo || oi > hi) return -1f; continue; }
 					float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
 					if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-					if (t1 > tmin) { tmin = t1; n = i == 0 ? new Vector2(-Math.Sign(di), 0) : new Vector2(0, -Math.Sign(di)); }
+					if (t1 > tmin) { tmin = t1; }
 					tmax = Math.Min(tmax, t2);
 				}
 				if (tmin > tmax || tmin < 0) return -1f;
-				normal = n; return tmin;
+				return tmin;
 			}
 		}
 
@@ -155,11 +136,6 @@ namespace UnityEngine
 		{
 			return Overlapping(new Shape { c = (pointA + pointB) * 0.5f, h = new Vector2(Math.Abs(pointA.x - pointB.x), Math.Abs(pointA.y - pointB.y)) * 0.5f }, layerMask);
 		}
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			foreach (Collider2D c in Colliders(layerMask)) if (c.Shape().Contains(point)) return c;
-			return null;
-		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -168,12 +144,11 @@ namespace UnityEngine
 			float bestT = float.PositiveInfinity;
 			foreach (Collider2D c in Colliders(layerMask))
 			{
-				Vector2 n = Vector2.zero;
 				// A zero direction (as the game's touch picking uses) hits what contains the origin.
-				float t = d.sqrMagnitude == 0f ? (c.Shape().Contains(origin) ? 0f : -1f) : c.Shape().Cast(origin, d, out n);
+				float t = d.sqrMagnitude == 0f ? (c.Shape().Contains(origin) ? 0f : -1f) : c.Shape().Cast(origin, d);
 				if (t < 0f || t > distance || t >= bestT) continue;
 				bestT = t;
-				best = new RaycastHit2D { collider = c, point = origin + d * t, distance = t, normal = n, fraction = distance > 0f && !float.IsInfinity(distance) ? t / distance : 0f };
+				best = new RaycastHit2D { collider = c };
 			}
 			return best;
 		}

@@ -6,10 +6,10 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7, R8 = 16 }
-	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
+	public enum RenderTextureFormat { R8 = 16 }
+	public enum RenderTextureReadWrite { Default = 0 }
 	public enum TextureFormat
 	{
 		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13,
@@ -23,10 +23,8 @@ namespace UnityEngine
 	public struct UIVertex
 	{
 		public Vector3 position, normal;
-		public Vector4 tangent;
 		public Color32 color;
 		public Vector2 uv0, uv1;
-		public static UIVertex simpleVert = new UIVertex { normal = Vector3.back, tangent = new Vector4(1, 0, 0, -1), color = new Color32(255, 255, 255, 255) };
 	}
 
 	public sealed class Shader : Object
@@ -57,12 +55,9 @@ namespace UnityEngine
 		T Get<T>(int id, T fallback) { object v; return _props.TryGetValue(id, out v) && v is T t ? t : fallback; }
 		public void SetFloat(int nameID, float value) { _props[nameID] = value; }
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public float GetFloat(int nameID) { return Get(nameID, 0f); }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public void SetColor(string name, Color value) { _props[Shader.PropertyToID(name)] = value; }
 		public Color GetColor(string name) { return Get(Shader.PropertyToID(name), Color.white); }
 		public void SetVector(int nameID, Vector4 value) { _props[nameID] = value; }
-		public Vector4 GetVector(int nameID) { return Get(nameID, Vector4.zero); }
 		// Scale in xy and offset in zw of "<name>_ST", as Unity keeps them.
 		public void SetTextureOffset(string name, Vector2 offset) { Vector4 st = GetST(name); SetVector(Shader.PropertyToID(name + "_ST"), new Vector4(st.x, st.y, offset.x, offset.y)); }
 		public void SetTextureScale(string name, Vector2 scale) { Vector4 st = GetST(name); SetVector(Shader.PropertyToID(name + "_ST"), new Vector4(scale.x, scale.y, st.z, st.w)); }
@@ -82,8 +77,7 @@ namespace UnityEngine
 		Texture2D() : this(2, 2) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height, format, mipmap, false) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) { this.width = width; this.height = height; this.format = format; name = ""; }
-		public TextureFormat format { get; private set; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) { this.width = width; this.height = height; name = ""; }
 
 		// Takes the size from the PNG (IHDR) or JPEG (SOFn) header and keeps the bytes; false for anything else.
 		public bool LoadImage(byte[] data)
@@ -94,7 +88,6 @@ namespace UnityEngine
 			{
 				w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
 				h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-				format = TextureFormat.RGBA32;
 			}
 			else if (data[0] == 0xFF && data[1] == 0xD8)
 			{
@@ -111,7 +104,6 @@ namespace UnityEngine
 					}
 					i += 2 + ((data[i + 2] << 8) | data[i + 3]);
 				}
-				format = TextureFormat.RGB24;
 			}
 			if (w <= 0 || h <= 0) return false;
 			width = w; height = h; _data = (byte[])data.Clone();
@@ -142,13 +134,10 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
 		{
-			this.width = width; this.height = height; this.depth = depth; this.format = format; name = "";
+			this.width = width; this.height = height; name = "";
 		}
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public bool generateMips { get; set; }
 		public bool useMipMap { get; set; }
 		public bool Create() { return true; }
@@ -192,33 +181,12 @@ namespace UnityEngine
 			colors32 = new Color32[0]; triangles = new int[0]; bounds = new Bounds();
 		}
 		public void MarkDynamic() { }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
 	}
 
 	public sealed class MeshFilter : Component
 	{
-		Mesh _mesh; [NonSerialized] bool _own;
-		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; _own = false; } }
-		public Mesh mesh
-		{
-			get
-			{
-				if (!_own) { Mesh m = new Mesh(); if (_mesh != null) Copy(_mesh, m); _mesh = m; _own = true; }
-				return _mesh;
-			}
-			set { _mesh = value; _own = true; }
-		}
-		static void Copy(Mesh a, Mesh b)
-		{
-			b.name = a.name + " Instance"; b.vertices = (Vector3[])a.vertices.Clone(); b.normals = (Vector3[])a.normals.Clone(); b.uv = (Vector2[])a.uv.Clone();
-			b.uv2 = (Vector2[])a.uv2.Clone(); b.colors32 = (Color32[])a.colors32.Clone(); b.triangles = (int[])a.triangles.Clone(); b.bounds = a.bounds;
-		}
+		Mesh _mesh;
+		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -261,10 +229,6 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
-		public override Bounds bounds
-		{
-			get { MeshFilter f = GetComponent<MeshFilter>(); return f != null && f.sharedMesh != null ? World(f.sharedMesh.bounds) : base.bounds; }
-		}
 	}
 
 	public class Camera : Behaviour
@@ -288,7 +252,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);

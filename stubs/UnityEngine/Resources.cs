@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal TextAsset(string name, byte[] bytes) { m_Name = name; m_Bytes = bytes; }
 
 		public string text { get { using (var r = new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true)) return r.ReadToEnd(); } }
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 

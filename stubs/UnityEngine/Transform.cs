@@ -31,7 +31,6 @@ namespace UnityEngine
 			set { m_Rot = m_Parent is null ? value : Mul(Inv(m_Parent.rotation), value); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_Parent is null ? m_Scale : Scale(m_Parent.lossyScale, m_Scale, false); } }
 
 		public Vector3 TransformPoint(Vector3 p)

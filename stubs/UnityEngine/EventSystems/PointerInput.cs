@@ -66,13 +66,10 @@ namespace UnityEngine.EventSystems
 		{
 			EventSystem system = EventSystem.current;
 			var data = new PointerEventData(system);
-			data.pointerId = PointerId;
 			data.position = position;
 			data.pressPosition = position;
 			data.eligibleForClick = true;
-			data.clickCount = 1;
 			if (system != null) system.SetPointerOver(PointerId, target);
-			data.pointerEnter = target;
 			for (Transform t = target.transform; t != null; t = t.parent)
 				Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(data));
 			data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data)) ?? Handler<IPointerClickHandler>(target);
@@ -93,7 +90,6 @@ namespace UnityEngine.EventSystems
 			data.dragging = false;
 			for (Transform t = target.transform; t != null; t = t.parent)
 				Execute<IPointerExitHandler>(t.gameObject, h => h.OnPointerExit(data));
-			data.pointerEnter = null;
 			EventSystem system = EventSystem.current;
 			if (system != null) system.SetPointerOver(PointerId, null);
 		}

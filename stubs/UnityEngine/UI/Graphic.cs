@@ -10,8 +10,6 @@ namespace UnityEngine.UI
 		static Material s_DefaultGraphicMaterial;
 		Material _material;
 		Color _color = Color.white;
-		bool _verticesDirty = true;
-		readonly List<UIVertex> _vertices = new List<UIVertex>();
 
 		public static Material defaultGraphicMaterial
 		{
@@ -31,30 +29,13 @@ namespace UnityEngine.UI
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 
-		// The mesh the canvas would draw: OnFillVBO, then every active vertex effect of the object.
-		public List<UIVertex> vertices
-		{
-			get
-			{
-				if (_verticesDirty)
-				{
-					_vertices.Clear();
-					OnFillVBO(_vertices);
-					foreach (var effect in gameObject.GetComponents<BaseVertexEffect>())
-						if (effect.IsActive()) effect.ModifyVertices(_vertices);
-					_verticesDirty = false;
-				}
-				return _vertices;
-			}
-		}
-
 		protected override void Awake()
 		{
 			base.Awake();
 			if (GetComponent<CanvasRenderer>() == null) gameObject.AddComponent<CanvasRenderer>();
 		}
 
-		public virtual void SetVerticesDirty() { _verticesDirty = true; }
+		public virtual void SetVerticesDirty() { }
 
 		protected virtual void OnFillVBO(List<UIVertex> vbo)
 		{
@@ -94,7 +75,7 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum Type { Simple, Sliced }
 
 		Sprite _sprite;
 		Type _type;

@@ -17,10 +17,6 @@ namespace UnityEngine.UI
 		protected ScrollRect() { }
 
 		public RectTransform content { get; set; }
-		public bool horizontal { get { return _horizontal; } set { _horizontal = value; } }
-		public bool vertical { get { return _vertical; } set { _vertical = value; } }
-		public bool inertia { get { return _inertia; } set { _inertia = value; } }
-		public float decelerationRate { get { return _decelerationRate; } set { _decelerationRate = value; } }
 		public ScrollRectEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
 		public Vector2 velocity { get { return _velocity; } set { _velocity = value; } }
 
@@ -29,11 +25,6 @@ namespace UnityEngine.UI
 		{
 			get { return _normalizedPosition.x; }
 			set { SetPosition(new Vector2(value, _normalizedPosition.y)); }
-		}
-		public float verticalNormalizedPosition
-		{
-			get { return _normalizedPosition.y; }
-			set { SetPosition(new Vector2(_normalizedPosition.x, value)); }
 		}
 
 		void SetPosition(Vector2 position)

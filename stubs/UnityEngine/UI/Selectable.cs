@@ -123,16 +123,11 @@ namespace UnityEngine.UI
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
 		float _minValue, _maxValue = 1f, _value;
-		bool _wholeNumbers;
 		SliderEvent _onValueChanged = new SliderEvent();
 
 		protected Slider() { }
 
 		public SliderEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
-		public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
-		public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
-		public bool wholeNumbers { get { return _wholeNumbers; } set { _wholeNumbers = value; Set(_value); } }
-		public virtual float value { get { return _value; } set { Set(value); } }
 
 		public float normalizedValue
 		{
@@ -143,7 +138,6 @@ namespace UnityEngine.UI
 		void Set(float input)
 		{
 			float v = Mathf.Clamp(input, _minValue, _maxValue);
-			if (_wholeNumbers) v = Mathf.RoundToInt(v);
 			if (_value == v) return;
 			_value = v;
 			_onValueChanged.Invoke(v);
