@@ -16,7 +16,6 @@ public abstract class AbstractGoTween
 	public int iterations = 1;
 	public GoLoopType loopType;
 	public Action<AbstractGoTween> onComplete;
-	public bool isComplete { get; protected set; }
 
 	protected float elapsed;
 	protected int completedIterations;
@@ -43,7 +42,6 @@ public abstract class AbstractGoTween
 			completedIterations++;
 			if (iterations >= 0 && completedIterations >= iterations || duration <= 0) {
 				apply(isReversed ? 0 : 1);
-				isComplete = true;
 				return true;
 			}
 			elapsed -= duration;

@@ -11,8 +11,7 @@ public class IAPProduct
 
 public class GooglePurchase
 {
-	public string orderId, productId, purchaseToken, signature, originalJson;
-	public long purchaseTime;
+	public string productId, signature, originalJson;
 }
 
 public static class GoogleIABManager
@@ -74,8 +73,7 @@ public static class IAP
 		}
 		string order = "TEST." + (++orders);
 		var purchase = new GooglePurchase {
-			orderId = order, productId = productId, purchaseToken = order, signature = string.Empty,
-			purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+			productId = productId, signature = string.Empty,
 			originalJson = "{\"orderId\":\"" + order + "\",\"productId\":\"" + productId + "\",\"purchaseState\":0}",
 		};
 		Debug.Log("IAP purchase of " + productId + " approved by test");

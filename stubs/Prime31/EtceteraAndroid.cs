@@ -9,7 +9,7 @@ namespace Prime31
 	public class AndroidNotificationConfiguration
 	{
 		public long secondsFromNow;
-		public string title, subtitle, tickerText;
+		public string title, subtitle;
 		public string smallIcon, largeIcon;
 		public int requestCode = -1;
 		public bool isGroupSummary, vibrate;
@@ -19,7 +19,6 @@ namespace Prime31
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
 			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 
@@ -29,7 +28,7 @@ namespace Prime31
 		{
 			public int id;
 			public DateTime fireTime;
-			public string title, text;
+			public string title;
 		}
 
 		public static readonly List<Notification> Notifications = new List<Notification>();
@@ -40,7 +39,7 @@ namespace Prime31
 		{
 			int id = config.requestCode >= 0 ? config.requestCode : nextId++;
 			Notifications.RemoveAll(n => n.id == id);
-			var notification = new Notification { id = id, fireTime = DateTime.Now.AddSeconds(config.secondsFromNow), title = config.title, text = config.subtitle };
+			var notification = new Notification { id = id, fireTime = DateTime.Now.AddSeconds(config.secondsFromNow), title = config.title };
 			Notifications.Add(notification);
 			Record("scheduleNotification " + id + " at " + notification.fireTime.ToString("s") + ": " + config.title + " / " + config.subtitle);
 			return id;

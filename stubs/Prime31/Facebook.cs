@@ -9,14 +9,12 @@ namespace Prime31
 	public class P31Error
 	{
 		public string message;
-		public string domain;
 		public int code;
 	}
 
 	public class FacebookMeResult
 	{
 		public string id;
-		public string name;
 	}
 
 	public class FacebookGameRequestContent
@@ -61,7 +59,7 @@ namespace Prime31
 		{
 			Record("loginWithReadPermissions " + string.Join(",", permissions));
 			sessionValid = !string.IsNullOrEmpty(LocalUserId);
-			FacebookManager.RaiseLogin(sessionValid ? null : new P31Error { code = 1, domain = "Facebook", message = "No local Facebook user" });
+			FacebookManager.RaiseLogin(sessionValid ? null : new P31Error { code = 1, message = "No local Facebook user" });
 		}
 
 		public static void logout()
@@ -101,7 +99,7 @@ namespace Prime31
 		public void getMe(Action<string, FacebookMeResult> completionHandler)
 		{
 			if (!FacebookCombo.sessionValid) completionHandler("No valid session", null);
-			else completionHandler(null, new FacebookMeResult { id = FacebookCombo.LocalUserId, name = FacebookCombo.LocalUserName });
+			else completionHandler(null, new FacebookMeResult { id = FacebookCombo.LocalUserId });
 		}
 
 		public void fetchProfileImageForUserId(string userId, Action<Texture2D> completionHandler)

@@ -15,18 +15,16 @@ namespace UnityTest
 		{
 			public string name;
 			public bool passed;
-			public string reason;
 		}
 
 		public static readonly List<Result> Results = new List<Result>();
 
-		public static void Pass(GameObject go) { Record(go, true, null); }
-		public static void Fail(GameObject go, string reason = null) { Record(go, false, reason); }
+		public static void Pass(GameObject go) { Record(go, true); }
 
-		static void Record(GameObject go, bool passed, string reason)
+		static void Record(GameObject go, bool passed)
 		{
-			Results.Add(new Result { name = go.name, passed = passed, reason = reason });
-			Debug.Log("IntegrationTest " + (passed ? "passed: " : "failed: ") + go.name + (reason == null ? "" : " (" + reason + ")"));
+			Results.Add(new Result { name = go.name, passed = passed });
+			Debug.Log("IntegrationTest " + (passed ? "passed: " : "failed: ") + go.name);
 		}
 	}
 }

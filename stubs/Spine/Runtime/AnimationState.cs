@@ -8,7 +8,6 @@ namespace Spine
 	public class AnimationStateData
 	{
 		public SkeletonData SkeletonData { get; private set; }
-		public float DefaultMix { get; set; }
 		public AnimationStateData(SkeletonData skeletonData) { SkeletonData = skeletonData; }
 	}
 
@@ -19,9 +18,7 @@ namespace Spine
 		public float LastTime { get; set; }
 		public float EndTime { get; set; }
 		public float TimeScale { get; set; } = 1;
-		public float Delay { get; set; }
 		public bool Loop { get; set; }
-		public TrackEntry Next { get; internal set; }
 
 		public event AnimationState.StartEndDelegate Start, End;
 		public event AnimationState.CompleteDelegate Complete;
@@ -73,11 +70,7 @@ namespace Spine
 					current.OnComplete(this, i, count);
 					if (Complete != null) Complete(this, i, count);
 				}
-				TrackEntry next = current.Next;
-				if (next != null) {
-					next.Time = current.LastTime - next.Delay;
-					if (next.Time >= 0) SetCurrent(i, next);
-				} else if (!current.Loop && current.LastTime >= endTime) {
+				if (!current.Loop && current.LastTime >= endTime) {
 					ClearTrack(i);
 				}
 			}
@@ -116,22 +109,6 @@ namespace Spine
 		{
 			var entry = new TrackEntry(animation, loop);
 			SetCurrent(trackIndex, entry);
-			return entry;
-		}
-
-		// Queues after the last entry of the track; delay <= 0 means "when the previous entry ends".
-		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
-		{
-			var entry = new TrackEntry(Find(animationName), loop);
-			TrackEntry last = ExpandToIndex(trackIndex);
-			if (last != null) {
-				while (last.Next != null) last = last.Next;
-				last.Next = entry;
-			} else {
-				tracks[trackIndex] = entry;
-			}
-			if (delay <= 0) delay = last != null ? delay + last.EndTime - Data.DefaultMix : 0;
-			entry.Delay = delay;
 			return entry;
 		}
 

@@ -12,9 +12,7 @@ namespace Spine
 
 	public class AtlasRegion
 	{
-		public string name;
-		public int x, y, width, height, originalWidth, originalHeight;
-		public float u, v, u2, v2, offsetX, offsetY;
+		public int width, height, originalWidth, originalHeight;
 	}
 
 	// A textured quad on a bone; UpdateOffset recomputes its four corners (x1,y1 .. x4,y4) in bone space.
@@ -23,7 +21,6 @@ namespace Spine
 		public float x, y, rotation, scaleX = 1, scaleY = 1, width, height;
 		public float regionOffsetX, regionOffsetY, regionWidth, regionHeight, regionOriginalWidth, regionOriginalHeight;
 		public float[] offset = new float[8];
-		public object RendererObject;
 
 		public RegionAttachment(string name) : base(name) { }
 

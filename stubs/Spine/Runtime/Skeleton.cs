@@ -10,20 +10,11 @@ namespace Spine
 		public SkeletonData data;
 		public List<Bone> bones = new List<Bone>();
 		public List<Slot> slots = new List<Slot>();
-		public Skin skin;
 		public float r = 1, g = 1, b = 1, a = 1;
 		public float x, y;
 		public bool flipX, flipY;
 
 		public SkeletonData Data { get { return data; } }
-		public List<Bone> Bones { get { return bones; } }
-		public List<Slot> Slots { get { return slots; } }
-		public Bone RootBone { get { return bones.Count == 0 ? null : bones[0]; } }
-		public Skin Skin { get { return skin; } }
-		public bool FlipX { get { return flipX; } set { flipX = value; } }
-		public bool FlipY { get { return flipY; } set { flipY = value; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
 
 		public Skeleton(SkeletonData data)
 		{
@@ -58,7 +49,6 @@ namespace Spine
 		{
 			Skin found = data.FindSkin(skinName);
 			if (found == null) throw new ArgumentException("Skin not found: " + skinName);
-			skin = found;
 		}
 	}
 
@@ -73,19 +63,10 @@ namespace Spine
 		public bool worldFlipX, worldFlipY;
 		public float m00, m01, m10, m11;
 
-		public BoneData Data { get { return data; } }
-		public Skeleton Skeleton { get { return skeleton; } }
-		public Bone Parent { get { return parent; } }
 		public float X { get { return x; } set { x = value; } }
 		public float Y { get { return y; } set { y = value; } }
-		public float Rotation { get { return rotation; } set { rotation = value; } }
 		public float ScaleX { get { return scaleX; } set { scaleX = value; } }
 		public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-		public bool FlipX { get { return flipX; } set { flipX = value; } }
-		public bool FlipY { get { return flipY; } set { flipY = value; } }
-		public float WorldX { get { return worldX; } }
-		public float WorldY { get { return worldY; } }
-		public float WorldRotation { get { return worldRotation; } }
 
 		public Bone(BoneData data, Skeleton skeleton, Bone parent)
 		{
@@ -142,15 +123,8 @@ namespace Spine
 	{
 		public SlotData data;
 		public Bone bone;
-		public float r, g, b, a;
 		public Attachment attachment;
 
-		public SlotData Data { get { return data; } }
-		public Bone Bone { get { return bone; } }
-		public float R { get { return r; } set { r = value; } }
-		public float G { get { return g; } set { g = value; } }
-		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
 		public Attachment Attachment { get { return attachment; } set { attachment = value; } }
 
 		public Slot(SlotData data, Bone bone)
@@ -162,10 +136,6 @@ namespace Spine
 
 		public void SetToSetupPose()
 		{
-			r = data.R;
-			g = data.G;
-			b = data.B;
-			a = data.A;
 			attachment = data.AttachmentName == null ? null : new RegionAttachment(data.AttachmentName);
 		}
 

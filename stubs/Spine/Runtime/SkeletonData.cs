@@ -1,12 +1,11 @@
 // Stand-in for spine-csharp's setup data (SkeletonData, BoneData, SlotData, Skin, Animation). With no skeleton files
-// here, the data is defined in code: AddBone / AddSlot / AddSkin / AddAnimation(name, duration).
+// here, the data is defined in code: AddBone / AddSlot / AddAnimation(name, duration).
 using System.Collections.Generic;
 
 namespace Spine
 {
 	public class SkeletonData
 	{
-		public string Name;
 		public List<BoneData> Bones = new List<BoneData>();
 		public List<SlotData> Slots = new List<SlotData>();
 		public List<Skin> Skins = new List<Skin>();
@@ -27,13 +26,6 @@ namespace Spine
 			return slot;
 		}
 
-		public Skin AddSkin(string name)
-		{
-			var skin = new Skin(name);
-			Skins.Add(skin);
-			return skin;
-		}
-
 		public Animation AddAnimation(string name, float duration)
 		{
 			var animation = new Animation(name, duration);
@@ -42,7 +34,6 @@ namespace Spine
 		}
 
 		public BoneData FindBone(string boneName) { return Bones.Find(b => b.Name == boneName); }
-		public SlotData FindSlot(string slotName) { return Slots.Find(s => s.Name == slotName); }
 		public Skin FindSkin(string skinName) { return Skins.Find(s => s.Name == skinName); }
 		public Animation FindAnimation(string animationName) { return Animations.Find(a => a.Name == animationName); }
 	}
@@ -60,7 +51,6 @@ namespace Spine
 	{
 		public string Name;
 		public BoneData BoneData;
-		public float R = 1, G = 1, B = 1, A = 1;
 		public string AttachmentName;
 		public SlotData(string name, BoneData boneData) { Name = name; BoneData = boneData; }
 	}
@@ -68,7 +58,6 @@ namespace Spine
 	public class Skin
 	{
 		public string Name;
-		public Skin(string name) { Name = name; }
 		public override string ToString() { return Name; }
 	}
 

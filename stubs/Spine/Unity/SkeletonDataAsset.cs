@@ -6,7 +6,6 @@ using Spine;
 public class SkeletonDataAsset : UnityEngine.Object
 {
 	public AtlasAsset[] atlasAssets = new AtlasAsset[0];
-	public float defaultMix;
 	public SkeletonData skeletonData;
 	[NonSerialized] AnimationStateData stateData;
 
@@ -18,7 +17,7 @@ public class SkeletonDataAsset : UnityEngine.Object
 	public SkeletonData GetSkeletonData(bool quiet)
 	{
 		if (skeletonData == null) {
-			skeletonData = new SkeletonData { Name = name };
+			skeletonData = new SkeletonData();
 			skeletonData.AddBone("root");
 		}
 		return skeletonData;
@@ -26,7 +25,7 @@ public class SkeletonDataAsset : UnityEngine.Object
 
 	public AnimationStateData GetAnimationStateData()
 	{
-		if (stateData == null) stateData = new AnimationStateData(GetSkeletonData(false)) { DefaultMix = defaultMix };
+		if (stateData == null) stateData = new AnimationStateData(GetSkeletonData(false));
 		return stateData;
 	}
 }

@@ -7,10 +7,6 @@ namespace Spine.Unity
 	{
 		public static void SetColor(this Slot slot, Color color)
 		{
-			slot.r = color.r;
-			slot.g = color.g;
-			slot.b = color.b;
-			slot.a = color.a;
 		}
 	}
 }

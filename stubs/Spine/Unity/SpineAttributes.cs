@@ -3,24 +3,17 @@ using UnityEngine;
 
 public class SpineAnimation : PropertyAttribute
 {
-	public string startsWith, dataField;
-	public SpineAnimation(string startsWith = "", string dataField = "") { this.startsWith = startsWith; this.dataField = dataField; }
+	public SpineAnimation(string startsWith = "", string dataField = "") { }
 }
 
 public class SpineBone : PropertyAttribute
 {
-	public string startsWith, dataField;
-	public SpineBone(string startsWith = "", string dataField = "") { this.startsWith = startsWith; this.dataField = dataField; }
+	public SpineBone(string startsWith = "", string dataField = "") { }
 }
 
 public class SpineSlot : PropertyAttribute
 {
-	public string startsWith, dataField;
-	public bool containsBoundingBoxes;
 	public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBoxes = false)
 	{
-		this.startsWith = startsWith;
-		this.dataField = dataField;
-		this.containsBoundingBoxes = containsBoundingBoxes;
 	}
 }

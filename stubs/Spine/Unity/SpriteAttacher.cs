@@ -33,12 +33,11 @@ public static class SpriteAttachmentLoader
 		int id = sprite.GetInstanceID();
 		if (!atlasTable.TryGetValue(id, out AtlasRegion region)) {
 			Rect rect = sprite.rect;
-			region = new AtlasRegion { name = sprite.name, width = (int)rect.width, height = (int)rect.height, originalWidth = (int)rect.width, originalHeight = (int)rect.height, u2 = 1, v2 = 1 };
+			region = new AtlasRegion { width = (int)rect.width, height = (int)rect.height, originalWidth = (int)rect.width, originalHeight = (int)rect.height };
 			atlasTable[id] = region;
 		}
 		float unit = sprite.pixelsPerUnit;
 		var attachment = new RegionAttachment(sprite.name) {
-			RendererObject = region,
 			width = region.width / unit, height = region.height / unit,
 			regionWidth = region.width, regionHeight = region.height,
 			regionOriginalWidth = region.originalWidth, regionOriginalHeight = region.originalHeight,
