@@ -20,8 +20,6 @@ public class AdsManager : MonoSingleton<AdsManager>
 	[Header("Interstitials")]
 	[SerializeField]
 	private float _firstOpenDelaySeconds = 300f;
-	[SerializeField]
-	private float _interstitialCooldownSeconds = 120f;
 
 	[Header("Display")]
 	[SerializeField]
@@ -31,8 +29,6 @@ public class AdsManager : MonoSingleton<AdsManager>
 	public Action<EAdPlacement, bool> onRewardVideoAvailabilityChanged;
 
 	private bool _showOnLoad;
-	private bool _hasShownInterstitial;
-	private float _lastInterstitialTime;
 	private bool _isShowingRewardVideo;
 	private List<RewardVideo> _coolingDown = new List<RewardVideo>();
 	#endregion
@@ -107,7 +103,7 @@ public class AdsManager : MonoSingleton<AdsManager>
 		if ((DateTime.UtcNow - Prefs.GetFirstOpened()).TotalSeconds < _firstOpenDelaySeconds)
 			return false;
 
-		return !_hasShownInterstitial || Time.realtimeSinceStartup - _lastInterstitialTime >= _interstitialCooldownSeconds;
+		return true;
 	}
 
 	private IEnumerator DoShowInterstitial(EAdPlacement placement)
@@ -118,8 +114,6 @@ public class AdsManager : MonoSingleton<AdsManager>
 
 		yield return StartCoroutine(DoWaitAd());
 
-		_hasShownInterstitial = true;
-		_lastInterstitialTime = Time.realtimeSinceStartup;
 		IsShowingInterstitial = false;
 		Debug.Log("Ads: interstitial <" + placement + "> closed");
 
