@@ -50,6 +50,14 @@ public abstract class GameSession : IDisposable
 		Host.Run(30);
 	}
 
+	// Today's daily reward already taken and the treasure just opened: nothing pops up over the map.
+	protected static void NothingDue()
+	{
+		Prefs.SetDateTime("Reward_Time", DateTime.Now, CPlayerPrefs.EPriority.Important);
+		CPlayerPrefs.SetBoolean("Reward_Collected", true, CPlayerPrefs.EPriority.Normal);
+		Prefs.SetDateTime("DailyTreasureTime", DateTime.UtcNow, CPlayerPrefs.EPriority.Important);
+	}
+
 	#region Levels
 
 	protected static PlayerControls Hero { get { return (PlayerControls)Game.Instance.GetPlayer(0).Controls; } }
@@ -92,6 +100,21 @@ public abstract class GameSession : IDisposable
 		if (Hero.Weapon.State == EIWeapon.EState.Held) return false;
 		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held, 5f);
 		return true;
+	}
+
+	// Level 3 (Targets, three throws) cleared: its first wave in one throw (back over the Brute), the second wave's
+	// Brute in lane 0, the rest with the last throw (back over the other Brute).
+	protected static void ClearTargetsLevel()
+	{
+		RunUntil(() => Alive.Length == 3);
+		Host.RunSeconds(2.5f);
+		Vector2 hero = player::Scenes.HeroPosition;
+		Stroke(hero, new Vector2(-11f, -4f), new Vector2(4f, -6.2f), new Vector2(7.6f, LaneY(2)), new Vector2(8.85f, LaneY(4)), new Vector2(12f, -4.1f));
+		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held && Alive.Length == 4, 5f);
+		Host.RunSeconds(2.5f);
+		ThrowAlong(LaneY(0));
+		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(7.59f, LaneY(2)), new Vector2(8.85f, LaneY(3)), new Vector2(10.11f, LaneY(5)), new Vector2(12f, -1.47f));
+		RunUntil(() => Game.Instance.Current != Game.EState.Running, 5f);
 	}
 
 	// The results page of a win: each objective's reward that unlocks is claimed, then the highscore page comes.

@@ -188,20 +188,11 @@ public class LevelTests : GameSession
 		Assert.Equal(0, mode.ThrowsRemaining);
 		Assert.Equal(Game.EState.Lost, Game.Instance.Current);
 
-		// Once more: the first wave in one throw (back over the Brute), the second wave's Brute in lane 0, the rest
-		// with the last throw (back over the other Brute). The win's own reset of the axe is no lost throw.
+		// Once more, cleared by the last throw: the win's own reset of the axe is no lost throw.
 		Play(0, 2);
 		mode = LevelController.Instance.GetComponentInChildren<GMCTargets>();
 		Prime31.FlurryAnalytics.Events.Clear();
-		RunUntil(() => Alive.Length == 3);
-		Host.RunSeconds(2.5f);
-		Vector2 hero = player::Scenes.HeroPosition;
-		Stroke(hero, new Vector2(-11f, -4f), new Vector2(4f, -6.2f), new Vector2(7.6f, LaneY(2)), new Vector2(8.85f, LaneY(4)), new Vector2(12f, -4.1f));
-		RunUntil(() => Hero.Weapon.State == EIWeapon.EState.Held && Alive.Length == 4, 5f);
-		Host.RunSeconds(2.5f);
-		ThrowAlong(LaneY(0));
-		Stroke(new Vector2(hero.x, LaneY(2)), new Vector2(7.59f, LaneY(2)), new Vector2(8.85f, LaneY(3)), new Vector2(10.11f, LaneY(5)), new Vector2(12f, -1.47f));
-		RunUntil(() => Game.Instance.Current != Game.EState.Running, 5f);
+		ClearTargetsLevel();
 		Assert.Equal(0, mode.ThrowsRemaining);
 		Assert.Equal(Game.EState.Won, Game.Instance.Current);
 		ClaimRewards();

@@ -14,13 +14,15 @@ public class MenuTests : GameSession
 {
 
 	// A player who has played level 1 starts the game: boot, splash, then the title screen.
-	void Boot(bool level2Unlocked = false)
+	// 'prefs' sets saved values first; 'patch' is a folder of newer data files the backend serves.
+	void Boot(Action prefs = null, string patch = null)
 	{
 		Host.Reset();
+		if (world != null) world.Dispose();
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
 		Prefs.SetLastPlayedLevel(0, 0);
-		if (level2Unlocked) Prefs.SetLevelUnlocked(0, 1, true);
-		world = World.Start(new Options { Save = Host.PersistentDataPath });
+		if (prefs != null) prefs();
+		world = World.Start(new Options { Save = Host.PersistentDataPath, Patch = patch });
 		Host.RunSeconds(6f);
 	}
 
@@ -44,7 +46,7 @@ public class MenuTests : GameSession
 	}
 
 	[Fact]
-	public void J05_ALevelOpensItsCardAndALockedLevelItsMessage()
+	public void J05_ALevelOpensItsCard_AWonWorldShowsTheStarsTheNextOneNeeds()
 	{
 		Boot();
 		OpenMap();
@@ -56,19 +58,41 @@ public class MenuTests : GameSession
 		Click("UI/UIFormPlay/BackButton", 1f);
 		Assert.False(Form<UIFormPlay>().IsVisible);
 
-		// Locked levels are hidden on the map (MapLevel.SetState); a click on one shows the message.
+		// Locked levels are hidden on the map (MapLevel.SetState).
 		var level2 = Array.Find(GameObject.Find("Map").GetComponentsInChildren<MapLevel>(true), l => l.LevelId == 1);
 		Assert.False(level2.gameObject.activeSelf);
-		level2.OnClick();
-		Host.RunSeconds(1f);
-		Assert.False(Form<UIFormPlay>().IsVisible);
-		Assert.Equal("Level locked!", Text("UI/UIFormMap/Locked/Text"));
+
+		// A locked world's message, as the game reaches it: world 1's last level won while world 2 asks more stars than
+		// world 1 gives (a newer WorldList.txt from the backend asks 9; levels 1 and 2 hold 3, level 3 gives 3).
+		string patch = Host.PersistentDataPath + "-patch";
+		Directory.CreateDirectory(patch);
+		File.WriteAllText(Path.Combine(patch, "WorldList.txt"), File.ReadAllText(Path.Combine(Host.DataPath, "Data", "WorldList.txt"))
+			.Replace("\"_requirement\": 6", "\"_requirement\": 9"));
+		Boot(() =>
+		{
+			NothingDue();
+			Prefs.SetLevelStars(0, 0, 2);
+			Prefs.SetLevelStars(0, 1, 1);
+			Prefs.SetLevelUnlocked(0, 1, true);
+			Prefs.SetLevelUnlocked(0, 2, true);
+			Prefs.SetHasSeenPowerTutorial(true, 2);
+		}, patch);
+		OpenMap();
+		Tap(Scenes.LevelPosition(0, 2));
+		Click("UI/UIFormPlay/PlayButton", 1f);
+		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
+		ClearTargetsLevel();
+		ClaimRewards();
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => SceneChanger.Instance.Current == EScene.Main && GameObject.Find("UI/UIFormMap/Locked/Text") != null && Text("UI/UIFormMap/Locked/Text") != "", 20f);
+		Assert.Equal("You need 3 stars!", Text("UI/UIFormMap/Locked/Text"));
+		Assert.False(DataStorage.Worlds.Get(1).IsUnlocked);
 	}
 
 	[Fact]
 	public void J06_PlaySpendsOneEnergyAndLoadsTheLevel()
 	{
-		Boot(true);
+		Boot(() => Prefs.SetLevelUnlocked(0, 1, true));
 		OpenMap();
 		Tap(Scenes.LevelPosition(0, 1));
 		Assert.Equal("2", Text("UI/UIFormPlay/LevelNumber"));
