@@ -58,7 +58,10 @@ public static partial class Scenes
 		var products = new UIProduct[ProductIds.Length];
 		for (int i = 0; i < products.Length; i++)
 		{
-			var product = Make<UIProductIAP>(ProductIds[i], list.transform);
+			// Coin packs title their amount with the name; the starter pack also lists its runes, one text each.
+			var product = ProductIds[i] == "energy_pack" ? Make<UIProductIAP>(ProductIds[i], list.transform)
+				: ProductIds[i] == "starter_pack" ? Make<UIProductIAPStarter>(ProductIds[i], list.transform)
+				: Make<UIProductIAPCoins>(ProductIds[i], list.transform);
 			var p = product.transform;
 			Set(product, "_productId", ProductIds[i]);
 			Set(product, "titleText", Label("Title", p, ""));
@@ -69,6 +72,13 @@ public static partial class Scenes
 			Set(product, "errorMessageKey", "IAP_PURCHASE_FAILED");
 			Set(product, "onlyBuyableOnce", ProductIds[i] == "starter_pack");
 			Set(product, "button", Button<Button>("Buy", p, "BTN_BUY"));
+			if (product is UIProductIAPStarter starter)
+			{
+				DataStorage.Configuration.TryGetProductAmount(ProductIds[i], out var content);
+				var runes = new Text[content.consumables.Length];
+				for (int r = 0; r < runes.Length; r++) runes[r] = Label("Rune" + r, p, "");
+				Set(starter, "consumableTexts", runes);
+			}
 			products[i] = product;
 		}
 		Set(shop, "products", products);

@@ -73,9 +73,10 @@ public class EconomyTests : GameSession
 		Boot();
 		Assert.NotNull(IAPManager.Instance.GetComponentInChildren<IAPAndroid>());
 		Click("UI/UIFormBase/CurrencyButton", 1f);
-		Assert.Equal("Bag of Coins", Text("UI/UIFormShopIAP/Products/coins_small/Title"));
-		Assert.Equal("Starter Pack", Text("UI/UIFormShopIAP/Products/starter_pack/Title"));
-		Assert.Equal("$0.99 USD", Text("UI/UIFormShopIAP/Products/energy_pack/Price"));
+		Assert.Equal("500\nBag of Coins", Text("UI/UIFormShopIAP/Products/coins_small/Title"));
+		Assert.Equal(("1000\nStarter Pack", "3\nLightning", "3\nIce"), (Text("UI/UIFormShopIAP/Products/starter_pack/Title"),
+			Text("UI/UIFormShopIAP/Products/starter_pack/Rune0"), Text("UI/UIFormShopIAP/Products/starter_pack/Rune1")));
+		Assert.Equal(("Energy Pack", "$0.99 USD"), (Text("UI/UIFormShopIAP/Products/energy_pack/Title"), Text("UI/UIFormShopIAP/Products/energy_pack/Price")));
 
 		Click("UI/UIFormShopIAP/Products/coins_small/Buy", 1f);
 		Assert.Equal(250, Prefs.GetSoftCurrency());
