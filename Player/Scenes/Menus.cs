@@ -28,6 +28,11 @@ public static partial class Scenes
 			return icon;
 		});
 		Host.RegisterPrefab("Player/Achievement", BuildAchievementEntry);
+		for (int i = 0; i < 7; i++)
+		{
+			int n = i;
+			Host.RegisterPrefab("UI/Totems/Totem" + n, () => BuildTotem(n));
+		}
 	}
 
 	#region Main

@@ -178,19 +178,44 @@ public static partial class Scenes
 		var drag = Make<UIShopCharacterInteraction>("Drag", t);
 		drag.gameObject.AddComponent<Image>();
 		((RectTransform)drag.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-		var runes = Make("Runes", t);
-		Set(drag, "_contents", new[] { ShopContent(character.gameObject), ShopContent(character.gameObject), ShopContent(runes) });
+		// The Runes tab: the selected rune's totem (runeIds: the AssetList's UI/Totems/Totem0..6, in the data's rune order),
+		// loaded into this content; the totem's own entry modifier is found when it loads. Dragged in pixels.
+		var runes = Make<UIRuneContent>("Runes", t);
+		Set(runes, "runeIds", new[] { 80, 81, 82, 83, 84, 85, 86 });
+		Set(runes, "modifiers", new UIModifier[0]);
+		Set(runes, "runeParentTransform", runes.transform);
+		Set(drag, "_contents", new[] { ShopContent(character.gameObject, 3f, 0.5f), ShopContent(character.gameObject, 3f, 0.5f),
+			ShopContent(runes.gameObject, 300f, 10f) });
 		Set(shop, "characterInteraction", drag);
 	}
 
-	// A drag moves the content sideways; 3 world units out it changes to the next (left) or previous (right) item.
-	private static UIShopContent ShopContent(GameObject go)
+	// A drag moves the content sideways; that far out it changes to the next (left) or previous (right) item.
+	private static UIShopContent ShopContent(GameObject go, float changePoint, float threshold)
 	{
 		var content = go.GetComponent<UIShopContent>() ?? go.AddComponent<UIShopContent>();
-		Set(content, "leftChangePoint", new Vector2(-3f, 0f));
-		Set(content, "rightChangePoint", new Vector2(3f, 0f));
-		Set(content, "changeThreshold", 0.5f);
+		Set(content, "leftChangePoint", new Vector2(-changePoint, 0f));
+		Set(content, "rightChangePoint", new Vector2(changePoint, 0f));
+		Set(content, "changeThreshold", threshold);
 		return content;
+	}
+
+	// Rune i's totem (AssetList "UI/Totems/Totem<i>"): one level icon per skill level, lit up to the rune's level. It
+	// grows in (its modifier), then its Animator plays the trigger UIRuneContent sets (Intro, Upgrade, UpgradeFinal).
+	private static GameObject BuildTotem(int index)
+	{
+		var totem = Make("Totem" + index);
+		totem.AddComponent<RectTransform>();
+		var rune = DataStorage.Consumables.GetAt(index);
+		var icons = new GameObject[rune.Descriptions.Length];
+		for (int i = 0; i < icons.Length; i++) icons[i] = Make<Image>("Level" + i, totem.transform).gameObject;
+		var ui = totem.AddComponent<UITotem>();
+		Set(ui, "_consumableId", rune.Id);
+		Set(ui, "_levelIcons", icons);
+		totem.AddComponent<Animator>();
+		var grow = totem.AddComponent<UIScaleModifier>();
+		Set(grow, "_from", Vector3.zero);
+		Set(grow, "_duration", 0.5f);
+		return totem;
 	}
 
 	#endregion

@@ -185,10 +185,28 @@ public class EconomyTests : GameSession
 		Assert.False(DataStorage.Equipment.Get(3).IsUnlocked);
 		Click("UI/UIFormShopIAP/Close", 1f);
 
-		Click("UI/UIFormCharacter/RunesTab", 1f);
+		// Runes: the selected rune's totem with skill level + 1 icons lit; an upgrade plays its Upgrade trigger (the
+		// last level UpgradeFinal); out of the tab it goes, back in it shows the new level; a drag brings the next one.
+		var runes = GameObject.Find("UI/UIFormCharacter/Runes").transform;
+		(string, int, bool) Totem(string trigger) { var t = runes.GetChild(0); return (t.name, t.GetComponentsInChildren<Image>().Length,
+			t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(trigger)); }
+		Click("UI/UIFormCharacter/RunesTab", 2f);
+		Assert.Equal(("Totem0(Clone)", 1, true), Totem("Intro"));
 		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
 		Click("UI/UIFormBuyConfirmation/Yes", 1f);
 		Assert.Equal((0, 1), (Prefs.GetSoftCurrency(), Prefs.GetSkillPoint(0)));
+		Assert.Equal(("Totem0(Clone)", 1, true), Totem("Upgrade"));
+		Click("UI/UIFormCharacter/WeaponsTab", 1f);
+		Assert.Equal(0, runes.childCount);
+		Click("UI/UIFormCharacter/RunesTab", 2f);
+		Assert.Equal(("Totem0(Clone)", 2, true), Totem("Intro"));
+		Prefs.AddSoftCurrency(300);
+		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
+		Click("UI/UIFormBuyConfirmation/Yes", 1f);
+		Assert.Equal(("Totem0(Clone)", 2, true), Totem("UpgradeFinal"));
+		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
+		Host.RunSeconds(1f);
+		Assert.Equal(("Totem1(Clone)", 1, false), Totem("UpgradeFinal"));
 
 		// The next level: Redbeard throws the Golden Axe (damage 2).
 		Click("UI/UIFormCharacter/Back", 1f);
