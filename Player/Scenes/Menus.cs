@@ -49,6 +49,7 @@ public static partial class Scenes
 		ui.AddComponent<UIManager>();
 		var root = ui.transform;
 
+		var shopKeeper = ShopKeeper();
 		var map = Form<UIFormMap>(root, false, true);
 		Set(map, "useLockedUi", true);
 		var locked = Make("Locked", map.transform);
@@ -65,6 +66,7 @@ public static partial class Scenes
 		var sign = Make<UIMapWorldSign>("WorldSign", map.transform);
 		Set(sign, "label", Label("Label", sign.transform, ""));
 		Set(map, "worldSign", sign);
+		shopKeeper.transform.SetParent(map.transform, false);
 
 		var main = Form<UIFormMain>(root, true, true);
 		main.gameObject.AddComponent<CanvasGroup>();
@@ -113,6 +115,27 @@ public static partial class Scenes
 		Set(quit, "buttonNo", Button<UIButtonBehaviour>("No", quit.transform, "BTN_NO"));
 		Set(quit, "buttonClose", Button<UIButton>("Close", quit.transform, "BTN_CLOSE"));
 		MetaMain(root);
+	}
+
+	// The shopkeeper on the map: after a level, when the character shop found new items, he pops up with his line
+	// (the first time NPC_SHOP_FIRST) and goes when tapped or after a while. Made before the map form (then put on
+	// it), so that it has started and listens before the form's Start hides the form and the shop's Start reports.
+	private static UIShopKeeperBehaviour ShopKeeper()
+	{
+		var shopKeeper = Make<UIShopKeeperBehaviour>("ShopKeeper");
+		shopKeeper.gameObject.AddComponent<RectTransform>();
+		var keeper = Button<UIButton>("Keeper", shopKeeper.transform, null);
+		var pop = keeper.gameObject.AddComponent<UIScaleModifier>();
+		Set(pop, "_from", Vector3.zero);
+		Set(pop, "_duration", 0.3f);
+		Set(shopKeeper, "shopKeeperAnimator", keeper.gameObject.AddComponent<Animator>());
+		Set(shopKeeper, "speechText", keeper.GetComponentInChildren<Text>());
+		Set(shopKeeper, "modifiers", new UIModifier[] { pop });
+		Set(shopKeeper, "parent", keeper.gameObject);
+		Set(shopKeeper, "input", keeper);
+		Set(shopKeeper, "firstShowKey", "NPC_SHOP_FIRST");
+		Set(shopKeeper, "newItemsKey", "NPC_SHOP_NEW_ITEMS");
+		return shopKeeper;
 	}
 
 	// The level card: number, world, objectives, enemies, energy cost and the Play button.
@@ -298,10 +321,12 @@ public static partial class Scenes
 
 	#endregion
 
-	// The currency and energy bar (UIFormBase) with its two buttons and their counters.
+	// The currency and energy bar (UIFormBase) with its two buttons and their counters. A bar over the forms, not one
+	// of them: forms that wait until nothing is shown after theirs (IsRenderedAfter) look past it.
 	private static UIFormBase CurrencyBar(Transform root)
 	{
 		var bar = Form<UIFormBase>(root, false);
+		Set(bar, "_ignoreOrderLookup", true);
 		var currency = Button<UIButtonBehaviour>("CurrencyButton", bar.transform, null);
 		Set(bar, "currencyButton", currency);
 		Set(bar, "currencySoftText", currency.GetComponentInChildren<Text>());
@@ -316,6 +341,7 @@ public static partial class Scenes
 	{
 		var energyBar = Make<UIForm>("EnergyBar", root);
 		Set(energyBar, "_isVisible", false);
+		Set(energyBar, "_ignoreOrderLookup", true);
 		Set(bar, "repositionForm", energyBar);
 		Set(bar, "repositionRect", energyBar.transform);
 	}

@@ -16,14 +16,14 @@ public class EconomyTests : GameSession
 	string save;
 
 	// A returning player (level 1 played) starts the game; 'before' sets saved values first.
-	void Boot(Action before = null)
+	void Boot(Action before = null, string patch = null)
 	{
 		Host.Reset();
 		if (world != null) world.Dispose();
 		Host.PersistentDataPath = save = save ?? Path.Combine(Path.GetTempPath(), "economy-tests-" + Guid.NewGuid().ToString("N"));
 		Prefs.SetLastPlayedLevel(0, 0);
 		if (before != null) before();
-		world = World.Start(new Options { Save = save });
+		world = World.Start(new Options { Save = save, Patch = patch });
 		Host.RunSeconds(6f);
 		Click("UI/UIFormMain/TapToStart", 1f);
 		Host.RunSeconds(1f);
@@ -162,10 +162,14 @@ public class EconomyTests : GameSession
 		Assert.Contains("HZInterstitialAd.Show", HeyzapAds.Calls);
 	}
 
+	const string Keeper = "UI/UIFormMap/ShopKeeper/Keeper";
+
+	static string Said() { return GameObject.Find(Keeper) != null ? Text(Keeper + "/Text") : ""; }
+
 	[Fact]
 	public void J19_CharacterShopSellsAndEquips_RefusesWithoutCoins_UpgradesRunes()
 	{
-		Boot(() => Prefs.AddSoftCurrency(200));
+		Boot(() => { NothingDue(); Prefs.AddSoftCurrency(200); });
 		Click("UI/UIFormMap/ShopButton", 1f);
 		Assert.Equal("Old Axe", Text("UI/UIFormCharacter/Title"));
 		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
@@ -214,5 +218,34 @@ public class EconomyTests : GameSession
 		Click("UI/UIFormPlay/PlayButton", 1f);
 		RunUntil(() => LevelController.Instance != null && LevelController.Instance.PlayState == EPlayState.Playing);
 		Assert.Equal(2, ((PlayerControls)Game.Instance.GetPlayer(0).Controls).Weapon.Damage);
+
+		// The shopkeeper: back on the map after the win he says his first line and the save keeps it; a tap sends him
+		// away.
+		PassTutorial();
+		RunUntil(() => Alive.Length == 3);
+		foreach (int lane in new[] { 3, 4, 1 }) ThrowAlong(LaneY(lane));
+		ClaimRewards();
+		Assert.False(Prefs.GetHasShownShopCharacter());
+		Click("GameUI/UIFormEndGame/Highscore/Won/Next");
+		RunUntil(() => Said() != "", 10f);
+		Assert.Equal("Come and see my shop!", Said());
+		Assert.True(Prefs.GetHasShownShopCharacter());
+		Click(Keeper, 2f);
+		Assert.Null(GameObject.Find(Keeper));
+
+		// A data update brings a new outfit: after the next level he has new items.
+		string patch = save + "-patch", list = File.ReadAllText(Path.Combine(Host.DataPath, "Data", "EquipmentList.txt"));
+		Directory.CreateDirectory(patch);
+		File.WriteAllText(Path.Combine(patch, "EquipmentList.txt"), list.Insert(list.LastIndexOf(']'),
+			", { \"_id\": 5, \"_type\": \"Outfit\", \"_assetId\": 31, \"_name\": \"EQ3_NAME\", \"_price\": { \"_softPrice\": 400 } }"));
+		Boot(NothingDue, patch);
+		Tap(Scenes.LevelPosition(0, 0));
+		Click("UI/UIFormPlay/PlayButton", 1f);
+		PassTutorial();
+		Host.RunSeconds(1f);
+		Click("GameUI/UIFormGame/BackButton", 1f);
+		Click("GameUI/UIFormPause/Home");
+		RunUntil(() => Said() != "", 10f);
+		Assert.Equal("I have new items for you!", Said());
 	}
 }

@@ -34,6 +34,14 @@ public abstract class GameSession : IDisposable
 		return taken;
 	}
 
+	// Today's daily reward already taken and the treasure just opened: nothing pops up over the map.
+	protected static void NothingDue()
+	{
+		Prefs.SetDateTime("Reward_Time", DateTime.Now, CPlayerPrefs.EPriority.Important);
+		CPlayerPrefs.SetBoolean("Reward_Collected", true, CPlayerPrefs.EPriority.Normal);
+		Prefs.SetDateTime("DailyTreasureTime", DateTime.UtcNow, CPlayerPrefs.EPriority.Important);
+	}
+
 	protected static void RunUntil(Func<bool> done, float seconds = 30f)
 	{
 		for (int i = 0; i < seconds * 60 && !done(); i++) Host.Frame();

@@ -30,14 +30,6 @@ public class MetaTests : GameSession
 
 	static void OpenMap() { Click("UI/UIFormMain/TapToStart", 2f); }
 
-	// Today's daily reward already taken and the treasure just opened: nothing pops up over the map.
-	static void NothingDue()
-	{
-		Prefs.SetDateTime("Reward_Time", DateTime.Now, CPlayerPrefs.EPriority.Important);
-		CPlayerPrefs.SetBoolean("Reward_Collected", true, CPlayerPrefs.EPriority.Normal);
-		Prefs.SetDateTime("DailyTreasureTime", DateTime.UtcNow, CPlayerPrefs.EPriority.Important);
-	}
-
 	[Fact]
 	public void J22_DailyRewardGivesTodaysRewardOnce()
 	{
