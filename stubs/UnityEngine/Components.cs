@@ -110,15 +110,18 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
+		internal string m_Name;
 		public float length { get; internal set; }
+		public bool IsName(string name) { return m_Name == name; }
 	}
 
 	// No controller asset exists: layers are known by the names asked for (index 0 is the base layer), and the current
-	// state is one second long.
+	// state is named after the last trigger set, one second long.
 	public class Animator : Behaviour
 	{
 		[NonSerialized] readonly List<string> _layers = new List<string> { "Base Layer" };
-		public void SetTrigger(string name) { }
+		[NonSerialized] string _state = "Entry";
+		public void SetTrigger(string name) { _state = name; }
 		public int GetLayerIndex(string layerName)
 		{
 			int i = _layers.IndexOf(layerName);
@@ -126,7 +129,7 @@ namespace UnityEngine
 			return i;
 		}
 		public void SetLayerWeight(int layerIndex, float weight) { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { length = 1f }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { length = 1f, m_Name = _state }; }
 		public void StopPlayback() { }
 	}
 
