@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
@@ -98,7 +99,7 @@ namespace FFJson
 		}
 	}
 
-	// Writes "$type": "<FullName>"; reads a bare full name from any loaded assembly (or "Name, Assembly").
+	// Writes "$type": "<FullName>"; reads a bare full name from any assembly loaded beside this one (or "Name, Assembly").
 	class FullNameBinder : ISerializationBinder
 	{
 		readonly ConcurrentDictionary<string, Type> cache = new ConcurrentDictionary<string, Type>();
@@ -113,7 +114,7 @@ namespace FFJson
 		{
 			return cache.GetOrAdd(assemblyName + "|" + typeName, key => {
 				Type type = assemblyName != null ? Type.GetType(typeName + ", " + assemblyName) : null;
-				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
+				foreach (Assembly assembly in AssemblyLoadContext.GetLoadContext(GetType().Assembly).Assemblies) {
 					if (type != null) break;
 					type = assembly.GetType(typeName);
 				}

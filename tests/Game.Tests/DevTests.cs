@@ -31,8 +31,12 @@ public class DevTests : GameSession
 		return Find(root).GetComponentsInChildren<Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
 	}
 
+	// J40 and J41 start as a new process does: SceneChanger's first scene is a dev scene, so the Start scene never
+	// loads the game data; DataStorage loads it at its first touch, which must come after the Start scene.
 	[Fact]
-	public void J40_EditorPlaysTheChosenLevelWithGameUIAndSavesNothing()
+	public void J40_EditorPlaysTheChosenLevelWithGameUIAndSavesNothing() { AsNewProcess(nameof(PlayLevelOneInTheEditor)); }
+
+	void PlayLevelOneInTheEditor()
 	{
 		Start("Editor", 1);
 		Host.RunSeconds(2f);
@@ -56,7 +60,9 @@ public class DevTests : GameSession
 	}
 
 	[Fact]
-	public void J41_DevLevelSelectionListsTheDataAndStartsTheChosenLevel()
+	public void J41_DevLevelSelectionListsTheDataAndStartsTheChosenLevel() { AsNewProcess(nameof(StartTheLastLevelFromTheList)); }
+
+	void StartTheLastLevelFromTheList()
 	{
 		Start("DevLevelSelection");
 		var worlds = DataStorage.Worlds;

@@ -1,6 +1,10 @@
 extern alias player;
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,6 +21,33 @@ public abstract class GameSession : IDisposable
 	{
 		Host.Reset();
 		if (world != null) world.Dispose();
+	}
+
+	// The next start as a new process: the game, the engine stand-in, the Player and the backend stand-in loaded afresh
+	// in a load context of their own, so their static state is as at a start (DataStorage's data not loaded: its static
+	// constructor loads it at the first touch outside the Start scene). Runs the named method of a new instance of this
+	// test class there with the arguments given, then tears that instance down.
+	protected void AsNewProcess(string method, params object[] args)
+	{
+		var process = new NewProcess();
+		using (process.EnterContextualReflection())
+		{
+			Type type = process.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+			var session = (IDisposable)Activator.CreateInstance(type);
+			try { type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(session, args); }
+			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			finally { session.Dispose(); }
+		}
+	}
+
+	// Every assembly of the tests' folder but the test framework's is loaded again.
+	private sealed class NewProcess : AssemblyLoadContext
+	{
+		protected override Assembly Load(AssemblyName name)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+			return name.Name.StartsWith("xunit") || !File.Exists(path) ? null : LoadFromAssemblyPath(path);
+		}
 	}
 
 	protected static T Form<T>() where T : UIForm { return UIManager.Instance.GetForm<T>(); }

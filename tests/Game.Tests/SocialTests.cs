@@ -14,7 +14,7 @@ using World = player::World;
 // (user 1001 with friends Astrid 2001 at level 3 and Bjorn 2002 at level 2, a gift from each).
 public class SocialTests : GameSession
 {
-	private readonly string save = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
+	private string save = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
 
 	// A returning player starts the game: boot, splash, title screen (tapped), map.
 	private void Boot(string patch = null, int port = 0)
@@ -162,10 +162,14 @@ public class SocialTests : GameSession
 		Assert.Equal(new[] { "Astrid", "1,200", "pts", "You", points.ToString("#,##0"), "pts", "Bjorn", "800", "pts" },
 			Texts("UI/UIFormPlay/Leaderboard/Rows"));
 
-		// The next start of this signed-in save, as a new process (no game data loaded yet) with the backend on another
-		// port: the friends come from this run's backend once the data is loaded, and stand on the map.
-		typeof(DataStorage).GetProperty("IsLoaded").SetValue(null, false);
-		typeof(DataStorage).GetField("_worlds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		// The next start of this signed-in save, as a new process with the backend on another port: the friends come from
+		// this run's backend once the data is loaded, and stand on the map.
+		AsNewProcess(nameof(StartSignedInAgain), save);
+	}
+
+	void StartSignedInAgain(string save)
+	{
+		this.save = save;
 		Start();
 		string images = world.Server.Url + "/Images/";
 		RunUntil(() => Friends.Instance != null && Friends.Instance.Count == 2 && Friends.Instance.List.Entries.All(f => f.Image.StartsWith(images)));

@@ -373,8 +373,8 @@ public class Friends : MonoSingleton<Friends>
 	
 	private IEnumerator Start()
 	{
-		// The friends' levels are looked up in the game data
-		while(!DataStorage.IsLoaded) yield return null;
+		// The friends' levels are looked up in the game data, which the Start scene loads before it leaves
+		while(Application.loadedLevelName.Equals("Start") || !DataStorage.IsLoaded) yield return null;
 
 		// Mark as dirty
 		MarkYourDataAsDirty();
