@@ -118,7 +118,6 @@ public class EIThrowableWeapon : EIWeapon {
       }
       else {
         speedLeft -= distance;
-        distanceSinceLastHit -= distance;
         moveToPoint = nextPoint;
         atPoint++;
         _travelDistance += distance;
@@ -325,7 +324,9 @@ public class EIThrowableWeapon : EIWeapon {
   protected override void OnSizeChanged (float value) {
     base.OnSizeChanged(value);
     slotController.SetSlotScale(EEquipmentType.ThrowableWeapon, value);
-    _weaponEffect.SetScale(EffectScale * value, true);
+    if (_weaponEffect != null) {
+      _weaponEffect.SetScale(EffectScale * value, true);
+    }
   }
 
   public override void Reset () {
