@@ -233,6 +233,10 @@ public class WebBackendFileHistory : MonoSingleton<WebBackendFileHistory>
 				yield return null;
 			}
 
+			if (Array.IndexOf(files, file) < 0) {
+				--i;
+			}
+
 			++FilesFinishedDownloading;
 			Progress = 0.25f + (((float) FilesFinishedDownloading) / ((float) FilesToDownload) * 0.75f);
 		}
