@@ -193,7 +193,7 @@ public class MapLevel : InteractiveMapElement, IEquatable<MapLevel>, IComparable
 
 	public bool Equals(MapLevel other)
 	{
-		return other != this && WorldId == other.WorldId && LevelId == other.LevelId;
+		return (object)other != null && WorldId == other.WorldId && LevelId == other.LevelId;
 	}
 
 	public int CompareTo(MapLevel other)
