@@ -80,7 +80,7 @@ public class MapPlayerIcon : MapIcon
 		{
 			return true;
 		}
-		return scaleUpModifier.IsAnimating || (translateModifier.IsAnimating && !translateModifier.IsLoopable);
+		return scaleUpModifier.IsAnimating || (translateModifier != null && translateModifier.IsAnimating && !translateModifier.IsLoopable);
 	}
 
 	public void SetPicture(Texture2D texture)
@@ -142,6 +142,10 @@ public class MapPlayerIcon : MapIcon
 
 	public void MoveIcon(int index, bool reverse = false)
 	{
+		if (translateModifier == null)
+		{
+			return;
+		}
 		Vector2 vector = base.transform.position;
 		Vector2 value = (!reverse) ? (vector + initialOffset) : (vector - initialOffset);
 		translateModifier.Reset();
