@@ -40,13 +40,13 @@ public class StartScene : Scene
 			StartCoroutine(webFileHistory.UpdateFiles());
 
 			// Set to 1,1 for the time being
-			loading.Set(LoadingScreenStart.EType.Downloading, 1, 1);
+			if(loading != null) loading.Set(LoadingScreenStart.EType.Downloading, 1, 1);
 
 			// Wait until we show that the file history is done updating
 			while(webFileHistory.IsUpdatingFiles)
 			{
 				// Set properly
-				if(webFileHistory.HasDownloadList)
+				if(loading != null && webFileHistory.HasDownloadList)
 					loading.Set(LoadingScreenStart.EType.Downloading, webFileHistory.FilesFinishedDownloading, webFileHistory.FilesToDownload);
 
 				yield return null;
@@ -56,12 +56,12 @@ public class StartScene : Scene
 		// Ensure we finish the downloading bit before we move onto processing masks, loading assets, etc...
 		if(webFileHistory.FilesToDownload != 0)
 		{
-			loading.Set(LoadingScreenStart.EType.Downloading, webFileHistory.FilesFinishedDownloading, webFileHistory.FilesToDownload);
+			if(loading != null) loading.Set(LoadingScreenStart.EType.Downloading, webFileHistory.FilesFinishedDownloading, webFileHistory.FilesToDownload);
 			yield return new WaitForSeconds(0.25f);
 		}
 
 		// Afterwards, we load our asset bundles and temp files
-		loading.Set(LoadingScreenStart.EType.Loading, 0, 0);
+		if(loading != null) loading.Set(LoadingScreenStart.EType.Loading, 0, 0);
 
 		// Now, we load our data storage and localization 
 		DataStorage.Load();
