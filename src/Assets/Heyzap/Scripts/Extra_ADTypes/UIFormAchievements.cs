@@ -114,6 +114,7 @@ public class UIFormAchievements : UIForm
         var   layoutElement = achievementPrefab.GetComponent<LayoutElement>();
 
         width += layoutElement.minWidth * achievements.Length;
+        width += spacing * Mathf.Max(0, achievements.Length - 1);
         width += leftPadding;
 
         contentTransform.sizeDelta  = new Vector2(width, contentTransform.sizeDelta.y);
