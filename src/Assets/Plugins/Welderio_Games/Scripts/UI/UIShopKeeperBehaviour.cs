@@ -80,8 +80,9 @@ public class UIShopKeeperBehaviour : MonoBehaviour
             Show(showDelay);
         }
 
-        if(isVisible && Time.time >= hideTime)
+        if(isVisible && !isHiding && Time.time >= hideTime)
         {
+            isHiding = true;
             Hide();
         }
         else if(!isVisible && isHiding && Time.time >= hideTime)
