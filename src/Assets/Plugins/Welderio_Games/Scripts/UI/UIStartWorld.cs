@@ -19,6 +19,7 @@ public class UIStartWorld : MonoBehaviour
     private AudioController audioController = null;
 
     private bool hasPlayedRedbeard = false;
+    private bool hasStartedLogo = false;
     private float redbeardTime = 0;
 
 
@@ -69,9 +70,10 @@ public class UIStartWorld : MonoBehaviour
                 audioController.Play(audioClipRedBeard);
             }
         }
-        else if (LoadingScreenStart.Instance == null || !LoadingScreenStart.Instance.gameObject.activeSelf)
+        else if (!hasStartedLogo && (LoadingScreenStart.Instance == null || !LoadingScreenStart.Instance.gameObject.activeSelf))
         {
             // play anim for first time
+            hasStartedLogo = true;
             logoAnimation.Play();
             audioController.Play(audioClipLogo);
         }
