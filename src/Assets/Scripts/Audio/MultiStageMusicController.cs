@@ -28,8 +28,8 @@ public class MultiStageMusicController : MonoBehaviour
     #endregion
 
     #region Properties
-    private AudioSource MusicSource { get { return _musicSource ?? (_musicSource = gameObject.AddComponent<AudioSource>()); } }
-    private AudioSource EndSource { get { return _endSource ?? (_endSource = gameObject.AddComponent<AudioSource>()); } }
+    private AudioSource MusicSource { get { if (_musicSource == null) _musicSource = gameObject.AddComponent<AudioSource>(); return _musicSource; } }
+    private AudioSource EndSource { get { if (_endSource == null) _endSource = gameObject.AddComponent<AudioSource>(); return _endSource; } }
     #endregion
 
     #region Methods
