@@ -66,12 +66,9 @@ namespace Data
             for (int i = 0; i < _positions.Length; ++i)
             {
                 PatternPosition a = _positions[i];
-                for (int j = 0; j < gp._positions.Length; ++j)
-                {
-                    PatternPosition b = gp._positions[j];
-                    if (a.position != b.position) return false;
-                    if (a.lane != b.lane) return false;
-                }
+                PatternPosition b = gp._positions[i];
+                if (a.position != b.position) return false;
+                if (a.lane != b.lane) return false;
             }
             return true;
         }
