@@ -48,7 +48,7 @@ namespace Data
                 }
                 else
                 {
-                    t = Mathf.Clamp01((t - a) / dif);
+                    t = Mathf.Clamp01(t * (_probabilities.Length - 1) - idx);
                 }
                 float probability = a + dif * t;
                 return UnityEngine.Random.value <= (probability + modifier);
@@ -137,7 +137,7 @@ namespace Data
             }
             else
             {
-                t = Mathf.Clamp01((t - a) / dif);
+                t = Mathf.Clamp01(t * (_modifiers.Length - 1) - idx);
             }
             return a + dif * t;
         }
