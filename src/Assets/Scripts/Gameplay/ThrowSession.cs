@@ -81,7 +81,7 @@ public class ThrowSession
         int count = 0;
         for (int i = 0; i < kills.Count; i++)
         {
-            if (kills[i].ThrowDistance <= distance)
+            if (kills[i].ThrowDistance > distance)
                 count++;
         }
         return count;
@@ -93,7 +93,7 @@ public class ThrowSession
         for (int i = 0; i < kills.Count; i++)
         {
             Kill kill = kills[i];
-            if (kill.Id == unitId && kill.ThrowDistance <= distance)
+            if (kill.Id == unitId && kill.ThrowDistance > distance)
                 count++;
         }
         return count;
