@@ -311,6 +311,7 @@ public class WaveLoader : ObjectLoader
 
 	[SerializeField, Header("State")]
 	private State _state = State.Preloading;
+	private State pausedState = State.Running;
 
 	[Header("Spawn")]
 	[SerializeField]
@@ -836,11 +837,13 @@ public class WaveLoader : ObjectLoader
 
 	public void Pause()
 	{
+		if (_state != State.Waiting) pausedState = _state;
 		_state = State.Waiting;
 	}
 	public void Unpause()
 	{
-		_state = State.Running;
+		_state = pausedState;
+		pausedState = State.Running;
 	}
 
 	public override void Clear()
