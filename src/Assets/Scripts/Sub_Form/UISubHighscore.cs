@@ -243,7 +243,7 @@ public class UISubHighscore : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        if (isVisible)
+        if (isVisible || group.alpha > 0.0f)
         {
             float time = 0.0f;
             float speed = 1.0f / duration;
@@ -257,6 +257,11 @@ public class UISubHighscore : MonoBehaviour
 
                 yield return null;
             }
+        }
+
+        if (!isVisible)
+        {
+            gameObject.SetActive(false);
         }
     }
 
