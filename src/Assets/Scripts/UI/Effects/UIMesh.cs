@@ -43,6 +43,7 @@ public class UIMesh : BaseVertexEffect
             wScale = ratioScale;
         }
 
+        bool hasUv0 = meshUv0.Length != 0;
         bool hasUv1 = meshUv1.Length != 0;
         bool hasColors = meshColors.Length != 0;
         bool hasNormals = meshNormals.Length != 0;
@@ -69,7 +70,7 @@ public class UIMesh : BaseVertexEffect
                 vertices.Add(CreateVertex(
                     vertPosition,
                     normal,
-                    meshUv0[index] + uv1Modifier,
+                    hasUv0 ? meshUv0[index] + uv1Modifier : defaultUv1,
                     uv1,
                     color));
             }
