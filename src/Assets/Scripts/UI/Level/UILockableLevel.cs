@@ -202,7 +202,7 @@ public class UILockableLevel : UIButton
 		isGlowAnimating = visible && includeGlow;
 		glowTime = 0f;
 
-		if (isForced && includeGlow)
+		if (isForced && includeGlow && glowTransform != null)
 		{
 			if (visible)
 			{
