@@ -186,7 +186,10 @@ public class UIObjectiveNotification : MonoBehaviour
 
         hideModifier.SetPauseState(isPaused);
 
-        ps.playbackSpeed = GameTime.TimeScale;
+        if (ps != null)
+        {
+            ps.playbackSpeed = GameTime.TimeScale;
+        }
     }
 
     private void OnGameStateChanged(Game.EState previous, Game.EState state)
