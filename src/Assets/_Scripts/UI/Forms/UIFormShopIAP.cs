@@ -78,7 +78,8 @@ public class UIFormShopIAP : UIFormShop
         {
             var ids = DataStorage.Configuration.GetProductIds();
             MonoSingleton<IAPManager>.Instance.FetchProducts(ids);
-            SetFetchingMessage();
+            if (Application.internetReachability != NetworkReachability.NotReachable)
+                SetFetchingMessage();
         }
 
         HighlightProduct();
