@@ -157,17 +157,18 @@ public class UIFormShopSocialGifts : UIFormShop
                 bool shown = false;
                 for (int y = 0; y < products.Length; y++)
                 {
-                    if (products[y].GetType() != typeof(UIProductSocialGiftClaim))
+                    if (y == i || products[y].GetType() != typeof(UIProductSocialGiftClaim))
                         continue;
 
-                    var secondGiftClaim = (UIProductSocialGiftClaim)products[i];
+                    var secondGiftClaim = (UIProductSocialGiftClaim)products[y];
                     if (secondGiftClaim.Gift.From != giftClaim.Gift.From)
                         continue;
 
-                    bool outLeftSecond = (Mathf.Abs(contentTransform.rect.width * 0.5f - contentTransform.anchoredPosition.x) < (Mathf.Abs(rt.anchoredPosition.x) + rt.rect.width));
-                    bool outRightSecond = (Mathf.Abs(rt.anchoredPosition.x) < (Mathf.Abs(contentTransform.rect.width * 0.5f - contentTransform.anchoredPosition.x) + maskTransform.rect.width));
+                    var rtSecond = secondGiftClaim.RtTransform;
+                    bool outLeftSecond = (Mathf.Abs(contentTransform.rect.width * 0.5f - contentTransform.anchoredPosition.x) < (Mathf.Abs(rtSecond.anchoredPosition.x) + rtSecond.rect.width));
+                    bool outRightSecond = (Mathf.Abs(rtSecond.anchoredPosition.x) < (Mathf.Abs(contentTransform.rect.width * 0.5f - contentTransform.anchoredPosition.x) + maskTransform.rect.width));
 
-                    if (outLeftSecond || outRightSecond)
+                    if (outLeftSecond && outRightSecond)
                     {
                         shown = true;
                         break;
