@@ -202,6 +202,10 @@ public class LevelController : MonoSingleton<LevelController>
 		{
 			_wave.Clear();
 		}
+		if (_consumable != null)
+		{
+			_consumable.Clear();
+		}
 		if (CurrentInfo != null)
 		{
 			CurrentInfo.UnloadObjectives(true);
