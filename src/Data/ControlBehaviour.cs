@@ -29,7 +29,8 @@ namespace Data
         #region Properties
 
         public string ComponentName { get { return _componentName; } }
-        public int Layer { get { return _layer; } }
+        public int Layer { get { if (_layer < 0) _layer = UnityEngine.LayerMask.NameToLayer(LayerName); return _layer; } }
+        protected virtual string LayerName { get { return "Unit"; } }
         public Vector2 MoveDirection { get { return _moveDirection; } }
 
         public Ability[] Abilities { get { return _abilities; } }
@@ -40,7 +41,7 @@ namespace Data
             : base()
         {
             _componentName = "Controls";
-            _layer = UnityEngine.LayerMask.NameToLayer("Unit");
+            _layer = -1;
         }
     }
 }

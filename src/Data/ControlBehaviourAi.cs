@@ -72,7 +72,6 @@ namespace Data
             : base()
         {
             _componentName = "AiControls";
-            _layer = UnityEngine.LayerMask.NameToLayer("Unit");
         }
     }
 }

@@ -41,6 +41,7 @@ namespace Data
 
         public float MaxYPosition { get { return _maxYPosition; } }
         public float MinYPosition { get { return _minYPosition; } }
+        protected override string LayerName { get { return "Player"; } }
 
         #endregion
 
@@ -48,7 +49,6 @@ namespace Data
             : base()
         {
             _componentName = "PlayerControls";
-            _layer = UnityEngine.LayerMask.NameToLayer("Player");
         }
 
         #region Methods
