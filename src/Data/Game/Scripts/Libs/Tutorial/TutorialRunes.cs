@@ -254,6 +254,11 @@ public class TutorialRunes : Tutorial
 
     public override void Clear()
     {
+        if (orb != null)
+        {
+            orb.onClicked -= OnRuneClicked;
+        }
+
         base.Clear();
     }
 
@@ -311,6 +316,7 @@ public class TutorialRunes : Tutorial
             LerpTime(unit, 1f, false);
         }
 
+        orb.onClicked -= OnRuneClicked;
         orb.transform.SetParent(orbDefaultParent);
         orb.enabled = true;
 
