@@ -160,7 +160,7 @@ public class PlayerControls : Controls, IInput {
 
 			PlayAnimation("DrawStart", true);
 
-		} else if (phase == TouchPhase.Moved || phase == TouchPhase.Stationary) {
+		} else if ((phase == TouchPhase.Moved || phase == TouchPhase.Stationary) && samples.Count > 0) {
 
 			float distance = (worldPosition - samples[samples.Count - 1]).magnitude;
 
