@@ -114,6 +114,7 @@ public class UIRuneContent : UIShopContent
 		base.SetIndex(newIndex);
 
 		StopAllCoroutines();
+		isAnimating = false;
 
 		UnloadPreviousTotem();
 		if(transform.childCount > 0)
@@ -214,6 +215,7 @@ public class UIRuneContent : UIShopContent
 	{
 		if(tab != ETab.Consumable)
 		{
+			isAnimating = false;
 		    StopAllCoroutines();	  
 			UnloadPreviousTotem();
 		}
