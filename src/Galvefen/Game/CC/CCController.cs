@@ -106,6 +106,7 @@ public class Cutscene : MonoBehaviour
 
 	public virtual void Play()
 	{
+		time = 0f;
 		SetState(EState.PreWaiting);
 	}
 
