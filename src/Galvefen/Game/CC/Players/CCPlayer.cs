@@ -339,6 +339,7 @@ public class CCPlayer : CutsceneControls
 		}
 		currentIndex = 0;
 		currentMovementIndex = 0;
+		currentAudioIndex = 0;
 		progress = 0f;
 		hasUsedWeapon = false;
 		for (int i = 0; i < clips.Length; i++)
@@ -348,6 +349,10 @@ public class CCPlayer : CutsceneControls
 		for (int j = 0; j < movements.Length; j++)
 		{
 			movements[j].Reset();
+		}
+		for (int k = 0; k < audioClips.Length; k++)
+		{
+			audioClips[k].Reset();
 		}
 		controls = null;
 		controller = null;

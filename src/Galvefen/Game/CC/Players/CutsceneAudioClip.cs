@@ -20,4 +20,9 @@ public class CutsceneAudioClip
 		time += dt;
 		return time >= delay;
 	}
+
+	public void Reset()
+	{
+		time = 0f;
+	}
 }
