@@ -175,10 +175,15 @@ public class CCUnit : CutsceneControls
 		controls = null;
 		controller = null;
 		currentIndex = 0;
+		currentAudioIndex = 0;
 		progress = 0f;
 		for (int i = 0; i < clips.Length; i++)
 		{
 			clips[i].Reset();
+		}
+		for (int j = 0; j < audioClips.Length; j++)
+		{
+			audioClips[j].Reset();
 		}
 	}
 }
