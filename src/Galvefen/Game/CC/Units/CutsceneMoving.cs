@@ -19,6 +19,8 @@ public class CutsceneMoving : CutsceneControls
 	public override void Enable()
 	{
 		base.Enable();
+		currentIndex = 1;
+		progress = 0f;
 		movingObject = (MonoPoolable)Pool.Get(1024 + unitId);
 		AnimationController componentInChildren = movingObject.GetComponentInChildren<AnimationController>();
 		componentInChildren.DoReset();
