@@ -54,7 +54,7 @@ namespace Data
 
 		public int GetAmount()
 		{
-			return UnityEngine.Random.Range(_minimum, _maximum);
+			return UnityEngine.Random.Range(_minimum, _maximum + 1);
 		}
 	}
 }
