@@ -96,7 +96,7 @@ namespace Data
 
 		public int GetEnergy()
 		{
-			return UnityEngine.Random.Range(_minimumEnergy, _maximumEnergy);
+			return UnityEngine.Random.Range(_minimumEnergy, _maximumEnergy + 1);
 		}
 
 		public DailyConsumable GetConsumable()
