@@ -34,8 +34,10 @@ public class NTPTime : MonoSingleton<NTPTime>
 
     protected override void OnDestroy()
     {
+        bool isInstance = this.Equals(NTPTime.Instance);
         base.OnDestroy();
-        NTPTimeCheck.Close();
+        if (isInstance)
+            NTPTimeCheck.Close();
     }
 
     private void OnApplicationPause(bool isPaused)
