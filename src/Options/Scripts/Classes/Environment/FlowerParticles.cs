@@ -151,6 +151,6 @@ public class FlowerParticles : MonoBehaviour, IPausable
 	private IEnumerator DoReturnDelay(float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		base.gameObject.SetActive(value: true);
+		base.gameObject.SetActive(value: false);
 	}
 }
