@@ -149,7 +149,7 @@ public class Leaderboard : MonoSingleton<Leaderboard> {
 			for(int i = 0; i < before.Length; i++) {
 				WebDataLevelGet.Entry bf = before[i];
 				WebDataLevelGet.Entry af = after[i];
-				if(!bf.Id.Equals(af.Id)) {
+				if(!bf.Id.Equals(af.Id) || !bf.Points.Equals(af.Points)) {
 					return false;
 				}
 			}
@@ -318,11 +318,9 @@ public class Leaderboard : MonoSingleton<Leaderboard> {
 			Entry entry = new Entry(worldItem.WorldId, worldItem.Id, entries, false);
 			entry.Sort();
 			Entry prev = GetEntry(worldId, levelId);
-			if(!prev.Set(entry.Entries, useCustomPlayerName, customPlayerName)) {
-				return;
+			if(prev.Set(entry.Entries, useCustomPlayerName, customPlayerName)) {
+				prev.Save();
 			}
-
-			prev.Save();
 		}
 
 		if(onGetLeaderboardComplete != null) {
