@@ -64,7 +64,7 @@ public class AbilityControlDrop : AbilityControl
             {
                 for (int i = 0; i < ability.AssetIds.Length; i++)
                 {
-                    if (ability.DropChance < Random.value)
+                    if (Random.value < ability.DropChance)
                     {
                         DropItem(i);
                     }
