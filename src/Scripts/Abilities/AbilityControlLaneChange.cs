@@ -120,7 +120,7 @@ public class AbilityControlLaneChange : AbilityControl
             if (currentTime >= ability.ChangeTime)
             {
                 // Reset time and perform delay calculation
-                isDelaying = ability.DelayTime != 0;
+                isDelaying = true;
                 currentTime = 0;
             }
         }
