@@ -92,7 +92,7 @@ public class AbilityControlBerserker : AbilityControl
 			isUsed = value = true;
 
 			delay = ability.ForwardDelay;
-			EIThrowableWeapon w = obj as EIThrowableWeapon;
+			EIWeapon w = obj as EIWeapon;
 			if(delay > 0) 
 			{
 				if(!string.IsNullOrEmpty(ability.ForwardDelayAnimation))
@@ -112,7 +112,8 @@ public class AbilityControlBerserker : AbilityControl
             if(ai != null)
                 ai.SetState(AiControls.EState.Dead);
 
-			Game.Instance.Statistics.AddKill(controls.Controller, w.Elements, w.distanceSinceLastHit, transform.position, null);
+			if(w != null)
+				Game.Instance.Statistics.AddKill(controls.Controller, w.Elements, w.distanceSinceLastHit, transform.position, null);
 
             if(ai != null)
                 ai.useStatistics = false;
