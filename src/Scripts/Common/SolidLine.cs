@@ -47,9 +47,9 @@ public class SolidLine : MonoBehaviour
 			delta /= (samples-1);
 		
 		//계산		
-		Vector2 prev0 = -spline.getPointOnPath(delta);
-		Vector2 prev1 = -spline.getPointOnPath(delta);
-		Vector2 prev2 = -spline.getPointOnPath(delta);			
+		Vector2 prev0 = 2f*spline.getPointOnPath(0) - spline.getPointOnPath(delta);
+		Vector2 prev1 = 2f*spline.getPointOnPath(0) - spline.getPointOnPath(delta);
+		Vector2 prev2 = 2f*spline.getPointOnPath(0) - spline.getPointOnPath(delta);			
 		float u = 0;
 		float u0 = 0;
 		float u1 = 0;
