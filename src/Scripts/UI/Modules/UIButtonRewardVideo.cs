@@ -40,6 +40,8 @@ public class UIButtonRewardVideo : UIButtonBehaviour
         if (interactable)
             return;
 
+        if (MonoSingleton<AdsManager>.Instance == null)
+            return;
         var cooldown = MonoSingleton<AdsManager>.Instance.GetRewardVideoCooldown(placement);
         if(cooldown <= 0)
         {
@@ -57,7 +59,7 @@ public class UIButtonRewardVideo : UIButtonBehaviour
         {
             cooldownText.text = string.Format("{0}:{1}:{2}", hrs, min.ToString("00"), sec.ToString("00"));
         }
-        if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
+        if (cooldownText != null && (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer))
         {
             cooldownText.text = string.Format("{0}:{1}:{2}", hrs, min.ToString("00"), sec.ToString("00"));
         }
