@@ -46,6 +46,9 @@ using UnityEngine;
             if (IsInteractable)
                 return;
 
+            if (AdsManager.Instance == null)
+                return;
+
             int secondsTillNextVideo = AdsManager.Instance.GetRewardVideoCooldown(placement);
 
             if (secondsTillNextVideo <= 0)
@@ -64,8 +67,8 @@ using UnityEngine;
             if (cooldownText != null)
                 cooldownText.text = $"{hours}:{minutes.ToString("00")}:{seconds.ToString("00")}";
 
-            if (Application.platform == RuntimePlatform.WindowsEditor
-                || Application.platform == RuntimePlatform.WindowsPlayer)
+            if (cooldownText != null && (Application.platform == RuntimePlatform.WindowsEditor
+                || Application.platform == RuntimePlatform.WindowsPlayer))
                 // Update the text on the UI
                 cooldownText.text = $"{hours}:{minutes.ToString("00")}:{seconds.ToString("00")}";
         }
@@ -103,13 +106,13 @@ using UnityEngine;
 
         private void OnRewardVideoCompleted(bool success, Data.RewardVideo reward)
         {
-            onTransactionCompleted?.Invoke(true, this);
-
             if (reward == null)
                 return;
 
             if (reward.Placement.placement != placement)
                 return;
+
+            onTransactionCompleted?.Invoke(success, this);
 
             if (Energy.Instance != null)
                 Energy.Instance.AddEnergy(reward.energyAmount, false);
