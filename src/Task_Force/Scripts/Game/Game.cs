@@ -218,13 +218,13 @@ public class Game : MonoSingleton<Game>
             Analytics.LogLevelCompleted(levelInfo.WorldId, levelInfo.Id);
 
             int stars = 0;
-            for(int i = 0; i < Mathf.Min(3, levelInfo.Objectives.Length); i++)
+            for(int i = 0; i < Mathf.Min(4, levelInfo.Objectives.Length); i++)
             {
                 Data.Objective objective = levelInfo.Objectives[i];
 
                 if(objective.IsFulfilled())
                 {
-                    stars++;
+                    if(i < 3) stars++;
                     if(i == 3)
                     {
                         levelInfo.SetQuestCollected();
