@@ -138,6 +138,7 @@ public class GMCUnitDrag : GameModeController
         controls.useCollisionEvents = false;
         controls.useStatistics = false;
         controls.SetState(AiControls.EState.Alive);
+        controls.onStateChanged -= OnStateChanged;
         controls.onStateChanged += OnStateChanged;
 
         controller.Animator.GetComponent<ZSorting>().Refresh();
