@@ -331,7 +331,7 @@ public class Analytics : MonoSingleton<Analytics>
             return;
         }
 
-        if (disableInDevelopmentMode == Debug.isDebugBuild)
+        if (disableInDevelopmentMode && Debug.isDebugBuild)
         {
             return;
         }
