@@ -64,7 +64,7 @@ namespace Data
 			List<Consumable> temp = new List<Consumable>(GetAvailable());
 			List<Consumable> randomItems = new List<Consumable>(count);
 
-			while (temp.Count > 0)
+			while (temp.Count > 0 && randomItems.Count < count)
 			{
 				int rand = Random.Range(0, temp.Count);
 				randomItems.Add(temp[rand]);
