@@ -197,7 +197,7 @@ public class MapCamera : MonoBehaviour, IInput
 
             if(touch.Phase == TouchPhase.Ended)
             {
-                if(EventSystem.current.IsPointerOverGameObject(touch.FingerId))
+                if(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(touch.FingerId))
                 {
                     if(pressedElement != null)
                     {
