@@ -101,7 +101,7 @@ public class Energy : MonoSingleton<Energy>
 		SetEnergy(Value + count);
 		if (collectionTimes.Capacity < collectionTimes.Count + count)
 		{
-			collectionTimes.RemoveRange(0, collectionTimes.Count + count - collectionTimes.Capacity);
+			collectionTimes.RemoveRange(0, Math.Min(collectionTimes.Count, collectionTimes.Count + count - collectionTimes.Capacity));
 		}
 		for (int i = 0; i < count; i++)
 		{
