@@ -152,13 +152,13 @@ namespace Data
         {
             bool isDrop = false;
 
-            if (_distributionType == EDistributionType.Even || _distributionType == EDistributionType.RangeOnce)
+            if (_distributionType == EDistributionType.Even || _distributionType == EDistributionType.Range || _distributionType == EDistributionType.RangeOnce)
             {
                 isDrop = current <= 0;
             }
             else if (_distributionType == EDistributionType.Random)
             {
-                isDrop = UnityEngine.Random.value < (_rValue + temporaryRandomModifier);
+                isDrop = !HasActivatedOnce && UnityEngine.Random.value < (_rValue + temporaryRandomModifier);
             }
 
             return isDrop;
@@ -191,6 +191,7 @@ namespace Data
 
             if (_activatedOnceInEntireGame)
             {
+                current = int.MaxValue;
                 LevelInfo info = LevelController.Instance.CurrentInfo;
                 if (info != null)
                 {
