@@ -584,6 +584,9 @@ public class UIFormGame : UIForm {
 
 		private void SetPointsOnScoreboard(int index) {
 			TextEffect effect = GetAvailable();
+			if (effect == null) {
+				return;
+			}
 
 			effect.gameObject.SetActive(true);
 
