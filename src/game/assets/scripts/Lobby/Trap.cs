@@ -79,6 +79,8 @@ public class Trap : MonoPoolable
             position.x = transform.position.x + xMaxPosition;
             target.transform.position = position;
             target.SetMovementDirection(Vector2.zero);
+            target.onStateChanged -= OnTargetStateChanged;
+            target.Controller.onReturned -= OnTargetReturned;
             target = null;
         } 
     }
