@@ -48,6 +48,9 @@ public class UIFormTap : UIForm {
   }
   protected override void OnDestroy() {
     base.OnDestroy();
+    if (Game.Instance != null) {
+      Game.Instance.Statistics.onUnitKilled -= OnUnitKilled;
+    }
     if (LevelController.Instance != null) {
       LevelController.Instance.onLevelUnloaded -= OnLevelUnloaded;
       LevelController.Instance.onLevelRestarted -= OnLevelRestarted;
