@@ -161,6 +161,11 @@ public class SocialTests : GameSession
 		OpenLevelCard(0);
 		Assert.Equal(new[] { "Astrid", "1,200", "pts", "You", points.ToString("#,##0"), "pts", "Bjorn", "800", "pts" },
 			Texts("UI/UIFormPlay/Leaderboard/Rows"));
+		// A friend's new score, with the places unchanged, shows at the card's next opening.
+		Click("UI/UIFormPlay/BackButton");
+		world.Server.SetPoints(2001, 0, 0, 1300, 3, false);
+		OpenLevelCard(0);
+		Assert.Equal(new[] { "Astrid", "1,300", "pts", "You", points.ToString("#,##0"), "pts" }, Texts("UI/UIFormPlay/Leaderboard/Rows").Take(6));
 
 		// The next start of this signed-in save, as a new process with the backend on another port: the friends come from
 		// this run's backend once the data is loaded, and stand on the map.
