@@ -197,9 +197,10 @@ public class EconomyTests : GameSession
 		Click("UI/UIFormCharacter/RunesTab", 2f);
 		Assert.Equal(("Totem0(Clone)", 1, true), Totem("Intro"));
 		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
-		Click("UI/UIFormBuyConfirmation/Yes", 1f);
+		Click("UI/UIFormBuyConfirmation/Yes", 0.5f);
 		Assert.Equal((0, 1), (Prefs.GetSoftCurrency(), Prefs.GetSkillPoint(0)));
 		Assert.Equal(("Totem0(Clone)", 1, true), Totem("Upgrade"));
+		// A tab change while the upgrade plays; the next upgrade still plays its own.
 		Click("UI/UIFormCharacter/WeaponsTab", 1f);
 		Assert.Equal(0, runes.childCount);
 		Click("UI/UIFormCharacter/RunesTab", 2f);
