@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The meta game's parts of the scenes (issue 11): achievements, daily reward, treasure chest, settings, rate-my-app,
+// The meta game's parts of the scenes: achievements, daily reward, treasure chest, settings, rate-my-app,
 // local notifications, the energy UI tutorials and the narrators.
 public static partial class Scenes
 {

@@ -12,7 +12,7 @@ using Options = player::Options;
 using Scenes = player::Scenes;
 using World = player::World;
 
-// Issue 13: the developer scenes and tools, started through the Player's scene builders as `--scene NAME` does.
+// The developer scenes and tools, started through the Player's scene builders as `--scene NAME` does.
 public class DevTests : GameSession
 {
 

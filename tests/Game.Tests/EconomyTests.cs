@@ -10,7 +10,7 @@ using Options = player::Options;
 using Scenes = player::Scenes;
 using World = player::World;
 
-// Issue 10: energy, store, ads, runes and the character shop, booted through the Player's scene builders.
+// Energy, store, ads, runes and the character shop, booted through the Player's scene builders.
 public class EconomyTests : GameSession
 {
 	string save;

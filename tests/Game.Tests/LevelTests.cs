@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Issue 9: levels played through the Player's scenes (Start -> Game + GameUI), with touches as the Player feeds them.
+// Levels played through the Player's scenes (Start -> Game + GameUI), with touches as the Player feeds them.
 [Collection("Host")]
 public class LevelTests : GameSession
 {

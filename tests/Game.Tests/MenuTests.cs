@@ -9,7 +9,7 @@ using Options = player::Options;
 using Scenes = player::Scenes;
 using World = player::World;
 
-// Issue 8: the title screen and the map, booted through the Player's scene builders as a returning player.
+// The title screen and the map, booted through the Player's scene builders as a returning player.
 public class MenuTests : GameSession
 {
 

@@ -10,7 +10,7 @@ using Options = player::Options;
 using Scenes = player::Scenes;
 using World = player::World;
 
-// Issue 11: the meta game (achievements, daily reward, treasure, settings, tutorials, cutscene, rate-my-app,
+// The meta game (achievements, daily reward, treasure, settings, tutorials, cutscene, rate-my-app,
 // notifications), booted through the Player's scene builders.
 public class MetaTests : GameSession
 {

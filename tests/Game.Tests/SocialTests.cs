@@ -10,7 +10,7 @@ using Xunit;
 using Options = player::Options;
 using World = player::World;
 
-// Issue 12: the backend and social jobs, played as the Player joins them, against World's own backend stand-in
+// The backend and social jobs, played as the Player joins them, against World's own backend stand-in
 // (user 1001 with friends Astrid 2001 at level 3 and Bjorn 2002 at level 2, a gift from each).
 public class SocialTests : GameSession
 {
