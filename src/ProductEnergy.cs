@@ -110,14 +110,14 @@ public class UIProductEnergy : UIProduct {
 		}
 		else {
 			Price energyPrice = DataStorage.Configuration.EnergyPrice;
-			bool flag = energyPrice.IsAffordable(Prefs.GetSoftCurrency(), Prefs.GetHardCurrency());
-			if (flag) {
+			bool isAffordable = energyPrice.IsAffordable(Prefs.GetSoftCurrency(), Prefs.GetHardCurrency());
+			if (isAffordable) {
 				UIFormBuyConfirmation form = MonoSingleton<UIManager>.Instance.GetForm<UIFormBuyConfirmation>();
 				form.Set(energyPrice.Soft, OnPurchaseProduct);
 			}
 			else {
-				UIFormShopIAP form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormShopIAP>();
-				form2.SetVisibility(true, false);
+				UIFormShopIAP shopForm = MonoSingleton<UIManager>.Instance.GetForm<UIFormShopIAP>();
+				shopForm.SetVisibility(true, false);
 			}
 		}
 	}

@@ -282,8 +282,8 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 				form.SetInputEnabled(false, false);
 				form.SetBarVisibility(cutscene.ShowBars, cutscene.ShowBars);
 				form.HideContinueButton(cutscene.ShowContinueButton);
-				UIFormGame form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
-				form2.SetVisibility(cutscene.ShowGameUI, immediately: false);
+				UIFormGame gameForm = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
+				gameForm.SetVisibility(cutscene.ShowGameUI, immediately: false);
 				MonoSingleton<Game>.Instance.Statistics.isEnabled = false;
 				StartCoroutine(DoRun(cutscene, wave));
 			}
@@ -320,10 +320,10 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 			UIFormTutorial form = MonoSingleton<UIManager>.Instance.GetForm<UIFormTutorial>();
 			form.SetInputEnabled(false, false);
 			form.HideBarVisibility();
-			UIFormGame form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
-			if (!form2.IsVisible)
+			UIFormGame gameForm = MonoSingleton<UIManager>.Instance.GetForm<UIFormGame>();
+			if (!gameForm.IsVisible)
 			{
-				form2.SetVisibility(visible: true, immediately: false);
+				gameForm.SetVisibility(visible: true, immediately: false);
 			}
 			_trigger.SetEnabled(enable: true);
 		}
@@ -360,11 +360,11 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 
 	private void OnLevelLoaded()
 	{
-		int num = 0;
+		int firstWaveIndex = 0;
 		Data.LevelInfo currentInfo = MonoSingleton<LevelController>.Instance.CurrentInfo;
-		if (currentInfo.CutsceneId != -1 && currentInfo.CutsceneWaveIndex == num)
+		if (currentInfo.CutsceneId != -1 && currentInfo.CutsceneWaveIndex == firstWaveIndex)
 		{
-			WaveLoaded wave = MonoSingleton<LevelController>.Instance.WaveLoader.GetWave(num);
+			WaveLoaded wave = MonoSingleton<LevelController>.Instance.WaveLoader.GetWave(firstWaveIndex);
 			if (wave != null)
 			{
 				PlayCutscene(currentInfo.CutsceneId, wave);

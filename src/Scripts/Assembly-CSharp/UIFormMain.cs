@@ -135,8 +135,8 @@ public class UIFormMain : UIForm
 			map.SetVisibility (true, false);
 			map.MapSetupIcons ();
 
-			UIFormBase form2 = UIManager.Instance.GetForm<UIFormBase> ();
-			form2.SetVisibility (true,false);
+			UIFormBase uiBase = UIManager.Instance.GetForm<UIFormBase> ();
+			uiBase.SetVisibility (true,false);
 		}
 	}
 	#endregion

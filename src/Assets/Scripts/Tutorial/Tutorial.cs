@@ -247,7 +247,7 @@ public class Tutorial : MonoBehaviour
             controllers[i].SetTimeScale(1f);
     }
 
-    public void IsTriggered() { isTriggered = true; }
+    public void SetTriggered() { isTriggered = true; }
 
     public virtual void Clear()
     {

@@ -163,15 +163,15 @@ public class CCPlayer : CutsceneControls
 		public void OnDrawGizmos(Vector3 startPosition)
 		{
 			Gizmos.color = Color.yellow;
-			float num = 0.0025f;
-			float num2 = 0f;
-			Vector3 vector = startPosition + GetPosition(0f, 0f);
-			while (num2 < 1f)
+			float step = 0.0025f;
+			float normalized = 0f;
+			Vector3 previous = startPosition + GetPosition(0f, 0f);
+			while (normalized < 1f)
 			{
-				num2 += num;
-				Vector3 position = startPosition + GetPosition(num2, 0f);
-				Gizmos.DrawLine(vector, position);
-				vector = position;
+				normalized += step;
+				Vector3 position = startPosition + GetPosition(normalized, 0f);
+				Gizmos.DrawLine(previous, position);
+				previous = position;
 			}
 		}
 	}
@@ -266,15 +266,15 @@ public class CCPlayer : CutsceneControls
 			}
 			if (useWeapon && !hasUsedWeapon && progress - startTime > throwWeaponTime)
 			{
-				Vector2[] array = new Vector2[weaponWaypoints.Length + 1];
-				array[0] = controls.transform.position + (Vector3)weaponOffset;
+				Vector2[] points = new Vector2[weaponWaypoints.Length + 1];
+				points[0] = controls.transform.position + (Vector3)weaponOffset;
 				for (int i = 0; i < weaponWaypoints.Length; i++)
 				{
-					array[i + 1] = (Vector2)weaponWaypoints[i] + array[0];
+					points[i + 1] = (Vector2)weaponWaypoints[i] + points[0];
 				}
 				Action<EIWeapon.EState> onStateChanged = controls.Weapon.onStateChanged;
 				controls.Weapon.onStateChanged = null;
-				controls.Weapon.Throw(array);
+				controls.Weapon.Throw(points);
 				controls.Weapon.onStateChanged = onStateChanged;
 				hasUsedWeapon = true;
 			}
@@ -361,12 +361,12 @@ public class CCPlayer : CutsceneControls
 
 	private void OnDrawGizmos()
 	{
-		Vector3 vector = startPosition;
+		Vector3 movementStart = startPosition;
 		for (int i = 0; i < movements.Length; i++)
 		{
 			Movement movement = movements[i];
-			movement.OnDrawGizmos(vector);
-			vector += movement.GetPosition(1f, 0f);
+			movement.OnDrawGizmos(movementStart);
+			movementStart += movement.GetPosition(1f, 0f);
 		}
 		if (!useWeapon || weaponWaypoints.Length <= 1)
 		{
@@ -379,15 +379,15 @@ public class CCPlayer : CutsceneControls
 		list.Add(weaponWaypoints[weaponWaypoints.Length - 1]);
 		GoSpline goSpline = new GoSpline(list, closed: false);
 		goSpline.buildPath();
-		float num = 0.01f;
-		float num2 = 0f;
-		Vector3 vector2 = goSpline.getPointOnPath(0f) + (Vector3)startPosition + (Vector3)weaponOffset;
-		while (num2 < 1f)
+		float step = 0.01f;
+		float normalized = 0f;
+		Vector3 previous = goSpline.getPointOnPath(0f) + (Vector3)startPosition + (Vector3)weaponOffset;
+		while (normalized < 1f)
 		{
-			num2 += num;
-			Vector2 vector3 = goSpline.getPointOnPath(num2) + (Vector3)startPosition + (Vector3)weaponOffset;
-			Gizmos.DrawLine(vector2, vector3);
-			vector2 = vector3;
+			normalized += step;
+			Vector2 position = goSpline.getPointOnPath(normalized) + (Vector3)startPosition + (Vector3)weaponOffset;
+			Gizmos.DrawLine(previous, position);
+			previous = position;
 		}
 	}
 }

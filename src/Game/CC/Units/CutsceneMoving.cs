@@ -57,8 +57,8 @@ public class CutsceneMoving : CutsceneControls
 			}
 			else
 			{
-				Vector3 localScale2 = movingObject.transform.localScale;
-				movingObject.transform.localScale = new Vector3(-1f, localScale2.y, localScale2.z);
+				Vector3 localScale = movingObject.transform.localScale;
+				movingObject.transform.localScale = new Vector3(-1f, localScale.y, localScale.z);
 			}
 		}
 	}

@@ -178,9 +178,9 @@ public class UIFormTutorial : UIForm {
   public void HideBarVisibility() {
     SetVisibility(false);
   }
-  public void HideContinueButton(bool toShow) {
-    continueButton.gameObject.SetActive(!toShow);
-    if (toShow == false) {
+  public void HideContinueButton(bool hide) {
+    continueButton.gameObject.SetActive(!hide);
+    if (hide == false) {
       continueGroup.alpha = 0;
     }
   }

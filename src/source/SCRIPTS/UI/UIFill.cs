@@ -17,16 +17,16 @@ public class UIFill : MonoBehaviour {
 	}
 
 	public void Refresh() {
-		RectTransform component = GetComponent<RectTransform>();
-		component.sizeDelta = size;
-		RectTransform component2 = canvas.GetComponent<RectTransform>();
-		float num = size.x / size.y;
-		float num2 = component2.sizeDelta.x / component2.sizeDelta.y;
-		if (num < num2) {
-			component.sizeDelta *= component2.sizeDelta.x / size.x;
+		RectTransform rectTransform = GetComponent<RectTransform>();
+		rectTransform.sizeDelta = size;
+		RectTransform canvasRect = canvas.GetComponent<RectTransform>();
+		float aspect = size.x / size.y;
+		float canvasAspect = canvasRect.sizeDelta.x / canvasRect.sizeDelta.y;
+		if (aspect < canvasAspect) {
+			rectTransform.sizeDelta *= canvasRect.sizeDelta.x / size.x;
 		}
 		else {
-			component.sizeDelta *= component2.sizeDelta.y / size.y;
+			rectTransform.sizeDelta *= canvasRect.sizeDelta.y / size.y;
 		}
 	}
 }

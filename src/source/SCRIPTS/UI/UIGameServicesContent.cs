@@ -72,17 +72,17 @@ public class UIGameServicesContent : MonoBehaviour {
 		}
 		else {
 			UIFormSettings form = MonoSingleton<UIManager>.Instance.GetForm<UIFormSettings>();
-			UIFormAchievements form2 = MonoSingleton<UIManager>.Instance.GetForm<UIFormAchievements>();
-			if (!form.IsVisible && !form2.IsVisible) {
+			UIFormAchievements achievementsForm = MonoSingleton<UIManager>.Instance.GetForm<UIFormAchievements>();
+			if (!form.IsVisible && !achievementsForm.IsVisible) {
 				return;
 			}
 			string text;
 			if (!Localization.TryGet(authenticationErrorKey, out text)) {
 				text = authenticationErrorKey;
 			}
-			UIFormPleaseWait form3 = MonoSingleton<UIManager>.Instance.GetForm<UIFormPleaseWait>();
-			if (form3 != null) {
-				form3.Show(text, true, false);
+			UIFormPleaseWait pleaseWaitForm = MonoSingleton<UIManager>.Instance.GetForm<UIFormPleaseWait>();
+			if (pleaseWaitForm != null) {
+				pleaseWaitForm.Show(text, true, false);
 			}
 		}
 		SetButtonText();

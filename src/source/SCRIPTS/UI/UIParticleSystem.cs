@@ -30,44 +30,44 @@ public class UIParticleSystem : MonoBehaviour {
 		transforms = new RectTransform[ps.maxParticles];
 		images = new RawImage[ps.maxParticles];
 		particles = new ParticleSystem.Particle[ps.maxParticles];
-		RectTransform component = GetComponent<RectTransform>();
+		RectTransform parent = GetComponent<RectTransform>();
 		for (int i = 0; i < transforms.Length; i++) {
 			GameObject gameObject = new GameObject("P" + i.ToString("000"), typeof(RectTransform));
 			gameObject.layer = LayerMask.NameToLayer("UI");
-			RectTransform component2 = gameObject.GetComponent<RectTransform>();
-			component2.SetParent(component);
-			component2.localScale = Vector3.one;
+			RectTransform particleTransform = gameObject.GetComponent<RectTransform>();
+			particleTransform.SetParent(parent);
+			particleTransform.localScale = Vector3.one;
 			RawImage rawImage = gameObject.AddComponent<RawImage>();
 			rawImage.texture = sprite.texture;
-			transforms[i] = component2;
+			transforms[i] = particleTransform;
 			images[i] = rawImage;
 			gameObject.SetActive(false);
 		}
 	}
 
 	private void LateUpdate() {
-		int particles = ps.GetParticles(this.particles);
+		int particleCount = ps.GetParticles(this.particles);
 		Vector3 axis = new Vector3(0f, 0f, 1f);
-		for (int i = 0; i < particles; i++) {
+		for (int i = 0; i < particleCount; i++) {
 			ParticleSystem.Particle particle = this.particles[i];
 			RectTransform rectTransform = transforms[i];
 			rectTransform.anchoredPosition = particle.position;
 			rectTransform.localRotation = Quaternion.AngleAxis(particle.rotation, axis);
-			float num = particle.size;
+			float size = particle.size;
 			if (useSizeOverLifetime) {
-				num *= sizeOverLifetimeCurve.Evaluate(particle.lifetime / particle.startLifetime);
+				size *= sizeOverLifetimeCurve.Evaluate(particle.lifetime / particle.startLifetime);
 			}
-			rectTransform.sizeDelta = new Vector2(num * sprite.rect.width, num * sprite.rect.height);
+			rectTransform.sizeDelta = new Vector2(size * sprite.rect.width, size * sprite.rect.height);
 			RawImage rawImage = images[i];
 			rawImage.color = particle.color;
 			if (!rectTransform.gameObject.activeSelf) {
 				rectTransform.gameObject.SetActive(true);
 			}
 		}
-		for (int j = particles; j < lastUsedParticleCount; j++) {
+		for (int j = particleCount; j < lastUsedParticleCount; j++) {
 			transforms[j].gameObject.SetActive(false);
 		}
-		lastUsedParticleCount = particles;
+		lastUsedParticleCount = particleCount;
 	}
 
 	public void Play() {

@@ -103,7 +103,7 @@ public class TutorialController : MonoSingleton<TutorialController> {
     void OnTriggerEntered(Collider2D triggerCollider, Collider2D otherCollider) {
         // check if we have a tutorial
         if (current != null) {
-            current.IsTriggered();
+            current.SetTriggered();
         }
     }
 

@@ -97,10 +97,10 @@ public class Effects : MonoSingleton<Effects>
 	{
 		for (int i = 0; i < elements.Length; i++)
 		{
-			Element element2 = elements[i];
-			if (element2.type == type)
+			Element candidate = elements[i];
+			if (candidate.type == type)
 			{
-				element = element2;
+				element = candidate;
 				return true;
 			}
 		}

@@ -17,8 +17,8 @@ public class ScaleModifier : UIModifier
 	protected override void DoAnimation(float normalizedTime)
 	{
 		base.DoAnimation(normalizedTime);
-		Vector3 vector = from + (to - from) * curve.Evaluate(normalizedTime);
-		base.transform.localScale = GetScale(base.transform.localScale, vector);
+		Vector3 target = from + (to - from) * curve.Evaluate(normalizedTime);
+		base.transform.localScale = GetScale(base.transform.localScale, target);
 	}
 	private Vector3 GetScale(Vector3 current, Vector3 target)
 	{

@@ -23,14 +23,14 @@ public class TranslateModifier : UIModifier
 	protected override void DoAnimation(float normalizedTime)
 	{
 		base.DoAnimation(normalizedTime);
-		Vector3 vector = from + (to - from) * curve.Evaluate(normalizedTime);
+		Vector3 target = from + (to - from) * curve.Evaluate(normalizedTime);
 		if (useWorldPosition)
 		{
-			SetPosition(GetPosition(base.transform.position, vector));
+			SetPosition(GetPosition(base.transform.position, target));
 		}
 		else
 		{
-			SetPosition(GetPosition(base.transform.localPosition, vector));
+			SetPosition(GetPosition(base.transform.localPosition, target));
 		}
 	}
 	private void SetPosition(Vector3 position)

@@ -270,10 +270,10 @@ public class MapBoat : MonoBehaviour
 	{
 		for (int i = 0; i < routes.Length; i++)
 		{
-			Route route2 = routes[i];
-			if (route2.FromWorldId == fromWorldId)
+			Route candidate = routes[i];
+			if (candidate.FromWorldId == fromWorldId)
 			{
-				route = route2;
+				route = candidate;
 				return true;
 			}
 		}
@@ -285,10 +285,10 @@ public class MapBoat : MonoBehaviour
 	{
 		for (int i = 0; i < routes.Length; i++)
 		{
-			Route route2 = routes[i];
-			if (route2.ToWorldId == toWorldId)
+			Route candidate = routes[i];
+			if (candidate.ToWorldId == toWorldId)
 			{
-				route = route2;
+				route = candidate;
 				return true;
 			}
 		}
@@ -300,10 +300,10 @@ public class MapBoat : MonoBehaviour
 	{
 		for (int i = 0; i < clips.Length; i++)
 		{
-			Clip clip2 = clips[i];
-			if (clip2.Name.Equals(name))
+			Clip candidate = clips[i];
+			if (candidate.Name.Equals(name))
 			{
-				clip = clip2;
+				clip = candidate;
 				return true;
 			}
 		}

@@ -125,8 +125,8 @@ public class MapLevel : InteractiveMapElement, IEquatable<MapLevel>, IComparable
 	public override void OnPressed(bool isPressed)
 	{
 		base.OnPressed(isPressed);
-		float num = (!isPressed) ? 1f : pressedScale;
-		target.localScale = new Vector3(num, num, num);
+		float scale = (!isPressed) ? 1f : pressedScale;
+		target.localScale = new Vector3(scale, scale, scale);
 	}
 
 	public void SetColor(Color color)
@@ -155,10 +155,10 @@ public class MapLevel : InteractiveMapElement, IEquatable<MapLevel>, IComparable
 
 	public int SetUserAtLevel(MapPlayerIcon icon)
 	{
-		int num = icons.IndexOf(icon);
-		if (num != -1)
+		int index = icons.IndexOf(icon);
+		if (index != -1)
 		{
-			return num;
+			return index;
 		}
 		if (icon.IsPlayer)
 		{

@@ -109,16 +109,16 @@ public class MapPlayerIcon : MapIcon
 
 	private void SetRenderers(int index)
 	{
-		int num = 2100 - index;
-		num += (IsPlayer ? 1 : 0);
-		frameSpriteRenderer.sortingOrder = num - 1;
-		spriteRenderer.sortingOrder = num;
+		int sortingOrder = 2100 - index;
+		sortingOrder += (IsPlayer ? 1 : 0);
+		frameSpriteRenderer.sortingOrder = sortingOrder - 1;
+		spriteRenderer.sortingOrder = sortingOrder;
 	}
 
 	public override void SetPosition(MapLevel level)
 	{
 		base.SetPosition(level);
-		int num = level.SetUserAtLevel(this);
+		int index = level.SetUserAtLevel(this);
 		if (IsPlayer)
 		{
 			base.transform.position = level.transform.position;
@@ -126,17 +126,17 @@ public class MapPlayerIcon : MapIcon
 		}
 		else
 		{
-			Vector2 vector = level.transform.position;
+			Vector2 position = level.transform.position;
 			if (level.HasPlayer)
 			{
-				vector += initialOffset + offsetPerPlayer * num;
+				position += initialOffset + offsetPerPlayer * index;
 			}
 			else
 			{
-				vector += offsetPerPlayer * num;
+				position += offsetPerPlayer * index;
 			}
-			base.transform.position = vector;
-			SetRenderers(num);
+			base.transform.position = position;
+			SetRenderers(index);
 		}
 	}
 
@@ -146,11 +146,11 @@ public class MapPlayerIcon : MapIcon
 		{
 			return;
 		}
-		Vector2 vector = base.transform.position;
-		Vector2 value = (!reverse) ? (vector + initialOffset) : (vector - initialOffset);
+		Vector2 from = base.transform.position;
+		Vector2 to = (!reverse) ? (from + initialOffset) : (from - initialOffset);
 		translateModifier.Reset();
-		translateModifier.SetFrom(vector);
-		translateModifier.SetTo(value);
+		translateModifier.SetFrom(from);
+		translateModifier.SetTo(to);
 		translateModifier.Go();
 	}
 }

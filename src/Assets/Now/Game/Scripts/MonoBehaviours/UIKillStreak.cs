@@ -31,7 +31,7 @@ public class UIKillStreak : MonoBehaviour
             decorations[i].SetActive(i == index);
 
         float higherDelay = float.MinValue;
-        int index2 = 0;
+        int longestIndex = 0;
         mods = GetComponentsInChildren<UIModifier>();
         if (index == 0)
         {
@@ -44,13 +44,13 @@ public class UIKillStreak : MonoBehaviour
                 if (delay > higherDelay)
                 {
                     higherDelay = delay;
-                    index2 = i;
+                    longestIndex = i;
                 }
                 mods[i].Go(false, false);
             }
 
-            if (index2 >= 0 && index2 < mods.Length)
-                mods[index2].onComplete += OnShowFinished;
+            if (longestIndex >= 0 && longestIndex < mods.Length)
+                mods[longestIndex].onComplete += OnShowFinished;
         }
         else
         {
