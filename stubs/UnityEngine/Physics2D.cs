@@ -91,8 +91,7 @@ namespace UnityEngine
 				{
 					Vector2 m = o - c; float b = Vector2.Dot(m, d), cc = m.sqrMagnitude - r * r, disc = b * b - cc;
 					if (b > 0 || disc < 0) return -1f;
-					float t = -b - (float)Math.Sqrt(disc);
-					return t;
+					return -b - (float)Math.Sqrt(disc);
 				}
 				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 				for (int i = 0; i < 2; i++)

@@ -91,7 +91,7 @@ public class Cutscene : MonoBehaviour
 		{
 			UnitController player = MonoSingleton<Game>.Instance.GetPlayer(j);
 			PlayerControls playerControls = player.Controls as PlayerControls;
-			if ((UnityEngine.Object)playerControls != (UnityEngine.Object)null)
+			if (playerControls != null)
 			{
 				playerControls.Weapon.ReturnToSender();
 			}
@@ -122,16 +122,16 @@ public class Cutscene : MonoBehaviour
 		{
 			wave.MarkAsUserControlled(userControlled: false);
 		}
-		if ((UnityEngine.Object)MonoSingleton<UIManager>.Instance != (UnityEngine.Object)null)
+		if (MonoSingleton<UIManager>.Instance != null)
 		{
 			MonoSingleton<UIManager>.Instance.SetInputEnabled(true);
 		}
 		CInput.SetEnabled(true);
-		if ((UnityEngine.Object)audioObject != (UnityEngine.Object)null)
+		if (audioObject != null)
 		{
 			AssetLoader.Unload(audioObject);
 		}
-		if ((UnityEngine.Object)instantiatedAudioObject != (UnityEngine.Object)null)
+		if (instantiatedAudioObject != null)
 		{
 			UnityEngine.Object.Destroy(instantiatedAudioObject);
 		}
@@ -204,7 +204,7 @@ public class Cutscene : MonoBehaviour
 
 	protected void PlayAudio(EAudioClip clip)
 	{
-		if ((UnityEngine.Object)audioController != (UnityEngine.Object)null)
+		if (audioController != null)
 		{
 			audioController.Play(clip);
 		}
@@ -243,7 +243,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		if ((UnityEngine.Object)MonoSingleton<LevelController>.Instance != (UnityEngine.Object)null)
+		if (MonoSingleton<LevelController>.Instance != null)
 		{
 			MonoSingleton<LevelController>.Instance.onLevelLoaded -= OnLevelLoaded;
 			MonoSingleton<LevelController>.Instance.onLevelUnloaded -= OnLevelUnloaded;
@@ -253,7 +253,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 	private void Update()
 	{
 		float dt = UnityEngine.Time.deltaTime * GameTime.TimeScale;
-		if ((UnityEngine.Object)Current != (UnityEngine.Object)null && Current.IsPlaying)
+		if (Current != null && Current.IsPlaying)
 		{
 			Current.DoUpdate(dt);
 		}
@@ -263,14 +263,14 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 	{
 		Cutscene cutscene = Get(cutsceneId);
 		followedByTutorial = FollowedByTutorial(cutsceneId);
-		if (followedByTutorial || ((UnityEngine.Object)cutscene != (UnityEngine.Object)null && cutscene.PauseWave))
+		if (followedByTutorial || (cutscene != null && cutscene.PauseWave))
 		{
 			MonoSingleton<LevelController>.Instance.WaveLoader.Pause();
 		}
-		if (!((UnityEngine.Object)cutscene == (UnityEngine.Object)null))
+		if (cutscene != null)
 		{
 			StopAllCoroutines();
-			if ((UnityEngine.Object)Current != (UnityEngine.Object)null)
+			if (Current != null)
 			{
 				Current.Stop();
 			}
@@ -301,7 +301,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 		{
 			_tutorialCamera.enabled = false;
 		}
-		if ((UnityEngine.Object)Current != (UnityEngine.Object)null)
+		if (Current != null)
 		{
 			Current.Stop();
 		}
@@ -311,7 +311,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 
 	public void EndCutscene()
 	{
-		if ((UnityEngine.Object)Current != (UnityEngine.Object)null)
+		if (Current != null)
 		{
 			Current.Stop();
 		}
@@ -374,7 +374,7 @@ public class CutsceneController : MonoSingleton<CutsceneController>
 
 	private void OnLevelUnloaded()
 	{
-		if ((UnityEngine.Object)Current != (UnityEngine.Object)null)
+		if (Current != null)
 		{
 			Current.Stop();
 		}

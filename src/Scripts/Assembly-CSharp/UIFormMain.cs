@@ -109,7 +109,7 @@ public class UIFormMain : UIForm
 		if (startWorld != null)
 			startWorld.Hide ();
 
-		((Text)buttonTapToStart.GetComponentInChildren<Text> ()).enabled = false;
+		buttonTapToStart.GetComponentInChildren<Text> ().enabled = false;
 
 		UIFormMainOverlay form = UIManager.Instance.GetForm<UIFormMainOverlay>();
 		form.SetVisibility(true, false);

@@ -887,8 +887,8 @@ namespace Data
         /// <returns></returns>
         public DailyProduct GetGift(byte itemId)
         {
-            if ((byte)itemId < _gifts.Length)
-                return _gifts[(byte)itemId];
+            if (itemId < _gifts.Length)
+                return _gifts[itemId];
             return null;
         }
     }

@@ -75,7 +75,7 @@ public class CCPlayer : CutsceneControls
 		{
 			isStarted = false;
 			time = 0f;
-			if ((UnityEngine.Object)controls != (UnityEngine.Object)null)
+			if (controls != null)
 			{
 				controls.Controller.SetTimeScale(GameTime.TimeScale);
 			}
@@ -331,7 +331,7 @@ public class CCPlayer : CutsceneControls
 	public override void Stop()
 	{
 		base.Stop();
-		if ((UnityEngine.Object)controls != (UnityEngine.Object)null)
+		if (controls != null)
 		{
 			controls.EnableInput(enabled: true);
 			controls.Reset();

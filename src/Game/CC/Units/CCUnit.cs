@@ -163,11 +163,11 @@ public class CCUnit : CutsceneControls
 	public override void Stop()
 	{
 		base.Stop();
-		if ((UnityEngine.Object)poolableObject != (UnityEngine.Object)null)
+		if (poolableObject != null)
 		{
 			Pool.Return(poolableObject);
 		}
-		if ((UnityEngine.Object)controls != (UnityEngine.Object)null)
+		if (controls != null)
 		{
 			controls.Reset();
 		}

@@ -81,7 +81,7 @@ public class UIFormTap : UIForm {
   }
   private IEnumerator DoWaitForDrops(UnitController controller) {
     yield return new WaitForSeconds(1);
-    Data.WaveOptionDrop wo = (Data.WaveOptionDrop)LevelController.Instance.WaveLoader.GetOption<Data.WaveOptionDrop>();
+    Data.WaveOptionDrop wo = LevelController.Instance.WaveLoader.GetOption<Data.WaveOptionDrop>();
     int radius = wo.FinalDropCount;
     Vector3 wp = controller.transform.localPosition;
     wp += new Vector3(0, 1);

@@ -52,8 +52,7 @@ public class CInput : MonoBehaviour
             {
             	touches[touch.fingerId] = new CTouch();
             }
-            CTouch obj = touches[touch.fingerId];
-            obj.Set(touch);
+            touches[touch.fingerId].Set(touch);
         }
     }
 
@@ -147,7 +146,7 @@ public class CInput : MonoBehaviour
     	get {
     		if (instance == null)
 			{
-				instance = FindObjectOfType<CInput>() as CInput;
+				instance = FindObjectOfType<CInput>();
 			}
 			if ((instance == null) && (Application.isPlaying))
 			{

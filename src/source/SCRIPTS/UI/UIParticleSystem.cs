@@ -58,8 +58,7 @@ public class UIParticleSystem : MonoBehaviour {
 				size *= sizeOverLifetimeCurve.Evaluate(particle.lifetime / particle.startLifetime);
 			}
 			rectTransform.sizeDelta = new Vector2(size * sprite.rect.width, size * sprite.rect.height);
-			RawImage rawImage = images[i];
-			rawImage.color = particle.color;
+			images[i].color = particle.color;
 			if (!rectTransform.gameObject.activeSelf) {
 				rectTransform.gameObject.SetActive(true);
 			}

@@ -51,8 +51,7 @@ public static class LevelUtility
         targetRealPosition.x = Mathf.Clamp(targetRealPosition.x, realLeftBottom.x, realRightTop.x);
         targetRealPosition.y = Mathf.Clamp(targetRealPosition.y, realLeftBottom.y, realRightTop.y);
 
-        Vector2 resultPosition = Camera.main.ScreenToWorldPoint(targetRealPosition);
-        return resultPosition;
+        return Camera.main.ScreenToWorldPoint(targetRealPosition);
     }
 
     public static Vector2 GetTargetPosition(Vector3 fromPosition)

@@ -273,8 +273,7 @@ namespace Data
 
         public object Clone()
         {
-            Objective objectiveInstance = (Objective)this.MemberwiseClone();
-            return objectiveInstance;
+            return this.MemberwiseClone();
         }
     }
 }

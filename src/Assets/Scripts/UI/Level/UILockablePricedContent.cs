@@ -14,7 +14,7 @@ public class UILockablePricedContent : UILockableContent
 
 	public virtual void Set(int id, string name, int softPrice, int hardPrice, bool isUnlocked)
 	{
-		Set(id, (Sprite)null, isUnlocked, 0f);
+		Set(id, null, isUnlocked, 0f);
 
 		if (textName != null)
 		{

@@ -165,8 +165,7 @@ public class MapLevel : InteractiveMapElement, IEquatable<MapLevel>, IComparable
 			_hasPlayer = true;
 			for (int i = 0; i < icons.Count; i++)
 			{
-				MapPlayerIcon mapPlayerIcon = icons[i];
-				mapPlayerIcon.MoveIcon(i);
+				icons[i].MoveIcon(i);
 			}
 			return 0;
 		}
@@ -181,8 +180,7 @@ public class MapLevel : InteractiveMapElement, IEquatable<MapLevel>, IComparable
 			_hasPlayer = false;
 			for (int i = 0; i < icons.Count; i++)
 			{
-				MapPlayerIcon mapPlayerIcon = icons[i];
-				mapPlayerIcon.MoveIcon(i, reverse: true);
+				icons[i].MoveIcon(i, reverse: true);
 			}
 		}
 		if (icons.Contains(icon))

@@ -156,8 +156,7 @@ public class UINumber : MonoBehaviour
         if (canvas != null && canvas != null && canvas.worldCamera != null)
         {
             Vector3 pos = camera.WorldToScreenPoint(worldPosition);
-            Vector3 tmp = canvas.worldCamera.ScreenToWorldPoint(pos);
-            worldPosition = tmp;
+            worldPosition = canvas.worldCamera.ScreenToWorldPoint(pos);
             worldPosition.z = rectTransform.position.z;
         }
         return worldPosition;

@@ -426,7 +426,7 @@ public class MapCamera : MonoBehaviour, IInput
         float width = myCamera.orthographicSize * myCamera.aspect * 2f;
         float height = myCamera.orthographicSize * 2f;
         Bounds bounds = root.Restrictions.CalculateMovableArea(new Vector2(width, height));
-        Vector3 position = ((Vector3)transform.localPosition) + (Vector3)deltaPosition;
+        Vector3 position = transform.localPosition + (Vector3)deltaPosition;
 
         if(! useDragElasticityX)
         {
