@@ -435,7 +435,7 @@ public class WebBackendFileHistory : MonoSingleton<WebBackendFileHistory>
 
 	private void OnGetFileListCompleted(WebRequest<WebDataFileGetList> request)
 	{
-		if (false == request.IsError && request.Type != 0) {
+		if (false == request.IsError && request.Type != WebRequestType.Error) {
 			SetFileList(request.Data.Entries);
 		} else {
 			Error = string.IsNullOrEmpty(request.Message) ? "Received error from backend while getting list" : request.Message;
@@ -446,12 +446,12 @@ public class WebBackendFileHistory : MonoSingleton<WebBackendFileHistory>
 
 	private void OnGetFileCompleted(WebRequest<WebDataFileGet> request)
 	{
-		if (false == request.IsError && request.Type != 0) {
+		if (false == request.IsError && request.Type != WebRequestType.Error) {
 			var id = (ushort) request.GetParameter("Id").IntValue;
 			SetFile(id, request.Data);
 
 		} else {
-			if (request.Type == 0 && false == string.IsNullOrEmpty(request.Message) && request.Message.Contains("does not exist")) {
+			if (request.Type == WebRequestType.Error && false == string.IsNullOrEmpty(request.Message) && request.Message.Contains("does not exist")) {
 				// Remove the file from our list
 				var id = (ushort) request.GetParameter("Id").IntValue;
 				RemoveFile(id);

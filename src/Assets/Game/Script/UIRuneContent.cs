@@ -58,7 +58,7 @@ public class UIRuneContent : UIShopContent
 		if(MonoSingleton<UIAudioController>.Instance != null)
 		{
 			MonoSingleton<UIAudioController>.Instance.PlaySfx(enterSound);
-			int audioInt = 207 + index;
+			int audioInt = (int)EAudioClip.RuneTotem0 + index;
 			EAudioClip clip = (EAudioClip)(byte)audioInt;
 			MonoSingleton<UIAudioController>.Instance.PlaySfx(clip);
 		}

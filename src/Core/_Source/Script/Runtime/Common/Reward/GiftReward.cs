@@ -186,7 +186,7 @@ public class GiftReward : MonoSingleton<GiftReward>
 
             respons = ERespons.Failed;
         }
-        else if (request.Type == 0 && request.Message.Contains("Gift with id") && request.Message.Contains("does not exist"))
+        else if (request.Type == WebRequestType.Error && request.Message.Contains("Gift with id") && request.Message.Contains("does not exist"))
         {
             id = request.GetParameter("Id").LongValue;
             respons = ERespons.AlreadyCollected;

@@ -147,7 +147,7 @@ public class GameScene : Scene
 
         int world = levelInfo.WorldId;
 
-        int clip = 190;
+        int clip = (int)EAudioClip.WorldIntro0;
 
         EAudioClip audioClip = (EAudioClip)(world + clip);
 
