@@ -399,7 +399,10 @@ public static partial class Scenes
 	{
 		var axe = Make(name);
 		axe.tag = "Weapon";
-		axe.AddComponent<SpriteRenderer>();
+		// Blank art named after the weapon, as the shop and the throw put the prefab's sprite on Redbeard.
+		var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+		sprite.name = name;
+		axe.AddComponent<SpriteRenderer>().sprite = sprite;
 		axe.AddComponent<CircleCollider2D>().radius = 0.4f;
 		return axe;
 	}

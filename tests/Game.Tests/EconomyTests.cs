@@ -175,6 +175,11 @@ public class EconomyTests : GameSession
 		PointerInput.Drag(GameObject.Find("UI/UIFormCharacter/Drag"), new Vector2(640, 360), new Vector2(240, 360), 10, p => Host.Frame());
 		Host.RunSeconds(1f);
 		Assert.Equal(("Golden Axe", "300"), (Text("UI/UIFormCharacter/Title"), Text("UI/UIFormCharacter/BuyContent/Price")));
+		// Redbeard holds it in his weapon slot at its sprite's size.
+		var redbeard = GameObject.Find("Character/Redbeard");
+		var axe = redbeard.GetComponent<SpineSpriteAttacher>();
+		Assert.Same(axe.Attachment, redbeard.GetComponent<SkeletonAnimation>().skeleton.FindSlot("weapon").Attachment);
+		Assert.Equal(("GoldenAxe", 0.01f), (axe.sprite.name, axe.Attachment.width));
 		Click("UI/UIFormCharacter/BuyContent/Buy", 1f);
 		Click("UI/UIFormBuyConfirmation/Yes", 1f);
 		Assert.Equal((150, 2), (Prefs.GetSoftCurrency(), Prefs.GetPlayerEquipment(0, EEquipmentType.Weapon)));

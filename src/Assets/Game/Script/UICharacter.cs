@@ -51,6 +51,11 @@ public class UICharacter : MonoBehaviour
 	private void OnDisable()
 	{
 		StopAllCoroutines();
+		// A load stopped here never finished: the next request for the same item loads it again.
+		if(isLoadingWeapon)
+			weaponId = -1;
+		if(isLoadingOutfit)
+			outfitId = -1;
 		isLoadingWeapon = false;
 		isLoadingOutfit = false;
 	}
@@ -74,9 +79,9 @@ public class UICharacter : MonoBehaviour
 	
 	private IEnumerator DoSetWeapon(Data.Equipment e)
 	{
-		yield return null;
 		weaponId = e.Id;
 		isLoadingWeapon = true;
+		yield return null;
 
 		if(weaponPrefab != null)
 		{
@@ -135,9 +140,9 @@ public class UICharacter : MonoBehaviour
 	
 	private IEnumerator DoSetOutfit(Data.Equipment e, bool isInitialOutfit)
 	{
-		yield return null;
 		outfitId = e.Id;
 		isLoadingOutfit = true;
+		yield return null;
 		
 		var asset = DataStorage.Assets.Get(e.AssetId);
 		

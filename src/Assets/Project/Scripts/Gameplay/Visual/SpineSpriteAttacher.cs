@@ -42,7 +42,7 @@ public class SpineSpriteAttacher : MonoBehaviour {
     }
 
     if (attachment == null) {
-      attachment = new RegionAttachment(sprite.name);
+      attachment = SpriteAttachmentLoader.NewRegionAttachment(sprite);
       attachment.scaleX = _scale;
       attachment.scaleY = _scale;
       attachment.UpdateOffset();
