@@ -399,7 +399,7 @@ public static partial class Scenes
 	{
 		var axe = Make(name);
 		axe.tag = "Weapon";
-		// Blank art named after the weapon, as the shop and the throw put the prefab's sprite on Redbeard.
+		// Blank art named after the weapon: the shop puts the prefab's sprite on Redbeard, a throw on the flying axe.
 		var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
 		sprite.name = name;
 		axe.AddComponent<SpriteRenderer>().sprite = sprite;
